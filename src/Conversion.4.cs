@@ -1,0 +1,750 @@
+using Aspose.Email.Clients.Exchange;
+using Aspose.Email.Clients.Exchange.WebService;
+using System;
+using System.Linq;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.IO;
+using Aspose.Email.Storage.Pst;
+using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Clients;
+using Aspose.Email;
+using NReco.PdfGenerator;
+using Aspose.Email.Storage;
+using System.Windows.Forms;
+using Aspose.Email.Tools.Search;
+
+namespace Office365_Backup_and_Restore
+{
+    partial class Conversion
+    {
+        static private string FolderFileName(string name)
+        {
+            string result = name ?? string.Empty;
+            foreach (char c in Path.GetInvalidFileNameChars())
+            {
+                result = result.Replace(c, '_');
+            }
+            if (result.Length > 0 && result.Trim('.', ' ').Length == 0)
+            {
+                result = result.Replace('.', '_').Replace(' ', '_');
+            }
+            return result;
+        }
+
+        static private void MsgAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            string folderPath = rootFolder + "\\" + FolderFileName(folderInfo.DisplayName);
+            Directory.CreateDirectory(global_var.savePath + folderPath);
+            string saveSubPath = global_var.savePath + folderPath + "\\";
+            ExchangeMessageInfoCollection messageCollection = null;
+            if (global_var.chkDate == true)
+            {
+                ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
+                queryBuilder.InternalDate.Before(global_var.toDate);
+                queryBuilder.InternalDate.Since(global_var.frmDate);
+                MailQuery query = queryBuilder.GetQuery();
+                messageCollection = client.ListMessages(folderInfo.Uri, query, false);
+            }
+            else
+            {
+                messageCollection = client.ListMessages(folderInfo.Uri);
+            }
+
+            global_var.currentFilePath = folderPath;
+            global_var.currentSavePath = global_var.savePath + folderInfo.DisplayName.ToString();
+            global_var.currentFlder = folderInfo.DisplayName.ToString();
+            global_var.msgCount = 0;
+            global_var.ttlMsgCount = messageCollection.Count();
+            foreach (ExchangeMessageInfo messageInfo in messageCollection)
+            {
+                while (global_var.pause == true)
+                {
+                    Application.DoEvents();
+                }
+                if (global_var.stop)
+                {
+                    break;
+                }
+                try
+                {
+                    string sub = messageInfo.Subject;
+
+                    foreach (char c in sub)
+                    {
+                        if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == ' ' || c == '-')
+                        {
+                            stringBuilder.Append(c);
+                        }
+                    }
+                    if (global_var.nameFormat == "Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        int val = 0;
+                        if (File.Exists(saveSubPath + stringBuilder.ToString() + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + stringBuilder.ToString() + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+                    else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("MM/dd/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".msg"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".msg");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    global_var.msgCount++;
+
+                }
+                catch
+                {
+
+                }
+            }
+
+            try
+            {
+                if (Convert.ToInt32(folderInfo.ChildFolderCount) > 0)
+                {
+                    ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
+                    foreach (ExchangeFolderInfo info in subFolders)
+                    {
+                        if (global_var.stop)
+                        {
+                            break;
+                        }
+                        MsgAdminBackupSub(client, info, folderPath, itame);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+        public static void EmlxAdminBackup()
+        {
+
+            Aspose.Email.License license = new Aspose.Email.License();
+            license.SetLicense("Aspose.Email.lic");
+            foreach (string User in global_var.lstbUsers)
+            {
+
+                if (global_var.stop)
+                {
+                    break;
+                }
+                global_var.userId = User;
+                DirectoryInfo resultsDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                DirectoryInfo resultsSubDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
+                global_var.savePath = global_var.outputPath + global_var.outputName + "\\EMLX\\";
+
+                string subFolAPath = User;
+                Directory.CreateDirectory(global_var.savePath + subFolAPath);
+                ExchangeMailboxInfo mailInfo = global_var.client.GetMailboxInfo(User);
+                string mailboxrootinbox = global_var.client.GetMailboxInfo().RootUri;
+                ExchangeFolderInfoCollection subFolder = global_var.client.ListSubFolders(mailInfo.RootUri);
+                global_var.ttlFlder = subFolder.Count;
+                global_var.fldrCount = 0;
+                foreach (ExchangeFolderInfo folderInfo in subFolder)
+                {
+                    if (global_var.stop)
+                    {
+                        break;
+                    }
+                    if (folderInfo.DisplayName.ToString() == "Calendar")
+                    {
+                        global_var.fldrCount++;
+                        continue;
+                    }
+                    if (folderInfo.DisplayName.ToString() == "Contacts")
+                    {
+                        global_var.fldrCount++;
+                        continue;
+                    }
+                    if (folderInfo.DisplayName.ToString() == "Files")
+                    {
+                        global_var.fldrCount++;
+                        continue;
+                    }
+
+                    global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
+                    global_var.currentSavePath = global_var.savePath + folderInfo.DisplayName.ToString();
+
+                    EmlxAdminBackupSub(global_var.client, folderInfo, subFolAPath, User);
+                    global_var.fldrCount++;
+                }
+                global_var.fldrCount = global_var.ttlFlder;
+            }
+            MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        static private void EmlxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            string folderPath = rootFolder + "\\" + FolderFileName(folderInfo.DisplayName);
+            Directory.CreateDirectory(global_var.savePath + folderPath);
+            string saveSubPath = global_var.savePath + folderPath + "\\";
+            ExchangeMessageInfoCollection messageCollection = null;
+            if (global_var.chkDate == true)
+            {
+                ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
+                queryBuilder.InternalDate.Before(global_var.toDate);
+                queryBuilder.InternalDate.Since(global_var.frmDate);
+                MailQuery query = queryBuilder.GetQuery();
+                messageCollection = client.ListMessages(folderInfo.Uri, query, false);
+            }
+            else
+            {
+                messageCollection = client.ListMessages(folderInfo.Uri);
+            }
+            global_var.currentFilePath = folderPath;
+            global_var.currentSavePath = saveSubPath;
+            global_var.currentFlder = folderInfo.DisplayName.ToString();
+            global_var.msgCount = 0;
+            global_var.ttlMsgCount = messageCollection.Count();
+
+            foreach (ExchangeMessageInfo messageInfo in messageCollection)
+            {
+                while (global_var.pause == true)
+                {
+                    Application.DoEvents();
+                }
+                if (global_var.stop)
+                {
+                    break;
+                }
+                try
+                {
+                    string sub = messageInfo.Subject;
+                    foreach (char c in sub)
+                    {
+                        if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == ' ' || c == '-')
+                        {
+                            stringBuilder.Append(c);
+                        }
+                    }
+                    if (global_var.nameFormat == "Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        int val = 0;
+                        if (File.Exists(saveSubPath + stringBuilder.ToString() + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + stringBuilder.ToString() + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+                    else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
+                    {
+
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("MM/dd/yyyy");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
+                    {
+                        var message = client.FetchMessage(messageInfo.UniqueUri);
+                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        subdate = subdate.Replace("/", "-").Replace("\\", "-");
+                        int val = 0;
+                        if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".emlx"))
+                        {
+                            val = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            {
+                                val = val + 1;
+                            }
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                        }
+                        else
+                        {
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".emlx");
+                        }
+                        stringBuilder.Clear();
+                    }
+
+                    global_var.msgCount++;
+
+                }
+                catch
+                {
+
+                }
+            }
+            try
+            {
+                if (Convert.ToInt32(folderInfo.ChildFolderCount) > 0)
+                {
+                    ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
+                    foreach (ExchangeFolderInfo info in subFolders)
+                    {
+                        if (global_var.stop)
+                        {
+                            break;
+                        }
+                        EmlxAdminBackupSub(client, info, folderPath, itame);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
+
+        public static void MboxAdminBackup()
+        {
+            Aspose.Email.License license = new Aspose.Email.License();
+            license.SetLicense("Aspose.Email.lic");
+            foreach (string User in global_var.lstbUsers)
+            {
+
+                if (global_var.stop)
+                {
+                    break;
+                }
+                global_var.userId = User;
+                DirectoryInfo resultsDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                DirectoryInfo resultsSubDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MBOX");
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MBOX\\" + User);
+                string savePathBack = global_var.outputPath + global_var.outputName + "\\MBOX\\" + User + "\\";
+                NetworkCredential cre = new NetworkCredential(global_var.userName, global_var.userPass, "");
+                ExchangeMailboxInfo mailInfo = global_var.client.GetMailboxInfo(User);
+                ExchangeFolderInfoCollection subFolder = global_var.client.ListSubFolders(mailInfo.RootUri);
+                global_var.ttlFlder = subFolder.Count;
+                global_var.fldrCount = 0;
+
+                if (global_var.chkDate == true)
+                {
+                    ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
+                    queryBuilder.InternalDate.Before(global_var.toDate);
+                    queryBuilder.InternalDate.Since(global_var.frmDate);
+                    MailQuery query = queryBuilder.GetQuery();
+
+                    ExchangeMessageInfoCollection messageInfoCol = global_var.client.ListMessages(mailInfo.InboxUri, query, false);
+
+                    foreach (ExchangeFolderInfo folderInfo in subFolder)
+                    {
+
+                        if (global_var.stop)
+                        {
+                            break;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Calendar")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Contacts")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Files")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
+                        global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
+                        global_var.currentFlder = folderInfo.DisplayName.ToString();
+                        MboxAdminBackupSub(global_var.client, folderInfo);
+                        fc = new ExchangeFolderInfoCollection();
+                        string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
+                        try
+                        {
+                            global_var.client.Backup(subFolder, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                        }
+                        catch (Exception) { }
+                        MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
+                        PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
+                        MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
+                        personalStorage.Dispose();
+                        File.Delete(folderFilePath + ".pst");
+                        global_var.fldrCount++;
+
+                    }
+                }
+                else
+                {
+                    foreach (ExchangeFolderInfo folderInfo in subFolder)
+                    {
+
+                        if (global_var.stop)
+                        {
+                            break;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Calendar")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Contacts")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        if (folderInfo.DisplayName.ToString() == "Files")
+                        {
+                            global_var.fldrCount++;
+                            continue;
+                        }
+                        global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
+                        global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
+                        global_var.currentFlder = folderInfo.DisplayName.ToString();
+                        MboxAdminBackupSub(global_var.client, folderInfo);
+                        fc = new ExchangeFolderInfoCollection();
+                        string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
+                        try
+                        {
+                            global_var.client.Backup(subFolder, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                        }
+                        catch (Exception) { }
+                        MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
+                        PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
+                        MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
+                        personalStorage.Dispose();
+                        File.Delete(folderFilePath + ".pst");
+                        global_var.fldrCount++;
+
+                    }
+                }
+
+                global_var.fldrCount = global_var.ttlFlder;
+
+            }
+            MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+        static private void MboxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
+        {
+
+            int val = 0;
+
+            while (global_var.pause == true)
+            {
+                Application.DoEvents();
+            }
+            try
+            {
+                fc.Add(folderInfo);
+                ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
+
+                foreach (ExchangeFolderInfo info in subFolders)
+                {
+                    while (global_var.pause == true)
+                    {
+                        Application.DoEvents();
+                    }
+                    if (global_var.stop)
+                    {
+                        break;
+                    }
+
+                    global_var.msgCount = 0;
+                    global_var.ttlMsgCount = Convert.ToInt32(folderInfo.ChildFolderCount);
+                    global_var.msgCount++;
+
+                    MboxAdminBackupSub(client, info);
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}
