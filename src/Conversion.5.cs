@@ -861,16 +861,6 @@ namespace Office365_Backup_and_Restore
 
 
         /// <summary>
-        /// Colons are removed first and then any directory part is dropped. For example,
-        /// "C:\x\a.txt" becomes "C\x\a.txt" and then "a.txt", so the attachment name cannot point
-        /// outside the target folder.
-        /// </summary>
-        private static string AttachmentFileName(Attachment attachment)
-        {
-            return Path.GetFileName(attachment.Name.Replace(":", ""));
-        }
-
-        /// <summary>
         /// Rebuilds the PDF at savePath + ".pdf" with the listed files from tmpPath embedded as
         /// file attachments. The original file is overwritten with the result.
         /// </summary>
