@@ -156,6 +156,7 @@ namespace Office365_Backup_and_Restore
                     }
                     global_var.fldrCount++;
                 }
+                personalStorage.Dispose();
                 // The size text is expected to be a number followed by " MB" or " GB". For
                 // example, "500 MB" gives 500 × 1048576 = 524288000 bytes, and "2 GB" gives 2 ×
                 // 1073741824 = 2147483648 bytes. The space left by Replace is accepted by
@@ -166,7 +167,7 @@ namespace Office365_Backup_and_Restore
                     long chunksize = 0;
 
                     //Get Pst file size to split
-                    FileInfo fi = new FileInfo(global_var.savePath + global_var.userName + ".pst");
+                    FileInfo fi = new FileInfo(global_var.savePath + user + ".pst");
                     long fileSize = Convert.ToInt64(fi.Length);
 
                     //Calculate split sizes in bytes
@@ -181,7 +182,7 @@ namespace Office365_Backup_and_Restore
                     // Only a file at least one chunk in size is split. A smaller one stays whole.
                     if (fileSize >= chunksize)
                     {
-                        string filePath = global_var.savePath + global_var.userName + ".pst";
+                        string filePath = global_var.savePath + user + ".pst";
                         // The using block closes the PST before the delete below, which could not
                         // remove a file still held open.
                         using (PersonalStorage pst = PersonalStorage.FromFile(filePath))
@@ -189,7 +190,7 @@ namespace Office365_Backup_and_Restore
                             pst.SplitInto(chunksize, global_var.savePath);
                         }
                         // After splitting, only the parts remain in savePath.
-                        File.Delete(global_var.savePath + global_var.userName + ".pst");
+                        File.Delete(global_var.savePath + user + ".pst");
                     }
                 }
                 // The bar is forced to full for this user, even when the folder loop stopped
