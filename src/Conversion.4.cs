@@ -642,12 +642,12 @@ namespace Office365_Backup_and_Restore
                         global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
                         global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                         global_var.currentFlder = folderInfo.DisplayName.ToString();
-                        MboxAdminBackupSub(global_var.client, folderInfo);
                         fc = new ExchangeFolderInfoCollection();
+                        MboxAdminBackupSub(global_var.client, folderInfo);
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            global_var.client.Backup(subFolder, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                            global_var.client.Backup(fc, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
                         }
                         catch (Exception) { }
                         MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
@@ -655,6 +655,7 @@ namespace Office365_Backup_and_Restore
                         MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
                         personalStorage.Dispose();
                         File.Delete(folderFilePath + ".pst");
+                        mboxWriter.Dispose();
                         global_var.fldrCount++;
 
                     }
@@ -686,12 +687,12 @@ namespace Office365_Backup_and_Restore
                         global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
                         global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                         global_var.currentFlder = folderInfo.DisplayName.ToString();
-                        MboxAdminBackupSub(global_var.client, folderInfo);
                         fc = new ExchangeFolderInfoCollection();
+                        MboxAdminBackupSub(global_var.client, folderInfo);
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            global_var.client.Backup(subFolder, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                            global_var.client.Backup(fc, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
                         }
                         catch (Exception) { }
                         MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
@@ -699,6 +700,7 @@ namespace Office365_Backup_and_Restore
                         MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
                         personalStorage.Dispose();
                         File.Delete(folderFilePath + ".pst");
+                        mboxWriter.Dispose();
                         global_var.fldrCount++;
 
                     }
