@@ -129,6 +129,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
             string store = Environment.GetEnvironmentVariable("EWS_STORE");
             if (string.IsNullOrEmpty(store))
                 throw new WebException("No Exchange store: set EWS_STORE to the store folder.");
+            store = Path.GetFullPath(store);
             return new StoreClient(store, MailboxFolder(store, username));
         }
 
