@@ -361,7 +361,20 @@ namespace Office365_Backup_and_Restore
             System.IO.Directory.CreateDirectory(global_var.savePath + subFolder);
             string savePath = global_var.savePath + subFolder + @"\";
             //Fetch Messages
-            ExchangeMessageInfoCollection fileMsgInfoCollection = client.ListMessages(folderInfo.Uri);
+            ExchangeMessageInfoCollection fileMsgInfoCollection = null;
+            if (global_var.chkDate == true)
+            {
+                Aspose.Email.Clients.Exchange.ExchangeQueryBuilder search = new Aspose.Email.Clients.Exchange.ExchangeQueryBuilder();
+                search.InternalDate.Before(global_var.toDate);
+                search.InternalDate.Since(global_var.frmDate);
+
+                Aspose.Email.Tools.Search.MailQuery query1 = search.GetQuery();
+                fileMsgInfoCollection = client.ListMessages(folderInfo.Uri, query1, false);
+            }
+            else
+            {
+                fileMsgInfoCollection = client.ListMessages(folderInfo.Uri);
+            }
             global_var.currentFilePath = subFolder;
             global_var.currentSavePath = savePath;
             global_var.currentFlder = folderInfo.DisplayName.ToString();
@@ -398,14 +411,6 @@ namespace Office365_Backup_and_Restore
                         }
                     }
 
-                    Aspose.Email.Clients.Exchange.ExchangeQueryBuilder search = new Aspose.Email.Clients.Exchange.ExchangeQueryBuilder();
-                    search.InternalDate.Before(global_var.toDate);
-                    search.InternalDate.Since(global_var.frmDate);
-
-                    Aspose.Email.Tools.Search.MailQuery query1 = search.GetQuery();
-
-                    ExchangeMessageInfoCollection messageInfoCollection = client.ListMessages(client.MailboxInfo.InboxUri, query1,
-                    false);
                     if (global_var.nameFormat == "Subject")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
