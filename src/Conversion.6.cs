@@ -28,7 +28,8 @@ namespace Office365_Backup_and_Restore
             iTextSharp.text.Document sourceDoc = new iTextSharp.text.Document();
             // The output file is created before the try block. A failure while merging leaves a
             // partial file and an open stream, because the catch does nothing.
-            iTextSharp.text.pdf.PdfCopy pdfCpy = new iTextSharp.text.pdf.PdfCopy(sourceDoc, new FileStream(path2 + "\\" + f_name + ".pdf", FileMode.Create));
+            FileStream pdfOut = new FileStream(path2 + "\\" + f_name + ".pdf", FileMode.Create);
+            iTextSharp.text.pdf.PdfCopy pdfCpy = new iTextSharp.text.pdf.PdfCopy(sourceDoc, pdfOut);
 
             try
             {
@@ -54,9 +55,11 @@ namespace Office365_Backup_and_Restore
                 }
 
                 // PdfCopy must be closed before the document. Together they finish the file, and
-                // skipping either leaves it incomplete.
+                // skipping either leaves it incomplete. iTextSharp.LGPLv2.Core does not close the
+                // stream it was given, so the file is closed here.
                 pdfCpy.Close();
                 sourceDoc.Close();
+                pdfOut.Close();
             }
             catch (Exception)
             {
