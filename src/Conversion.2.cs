@@ -681,7 +681,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("MM/dd/yyyyy");
+                                var dateTime = OneMsgInfo.Date.ToString("MM/dd/yyyy");
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
