@@ -66,6 +66,7 @@ namespace Office365_Backup_and_Restore
                 // ttlFlder counts only top-level folders, while fldrCount is also increased for
                 // skipped folders, so both track the same folder list.
                 global_var.ttlFlder = folderInfoCollection.Count;
+                global_var.fldrCount = 0;
 
                 int totFolders = 1;
                 foreach (Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo in folderInfoCollection)
@@ -158,8 +159,8 @@ namespace Office365_Backup_and_Restore
 
             // Attachments from all folders of a user share this one folder, so equal attachment
             // names from different messages end up as the same file.
-            System.IO.Directory.CreateDirectory(global_var.savePath + rootFolder  + "\\" + "Attachments");
-            string savePath2 = global_var.savePath  + rootFolder  + "\\" + "Attachments" + "\\";
+            System.IO.Directory.CreateDirectory(global_var.savePath + itame  + "\\" + "Attachments");
+            string savePath2 = global_var.savePath  + itame  + "\\" + "Attachments" + "\\";
 
 
             System.IO.Directory.CreateDirectory(Path.GetTempPath() + "PDF_Attachments\\");
