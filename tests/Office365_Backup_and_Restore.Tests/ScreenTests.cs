@@ -1,0 +1,208 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Email.Storage.Pst;
+using Office365_Backup_and_Restore;
+using Xunit;
+
+namespace Office365_Backup_and_Restore.Tests
+{
+    /// <summary>
+    /// Each screen through the real form: its controls are set and its handler is called, as a
+    /// click would.
+    /// </summary>
+    public class ScreenTests : IDisposable
+    {
+        private readonly TestStore store = new TestStore();
+
+        public void Dispose()
+        {
+            // Hidden screens are disposed without closing them, which would end the program.
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                form.Hide();
+                form.Dispose();
+            }
+            store.Dispose();
+        }
+
+        private static T Control<T>(Form form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private static void Click(Form form, string handler)
+        {
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        private static bool Opened<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().Any(f => f.Visible);
+        }
+
+        private static frm_login SignIn(string user, bool admin, bool backUp = true)
+        {
+            var form = new frm_login();
+            Control<TextBox>(form, "txtUserName").Text = user;
+            Control<TextBox>(form, "txtPassword").Text = "pw";
+            Control<RadioButton>(form, "rdbRestore").Checked = !backUp;
+            Control<CheckBox>(form, "chkbAdmin").Checked = admin;
+            TestStore.Run(() => Click(form, "btnNext_Click"));
+            return form;
+        }
+
+        [Fact]
+        public void LoginSignsInAndOpensFolderChoice()
+        {
+            global_var.userName = null;
+            SignIn("alice@contoso.example", false);
+
+            Assert.NotNull(global_var.client);
+            Assert.Equal("alice@contoso.example", global_var.userName);
+            Assert.Equal("pw", global_var.userPass);
+            Assert.True(global_var.backUp);
+            Assert.False(global_var.applcImprsn);
+            Assert.True(Opened<frm_selectpstfile>());
+        }
+
+        [Fact]
+        public void RefusedSignInStaysOnLogin()
+        {
+            SignIn("nobody@contoso.example", false);
+
+            Assert.Null(global_var.client);
+            Assert.False(Opened<frm_selectpstfile>() || Opened<frm_backup_csv>());
+        }
+
+        [Fact]
+        public void FolderChoiceNextFillsSelectionForBackup()
+        {
+            store.Folder("alice@contoso.example", "Inbox/Projects");
+            SignIn("alice@contoso.example", false);
+            var form = Application.OpenForms.OfType<frm_selectpstfile>().Single();
+
+            TreeNode root = Control<TreeView>(form, "treeView1").Nodes.Cast<TreeNode>().Single();
+            Assert.Equal("alice@contoso.example", root.Text);
+            TreeNode inbox = root.Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox");
+            inbox.Checked = true;
+            inbox.Nodes[0].Checked = true;
+            Control<TextBox>(form, "txtOutputPath").Text = store.Output;
+            Control<TextBox>(form, "txtOutputName").Text = "Run";
+            Click(form, "btnNext_Click");
+
+            Assert.Equal(new[] { "Inbox", "Projects" }, global_var.folderList);
+            Assert.Equal(new[] { "alice@contoso.example\\Inbox", "alice@contoso.example\\Inbox\\Projects" }, global_var.pstPaths);
+            Assert.Equal(2, global_var.prgsPst);
+            Assert.Equal(store.Output, global_var.outputPath);
+            Assert.Equal("Run", global_var.outputName);
+            Assert.False(form.Visible);
+            Assert.True(Opened<frm_backup_option>());
+        }
+
+        [Fact]
+        public void PstChoiceNextKeepsTickedTopFolders()
+        {
+            string pstFile = Path.Combine(store.Root, "old.pst");
+            using (PersonalStorage pst = PersonalStorage.Create(pstFile, FileFormatVersion.Unicode))
+            {
+                pst.RootFolder.AddSubFolder("Inbox").AddSubFolder("Projects");
+                pst.RootFolder.AddSubFolder("Sent Items");
+            }
+            global_var.backUp = false;
+            var form = new frm_selectpstfile();
+            form.Show();
+
+            Control<TextBox>(form, "txtPstFile").Text = pstFile;
+            CheckedListBox folders = Control<CheckedListBox>(form, "chklstFolders");
+            Assert.Equal(new[] { "Inbox", "Sent Items" }, folders.CheckedItems.Cast<string>());
+            folders.SetItemChecked(0, false);
+            Click(form, "btnNext_Click");
+
+            Assert.Equal(pstFile, global_var.pstPath);
+            Assert.Equal(new[] { "Sent Items" }, global_var.chkItemName);
+            Assert.True(Opened<frm_backup_option>());
+        }
+
+        [Fact]
+        public void UsersCsvNextPairsTickedUsersWithTheirPsts()
+        {
+            string csv = Path.Combine(store.Root, "users.csv");
+            File.WriteAllText(csv, "alice@contoso.example,/x/alice.pst\n\nbob@contoso.example , /x/bob.pst\ncarol@contoso.example,/x/carol.pst\n");
+            SignIn("alice@contoso.example", true, false);
+            var form = Application.OpenForms.OfType<frm_backup_csv>().Single();
+
+            Control<TextBox>(form, "txtCsvPath").Text = csv;
+            CheckedListBox users = Control<CheckedListBox>(form, "chklstUsers");
+            Assert.Equal(3, users.CheckedItems.Count);
+            users.SetItemChecked(1, false);
+            Click(form, "btnNext_Click");
+
+            Assert.True(global_var.applcImprsn);
+            Assert.Equal(new[] { "alice@contoso.example", "carol@contoso.example" }, global_var.lstbUsers);
+            Assert.Equal(new[] { "/x/alice.pst", "/x/carol.pst" }, global_var.pstPaths);
+            Assert.True(Opened<frm_backup_option>());
+        }
+
+        [Fact]
+        public void ProgressScreenRunsTheChosenJobWithStopCleared()
+        {
+            store.Message("alice@contoso.example", "Inbox", "Hello", new DateTime(2026, 3, 1));
+            global_var.folderList.Add("Inbox");
+            global_var.backupFormat = "EML";
+            global_var.stop = true;
+            var form = new frm_backupstatus();
+
+            TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
+
+            Assert.Equal(new[] { "alice@contoso.example/Inbox/Hello.eml" }, store.Files("Backup/EML"));
+        }
+
+        [Fact]
+        public void ProgressScreenShowsAJobsErrorInsteadOfThrowing()
+        {
+            global_var.backUp = false;
+            global_var.pstPath = Path.Combine(store.Root, "missing.pst");
+            var form = new frm_backupstatus();
+            int boxes = 0;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) => boxes += Application.OpenForms.Cast<Form>().Count(f => f.Modal);
+                timer.Start();
+                TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
+            }
+            Assert.True(boxes > 0);
+        }
+
+        [Fact]
+        public void StopEndsTheRunningJob()
+        {
+            foreach (string folder in new[] { "Inbox", "Sent Items" })
+            {
+                store.Message("alice@contoso.example", folder, "One", new DateTime(2026, 3, 1));
+                global_var.pstPaths.Add("alice@contoso.example\\" + folder);
+            }
+            global_var.backupFormat = "PST";
+            var form = new frm_backupstatus();
+            using (var timer = new System.Windows.Forms.Timer { Interval = 1 })
+            {
+                // Due before the job starts: the job's first DoEvents delivers the click.
+                timer.Tick += (s, e) => { timer.Stop(); Click(form, "btnStop_Click"); };
+                timer.Start();
+                Thread.Sleep(20);
+                TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
+            }
+
+            Assert.True(global_var.stop);
+            string pst = Path.Combine(store.Output, "Backup", "PST", "alice@contoso.example.pst");
+            using (var zip = new ZipArchive(File.OpenRead(pst)))
+            {
+                Assert.DoesNotContain(zip.Entries, e => e.FullName.EndsWith(".eml"));
+            }
+        }
+    }
+}
