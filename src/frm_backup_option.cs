@@ -1042,6 +1042,7 @@ namespace Office365_Backup_and_Restore
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             this.exitToolStripMenuItem.Size = new Size(92, 22);
             this.exitToolStripMenuItem.Text = "Exit";
+            this.exitToolStripMenuItem.Click += new EventHandler(this.btnExit_Click);
             // 
             // helpToolStripMenuItem
             // 
@@ -1059,6 +1060,7 @@ namespace Office365_Backup_and_Restore
             this.aboutUsToolStripMenuItem.Name = "aboutUsToolStripMenuItem";
             this.aboutUsToolStripMenuItem.Size = new Size(150, 22);
             this.aboutUsToolStripMenuItem.Text = "About Us";
+            this.aboutUsToolStripMenuItem.Click += new EventHandler(this.btnAbout_Click);
             // 
             // helpContentsToolStripMenuItem
             // 
@@ -1066,6 +1068,7 @@ namespace Office365_Backup_and_Restore
             this.helpContentsToolStripMenuItem.Name = "helpContentsToolStripMenuItem";
             this.helpContentsToolStripMenuItem.Size = new Size(150, 22);
             this.helpContentsToolStripMenuItem.Text = "Help Contents";
+            this.helpContentsToolStripMenuItem.Click += new EventHandler(this.btnHelp_Click);
             // 
             // panel2
             // 
