@@ -784,8 +784,8 @@ namespace Office365_Backup_and_Restore
             }
             else
             {
-                global_var.frmDate = dtpFrom.Value;
-                global_var.toDate = dtpTo.Value;
+                global_var.frmDate = dateTimePicker2.Value;
+                global_var.toDate = dateTimePicker1.Value;
 
                 // Restore needs at least one category ticked before moving on.
                 if (chkbMail.Checked == true

@@ -204,5 +204,22 @@ namespace Office365_Backup_and_Restore.Tests
                 Assert.DoesNotContain(zip.Entries, e => e.FullName.EndsWith(".eml"));
             }
         }
+
+        [Fact]
+        public void RestoreOptionsTakeTheRestorePanelsDates()
+        {
+            global_var.backUp = false;
+            var form = new frm_backup_option();
+            form.Show();
+            Control<DateTimePicker>(form, "dateTimePicker2").Value = new DateTime(2026, 1, 1);
+            Control<DateTimePicker>(form, "dateTimePicker1").Value = new DateTime(2026, 2, 1);
+            // No category ticked: the dates are kept and the screen stays.
+            Control<CheckBox>(form, "chkbMail").Checked = false;
+
+            TestStore.Run(() => Click(form, "btnNext_Click"));
+
+            Assert.Equal(new DateTime(2026, 1, 1), global_var.frmDate.Date);
+            Assert.Equal(new DateTime(2026, 2, 1), global_var.toDate.Date);
+        }
     }
 }
