@@ -784,8 +784,8 @@ namespace Office365_Backup_and_Restore
             }
             else
             {
-                global_var.frmDate = dtpFrom.Value;
-                global_var.toDate = dtpTo.Value;
+                global_var.frmDate = dateTimePicker2.Value;
+                global_var.toDate = dateTimePicker1.Value;
 
                 // Restore needs at least one category ticked before moving on.
                 if (chkbMail.Checked == true
@@ -1042,6 +1042,7 @@ namespace Office365_Backup_and_Restore
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             this.exitToolStripMenuItem.Size = new Size(92, 22);
             this.exitToolStripMenuItem.Text = "Exit";
+            this.exitToolStripMenuItem.Click += new EventHandler(this.btnExit_Click);
             // 
             // helpToolStripMenuItem
             // 
@@ -1059,6 +1060,7 @@ namespace Office365_Backup_and_Restore
             this.aboutUsToolStripMenuItem.Name = "aboutUsToolStripMenuItem";
             this.aboutUsToolStripMenuItem.Size = new Size(150, 22);
             this.aboutUsToolStripMenuItem.Text = "About Us";
+            this.aboutUsToolStripMenuItem.Click += new EventHandler(this.btnAbout_Click);
             // 
             // helpContentsToolStripMenuItem
             // 
@@ -1066,6 +1068,7 @@ namespace Office365_Backup_and_Restore
             this.helpContentsToolStripMenuItem.Name = "helpContentsToolStripMenuItem";
             this.helpContentsToolStripMenuItem.Size = new Size(150, 22);
             this.helpContentsToolStripMenuItem.Text = "Help Contents";
+            this.helpContentsToolStripMenuItem.Click += new EventHandler(this.btnHelp_Click);
             // 
             // panel2
             // 
