@@ -89,27 +89,6 @@ namespace Office365_Backup_and_Restore
             }
         }
 
-        /// <summary>
-        /// Ticking a folder ticks (or clears) the folders below it. Setting Checked in code raises
-        /// AfterCheck with TreeViewAction.Unknown, which is not passed on again.
-        /// </summary>
-        private void treeView1_AfterCheck(object sender, TreeViewEventArgs e)
-        {
-            if (e.Action != TreeViewAction.Unknown)
-            {
-                CheckChildren(e.Node);
-            }
-        }
-
-        private static void CheckChildren(TreeNode node)
-        {
-            foreach (TreeNode child in node.Nodes)
-            {
-                child.Checked = node.Checked;
-                CheckChildren(child);
-            }
-        }
-
         private static void CheckedNodes(TreeNodeCollection nodes, List<TreeNode> checkedNodes)
         {
             foreach (TreeNode node in nodes)
@@ -323,7 +302,6 @@ namespace Office365_Backup_and_Restore
             this.treeView1.PathSeparator = "\\";
             this.treeView1.Size = new Size(620, 260);
             this.treeView1.TabIndex = 1;
-            this.treeView1.AfterCheck += new TreeViewEventHandler(this.treeView1_AfterCheck);
             // 
             // label3
             // 
