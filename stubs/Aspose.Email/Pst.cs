@@ -72,23 +72,26 @@ namespace Aspose.Email.Storage.Pst
         /// </summary>
         public void SplitInto(long chunkSize, string partFileNamePath)
         {
-            var part = new List<string>();
+            var part = new List<ZipArchiveEntry>();
             long partSize = EmptyArchiveSize;
             int number = 0;
-            foreach (string entry in Entries().Where(e => !e.EndsWith("/")))
+            using (ZipArchive source = ZipFile(fileName, ZipArchiveMode.Read))
             {
-                long size = EntrySize(entry, Read(entry).Length) + FolderEntries(entry).Sum(f => EntrySize(f, 0));
-                if (part.Count > 0 && partSize + size > chunkSize)
+                foreach (ZipArchiveEntry entry in source.Entries.Where(e => !e.FullName.EndsWith("/")))
                 {
-                    WritePart(part, partFileNamePath, ++number);
-                    part.Clear();
-                    partSize = EmptyArchiveSize;
+                    long size = EntrySize(entry.FullName, entry.Length) + FolderEntries(entry.FullName).Sum(f => EntrySize(f, 0));
+                    if (part.Count > 0 && partSize + size > chunkSize)
+                    {
+                        WritePart(part, partFileNamePath, ++number);
+                        part.Clear();
+                        partSize = EmptyArchiveSize;
+                    }
+                    part.Add(entry);
+                    partSize += size;
                 }
-                part.Add(entry);
-                partSize += size;
+                if (part.Count > 0)
+                    WritePart(part, partFileNamePath, ++number);
             }
-            if (part.Count > 0)
-                WritePart(part, partFileNamePath, ++number);
         }
 
         public void Dispose()
@@ -112,18 +115,18 @@ namespace Aspose.Email.Storage.Pst
                 yield return string.Join("/", parts.Take(i)) + "/";
         }
 
-        private void WritePart(List<string> items, string folder, int number)
+        private void WritePart(List<ZipArchiveEntry> items, string folder, int number)
         {
             string partName = Path.Combine(folder, Path.GetFileNameWithoutExtension(fileName) + "_" + number + Path.GetExtension(fileName));
             using (var zip = new ZipArchive(File.Create(partName), ZipArchiveMode.Create))
             {
-                foreach (string folderEntry in items.SelectMany(FolderEntries).Distinct())
+                foreach (string folderEntry in items.SelectMany(item => FolderEntries(item.FullName)).Distinct())
                     zip.CreateEntry(folderEntry, CompressionLevel.NoCompression);
-                foreach (string item in items)
+                foreach (ZipArchiveEntry item in items)
                 {
-                    byte[] data = Read(item);
-                    using (Stream stream = zip.CreateEntry(item, CompressionLevel.NoCompression).Open())
-                        stream.Write(data, 0, data.Length);
+                    using (Stream data = item.Open())
+                    using (Stream stream = zip.CreateEntry(item.FullName, CompressionLevel.NoCompression).Open())
+                        data.CopyTo(stream);
                 }
             }
         }
