@@ -268,7 +268,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
             int number = Directory.GetFiles(folderUri, "*.eml").Length + 1;
             while (File.Exists(Path.Combine(folderUri, number.ToString("D6") + ".eml")))
                 number++;
-            File.WriteAllBytes(Path.Combine(folderUri, number.ToString("D6") + ".eml"), message.ToBytes());
+            File.WriteAllBytes(Path.Combine(folderUri, number.ToString("D6") + ".eml"), MailMessage.ToBytes(message.Mime));
         }
     }
 }

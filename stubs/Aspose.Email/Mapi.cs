@@ -33,12 +33,6 @@ namespace Aspose.Email.Mapi
                 return new MapiTask(this);
             return this;
         }
-
-        internal byte[] ToBytes()
-        {
-            Mime.Headers[MailMessage.MessageClassHeader] = MessageClass;
-            return MailMessage.ToBytes(Mime);
-        }
     }
 
     /// <summary>A typed item: the message it was read from.</summary>

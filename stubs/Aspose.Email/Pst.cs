@@ -223,7 +223,7 @@ namespace Aspose.Email.Storage.Pst
             int number = items.Count + 1;
             while (items.Contains(Prefix + number.ToString("D6") + ".eml"))
                 number++;
-            storage.Write(Prefix + number.ToString("D6") + ".eml", message.ToBytes());
+            storage.Write(Prefix + number.ToString("D6") + ".eml", MailMessage.ToBytes(message.Mime));
         }
 
         public MessageInfoCollection GetContents()
