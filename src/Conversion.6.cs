@@ -483,7 +483,7 @@ namespace Office365_Backup_and_Restore
                                         if (global_var.rstrCaldr)
                                         {
                                             var mapiMessage = (MapiCalendar)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                            global_var.client.CreateAppointment(mapiMessage);
+                                            global_var.client.CreateAppointment(str, mapiMessage);
                                         }
                                     }
                                     else if (folder.DisplayName.Contains("Contact"))
@@ -492,7 +492,7 @@ namespace Office365_Backup_and_Restore
                                         {
                                             var src = pst.ExtractMessage(mail_message);
                                             var mapiContact = (MapiContact)src.ToMapiMessageItem();
-                                            global_var.client.CreateContact(mapiContact);
+                                            global_var.client.CreateContact(str, mapiContact);
                                         }
                                     }
                                     else if (folder.DisplayName == "Tasks")
@@ -500,7 +500,7 @@ namespace Office365_Backup_and_Restore
                                         if (global_var.rstrTask)
                                         {
                                             var mapiMessage = (MapiTask)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                            global_var.client.CreateTask(mapiMessage);
+                                            global_var.client.CreateTask(str, mapiMessage);
                                         }
                                     }
                                     else if (folder.DisplayName == "Journal")
@@ -611,7 +611,7 @@ namespace Office365_Backup_and_Restore
                                     if (global_var.rstrCaldr)
                                     {
                                         var mapiMessage = (MapiCalendar)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                        global_var.client.CreateAppointment(mapiMessage);
+                                        global_var.client.CreateAppointment(str, mapiMessage);
                                     }
                                 }
                                 else if (subFolder.DisplayName.Contains("Contact"))
@@ -620,7 +620,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         var src = pst.ExtractMessage(mail_message);
                                         var mapiContact = (MapiContact)src.ToMapiMessageItem();
-                                        global_var.client.CreateContact(mapiContact);
+                                        global_var.client.CreateContact(str, mapiContact);
                                     }
                                 }
                                 else if (subFolder.DisplayName == "Tasks")
@@ -628,7 +628,7 @@ namespace Office365_Backup_and_Restore
                                     if (global_var.rstrTask)
                                     {
                                         var mapiMessage = (MapiTask)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                        global_var.client.CreateTask(mapiMessage);
+                                        global_var.client.CreateTask(str, mapiMessage);
                                     }
                                 }
                                 else if (subFolder.DisplayName == "Journal")

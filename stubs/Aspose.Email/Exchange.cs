@@ -155,8 +155,11 @@ namespace Aspose.Email.Clients.Exchange.WebService
         void CreateFolder(string parentFolderUri, string folderName);
         void AppendMessage(string folderUri, MapiMessage message, bool markAsSent);
         void CreateContact(MapiContact contact);
+        void CreateContact(string folderUri, MapiContact contact);
         void CreateAppointment(MapiCalendar appointment);
+        void CreateAppointment(string folderUri, MapiCalendar appointment);
         void CreateTask(MapiTask task);
+        void CreateTask(string folderUri, MapiTask task);
         void Backup(ExchangeFolderInfoCollection folders, string pstFileName, BackupOptions options);
     }
 
@@ -234,17 +237,32 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         public void CreateContact(MapiContact contact)
         {
-            WriteItem(Directory.CreateDirectory(Path.Combine(mailbox, "Contacts")).FullName, contact.Message);
+            CreateContact(Directory.CreateDirectory(Path.Combine(mailbox, "Contacts")).FullName, contact);
+        }
+
+        public void CreateContact(string folderUri, MapiContact contact)
+        {
+            WriteItem(folderUri, contact.Message);
         }
 
         public void CreateAppointment(MapiCalendar appointment)
         {
-            WriteItem(Directory.CreateDirectory(Path.Combine(mailbox, "Calendar")).FullName, appointment.Message);
+            CreateAppointment(Directory.CreateDirectory(Path.Combine(mailbox, "Calendar")).FullName, appointment);
+        }
+
+        public void CreateAppointment(string folderUri, MapiCalendar appointment)
+        {
+            WriteItem(folderUri, appointment.Message);
         }
 
         public void CreateTask(MapiTask task)
         {
-            WriteItem(Directory.CreateDirectory(Path.Combine(mailbox, "Tasks")).FullName, task.Message);
+            CreateTask(Directory.CreateDirectory(Path.Combine(mailbox, "Tasks")).FullName, task);
+        }
+
+        public void CreateTask(string folderUri, MapiTask task)
+        {
+            WriteItem(folderUri, task.Message);
         }
 
         /// <summary>Writes a PST holding each listed folder, by display name, with its own items.</summary>

@@ -235,23 +235,28 @@ namespace Office365_Backup_and_Restore.Tests
         {
             using (var store = new TestStore())
             {
+                const string Dave = "dave@contoso.example";
                 store.Message(Bob, "Inbox", "Mail", Day);
                 store.Message(Bob, "Calendar", "Meeting", Day, messageClass: "IPM.Appointment");
                 store.Message(Bob, "Contacts", "Carol", Day, messageClass: "IPM.Contact");
                 store.Message(Bob, "Tasks", "Call", Day, messageClass: "IPM.Task");
-                store.SignInAdmin(Alice);
+                store.Folder(Dave, "Inbox");
+                // The admin, alice, restores into dave's mailbox.
+                store.SignInAdmin(Dave);
                 string pst = Path.Combine(store.Root, "bob.pst");
                 var folders = new ExchangeFolderInfoCollection();
                 foreach (var folder in global_var.client.ListSubFolders(Path.Combine(store.Store, Bob)))
                     folders.Add(folder);
                 global_var.client.Backup(folders, pst, Aspose.Email.Storage.Pst.BackupOptions.None);
                 global_var.pstPaths = new List<string> { pst };
-                global_var.rstrMail = global_var.rstrContct = true;
+                global_var.rstrMail = global_var.rstrContct = global_var.rstrCaldr = true;
                 TestStore.Run(Conversion.AdminRestore);
-                Assert.Equal(new[] { "Mail" }, Subjects(store, Alice, "Inbox"));
-                Assert.Equal(new[] { "Carol" }, Subjects(store, Alice, "Contacts"));
+                Assert.Equal(new[] { "Mail" }, Subjects(store, Dave, "Inbox"));
+                Assert.Equal(new[] { "Carol" }, Subjects(store, Dave, "Contacts"));
+                Assert.Equal(new[] { "Meeting" }, Subjects(store, Dave, "Calendar"));
+                Assert.Empty(Subjects(store, Dave, "Tasks"));
+                Assert.Empty(Subjects(store, Alice, "Contacts"));
                 Assert.Empty(Subjects(store, Alice, "Calendar"));
-                Assert.Empty(Subjects(store, Alice, "Tasks"));
             }
         }
 
