@@ -6,9 +6,9 @@ using System.Windows.Forms;
 namespace Office365_Backup_and_Restore
 {
     /// <summary>
-    /// Progress screen. When shown it runs the job chosen on the previous screens on the UI
-    /// thread; the jobs call Application.DoEvents, so timer1 redraws the progress from global_var
-    /// and the Pause and Stop clicks reach the jobs through global_var.pause and global_var.stop.
+    /// Progress screen. When shown it runs the job chosen on the previous screens on
+    /// backgroundWorker1, so the UI thread stays free: timer1 redraws the progress from global_var
+    /// and the Pause and Stop clicks reach the job through global_var.pause and global_var.stop.
     /// </summary>
     public class frm_backupstatus : Form
     {
@@ -31,6 +31,7 @@ namespace Office365_Backup_and_Restore
         private Button btnStop;
         private Label label12;
         private Timer timer1;
+        private BackgroundWorker backgroundWorker1;
         private IContainer components = null;
         #endregion
 
@@ -46,7 +47,16 @@ namespace Office365_Backup_and_Restore
             global_var.pause = false;
 
             timer1.Start();
+            backgroundWorker1.RunWorkerAsync();
+        }
+
+        private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        {
             RunJob();
+        }
+
+        private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
             timer1.Stop();
             // Closing the screen during the run ends the program; there is nothing left to show.
             if (this.IsDisposed)
@@ -185,6 +195,7 @@ namespace Office365_Backup_and_Restore
             this.btnStop = new Button();
             this.label12 = new Label();
             this.timer1 = new Timer(this.components);
+            this.backgroundWorker1 = new BackgroundWorker();
             this.panel2.SuspendLayout();
             this.panel4.SuspendLayout();
             this.SuspendLayout();
@@ -363,6 +374,11 @@ namespace Office365_Backup_and_Restore
             // 
             this.timer1.Interval = 200;
             this.timer1.Tick += new EventHandler(this.timer1_Tick);
+            // 
+            // backgroundWorker1
+            // 
+            this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
             // 
             // frm_backupstatus
             // 

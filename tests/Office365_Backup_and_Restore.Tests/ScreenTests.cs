@@ -1,6 +1,6 @@
 using System;
+using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -43,6 +43,40 @@ namespace Office365_Backup_and_Restore.Tests
         private static bool Opened<T>() where T : Form
         {
             return Application.OpenForms.OfType<T>().Any(f => f.Visible);
+        }
+
+        /// <summary>Pumps window messages until done() holds or milliseconds have passed.</summary>
+        private static void PumpUntil(Func<bool> done, int milliseconds = 60000)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(2);
+            }
+        }
+
+        /// <summary>
+        /// The progress screen's worker has completed and disabled Stop (which also reads as
+        /// disabled while a message box is open).
+        /// </summary>
+        private static bool Finished(frm_backupstatus form)
+        {
+            return !Control<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !Control<Button>(form, "btnStop").Enabled;
+        }
+
+        /// <summary>Starts the progress screen's EML backup of an Inbox of count mails.</summary>
+        private frm_backupstatus StartEmlBackup(int count)
+        {
+            for (int i = 0; i < count; i++)
+                store.Message("alice@contoso.example", "Inbox", "Mail " + i, new DateTime(2026, 3, 1));
+            global_var.folderList.Add("Inbox");
+            global_var.backupFormat = "EML";
+            global_var.msgCount = 0;
+            var form = new frm_backupstatus();
+            Click(form, "frm_backupstatus_Shown");
+            PumpUntil(() => global_var.msgCount >= 10);
+            return form;
         }
 
         private static frm_login SignIn(string user, bool admin, bool backUp = true)
@@ -157,7 +191,7 @@ namespace Office365_Backup_and_Restore.Tests
             global_var.stop = true;
             var form = new frm_backupstatus();
 
-            TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
+            TestStore.Run(() => { Click(form, "frm_backupstatus_Shown"); PumpUntil(() => Finished(form)); });
 
             Assert.Equal(new[] { "alice@contoso.example/Inbox/Hello.eml" }, store.Files("Backup/EML"));
         }
@@ -173,36 +207,46 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 timer.Tick += (s, e) => boxes += Application.OpenForms.Cast<Form>().Count(f => f.Modal);
                 timer.Start();
-                TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
+                TestStore.Run(() => { Click(form, "frm_backupstatus_Shown"); PumpUntil(() => Finished(form)); });
             }
             Assert.True(boxes > 0);
         }
 
         [Fact]
-        public void StopEndsTheRunningJob()
+        public void StopDuringAFolderEndsTheJobEarly()
         {
-            foreach (string folder in new[] { "Inbox", "Sent Items" })
+            frm_backupstatus form = null;
+            TestStore.Run(() =>
             {
-                store.Message("alice@contoso.example", folder, "One", new DateTime(2026, 3, 1));
-                global_var.pstPaths.Add("alice@contoso.example\\" + folder);
-            }
-            global_var.backupFormat = "PST";
-            var form = new frm_backupstatus();
-            using (var timer = new System.Windows.Forms.Timer { Interval = 1 })
-            {
-                // Due before the job starts: the job's first DoEvents delivers the click.
-                timer.Tick += (s, e) => { timer.Stop(); Click(form, "btnStop_Click"); };
-                timer.Start();
-                Thread.Sleep(20);
-                TestStore.Run(() => Click(form, "frm_backupstatus_Shown"));
-            }
+                form = StartEmlBackup(300);
+                Click(form, "btnStop_Click");
+                PumpUntil(() => Finished(form));
+            });
 
-            Assert.True(global_var.stop);
-            string pst = Path.Combine(store.Output, "Backup", "PST", "alice@contoso.example.pst");
-            using (var zip = new ZipArchive(File.OpenRead(pst)))
+            Assert.True(Finished(form));
+            Assert.InRange(store.Files("Backup/EML").Length, 10, 299);
+            Assert.False(Control<Button>(form, "btnPause").Enabled);
+        }
+
+        [Fact]
+        public void PauseHoldsTheJobUntilResume()
+        {
+            TestStore.Run(() =>
             {
-                Assert.DoesNotContain(zip.Entries, e => e.FullName.EndsWith(".eml"));
-            }
+                frm_backupstatus form = StartEmlBackup(200);
+                Click(form, "btnPause_Click");
+                PumpUntil(() => false, 200);
+                int held = global_var.msgCount;
+                PumpUntil(() => false, 300);
+                Assert.Equal(held, global_var.msgCount);
+                Assert.Equal("Resume", Control<Button>(form, "btnPause").Text);
+
+                Click(form, "btnPause_Click");
+                PumpUntil(() => Finished(form));
+                Assert.True(global_var.msgCount > held);
+            });
+
+            Assert.Equal(200, store.Files("Backup/EML").Length);
         }
 
         [Fact]
@@ -221,5 +265,6 @@ namespace Office365_Backup_and_Restore.Tests
             Assert.Equal(new DateTime(2026, 1, 1), global_var.frmDate.Date);
             Assert.Equal(new DateTime(2026, 2, 1), global_var.toDate.Date);
         }
+
     }
 }
