@@ -218,6 +218,8 @@ namespace Office365_Backup_and_Restore
             }
             else
             {
+                global_var.chkDate = false;
+
                 dtpFrom.Enabled = false;
                 dtpTo.Enabled = false;
             }
@@ -229,6 +231,10 @@ namespace Office365_Backup_and_Restore
             {
                 global_var.rstrJournl = true;
             }
+            else
+            {
+                global_var.rstrJournl = false;
+            }
         }
 
         private void chkbTask_CheckedChanged(object sender, EventArgs e)
@@ -236,6 +242,10 @@ namespace Office365_Backup_and_Restore
             if (chkbTask.Checked == true)
             {
                 global_var.rstrTask = true;
+            }
+            else
+            {
+                global_var.rstrTask = false;
             }
         }
 
@@ -245,6 +255,10 @@ namespace Office365_Backup_and_Restore
             {
                 global_var.rstrContct = true;
             }
+            else
+            {
+                global_var.rstrContct = false;
+            }
         }
 
         private void chkbCalender_CheckedChanged(object sender, EventArgs e)
@@ -253,6 +267,10 @@ namespace Office365_Backup_and_Restore
             {
                 global_var.rstrCaldr = true;
             }
+            else
+            {
+                global_var.rstrCaldr = false;
+            }
         }
 
         private void chkbMail_CheckedChanged(object sender, EventArgs e)
@@ -260,6 +278,10 @@ namespace Office365_Backup_and_Restore
             if (chkbMail.Checked == true)
             {
                 global_var.rstrMail = true;
+            }
+            else
+            {
+                global_var.rstrMail = false;
             }
         }
 
@@ -604,14 +626,13 @@ namespace Office365_Backup_and_Restore
             }
             else
             {
+                global_var.chkDate = false;
+
                 dtpFrom.Enabled = false;
                 dtpTo.Enabled = false;
             }
         }
 
-        /// <summary>
-        /// This is the only item box that writes its flag both ways.
-        /// </summary>
         private void chkMail_CheckedChanged(object sender, EventArgs e)
         {
             if (chkMail.Checked == true)

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Aspose.Email.Clients.Exchange;
+using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Storage.Pst;
 using Office365_Backup_and_Restore;
 using Xunit;
@@ -266,5 +268,47 @@ namespace Office365_Backup_and_Restore.Tests
             Assert.Equal(new DateTime(2026, 2, 1), global_var.toDate.Date);
         }
 
+        [Fact]
+        public void RestoreOptionsRestoreOnlyTheTickedCategory()
+        {
+            DateTime day = new DateTime(2026, 3, 1);
+            store.Message("bob@contoso.example", "Inbox", "Hello", day);
+            store.Message("bob@contoso.example", "Inbox", "Bob Baker", day, messageClass: "IPM.Contact");
+            IEWSClient bob = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", "bob@contoso.example", "pw", "");
+            var inbox = new ExchangeFolderInfoCollection();
+            inbox.Add(bob.ListSubFolders(bob.MailboxInfo.RootUri).Single(f => f.DisplayName == "Inbox"));
+            global_var.pstPath = Path.Combine(store.Root, "bob.pst");
+            bob.Backup(inbox, global_var.pstPath, BackupOptions.None);
+            global_var.chkItemName.Add("Inbox");
+            global_var.backUp = false;
+            var form = new frm_backup_option();
+            form.Show();
+
+            Control<CheckBox>(form, "chkbMail").Checked = false;
+            Control<CheckBox>(form, "chkbContacts").Checked = true;
+            Assert.False(global_var.rstrMail);
+            Assert.True(global_var.rstrContct);
+            TestStore.Run(() =>
+            {
+                Click(form, "btnNext_Click");
+                PumpUntil(() => Application.OpenForms.OfType<frm_backupstatus>().Any(Finished));
+            });
+
+            string alice = Path.Combine(store.Store, "alice@contoso.example");
+            Assert.Empty(Directory.GetFiles(Path.Combine(alice, "Inbox")));
+            Assert.Equal("Bob Baker", MimeKit.MimeMessage.Load(Directory.GetFiles(Path.Combine(alice, "Contacts")).Single()).Subject);
+        }
+
+        [Fact]
+        public void BackupOptionsUntickedDateFilterIsOff()
+        {
+            var form = new frm_backup_option();
+            form.Show();
+
+            form.chkbDtFilter.Checked = true;
+            Assert.True(global_var.chkDate);
+            form.chkbDtFilter.Checked = false;
+            Assert.False(global_var.chkDate);
+        }
     }
 }
