@@ -209,9 +209,8 @@ namespace Office365_Backup_and_Restore
 
                     foreach (ExchangeMessageInfo message in collection)
                     {
-                        // Pause is a busy wait that keeps the UI responsive with DoEvents. The
-                        // backup therefore has to run on the UI thread for the pause and stop
-                        // flags to change.
+                        // The backup runs on the progress screen's worker. Pause waits here until
+                        // Resume or Stop, clicked on the UI thread, clears the flag.
                         while (global_var.pause)
                         {
                             Application.DoEvents();

@@ -96,8 +96,6 @@ namespace Office365_Backup_and_Restore
                     }
                     global_var.currentFilePath = global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
                     global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
-                    // DoEvents lets the form handle pending messages, so the progress labels
-                    // repaint and Pause or Stop clicks are seen during the long loop.
                     Application.DoEvents();
 
                     //List All Message

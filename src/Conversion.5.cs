@@ -209,8 +209,8 @@ namespace Office365_Backup_and_Restore
 
             foreach (Aspose.Email.Clients.Exchange.ExchangeMessageInfo item in messageInfoCollection)
             {
-                // Pause is a busy wait that pumps the message loop. This keeps the UI alive and
-                // lets the Pause and Stop buttons change the flags while the loop waits.
+                // Pause waits here until Resume or Stop, clicked on the progress screen's UI
+                // thread, clears the flag.
                 while (global_var.pause == true)
                 {
                     Application.DoEvents();

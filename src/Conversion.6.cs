@@ -289,9 +289,8 @@ namespace Office365_Backup_and_Restore
 
             foreach (var message in messages)
             {
-                // Pause runs the UI message loop in place, so the form keeps handling clicks,
-                // including Stop, while this loop waits. This only helps if the restore runs on
-                // the UI thread.
+                // The restore runs on the progress screen's worker. Pause waits here until
+                // Resume or Stop, clicked on the UI thread, clears the flag.
                 while (global_var.pause) { Application.DoEvents(); }  //Pause button para
                 // Stop ends this folder's message loop. The subfolder loop below checks the flag
                 // again, so recursion also unwinds without restoring further folders.

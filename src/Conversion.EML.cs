@@ -132,7 +132,7 @@ namespace Office365_Backup_and_Restore
 
                     foreach (ExchangeMessageInfo messageInfo in messageInfoCollection)
                     {
-                        // Keeps the UI responsive while paused. Stop is checked right after, so
+                        // Waits until Resume or Stop clears pause. Stop is checked right after, so
                         // pressing Stop during a pause takes effect immediately.
                         while (global_var.pause)
                         {

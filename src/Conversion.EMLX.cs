@@ -67,8 +67,8 @@ namespace Office365_Backup_and_Restore
 
                     foreach (ExchangeMessageInfo messageInfo in messageInfoCollection)
                     {
-                        // Pausing spins the UI message loop here so that the Resume and Stop
-                        // controls keep responding. Stop is checked after the pause ends, so
+                        // Pausing waits here until Resume or Stop, clicked on the UI thread,
+                        // clears the flag. Stop is checked after the pause ends, so
                         // stopping while paused exits at once.
                         while (global_var.pause)
                         {

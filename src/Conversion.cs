@@ -131,9 +131,8 @@ namespace Office365_Backup_and_Restore
                                 foreach (ExchangeMessageInfo messageInfo in collection2)
                                 {
                                     if (global_var.stop) break;
-                                    // Pausing spins here while pumping window messages, so the
-                                    // form can still clear pause or set stop while this method
-                                    // blocks.
+                                    // Pausing waits here until Resume or Stop, clicked on
+                                    // the UI thread, clears the flag.
                                     while (global_var.pause)
                                         Application.DoEvents();
                                     // A message that fails to fetch or convert is skipped
