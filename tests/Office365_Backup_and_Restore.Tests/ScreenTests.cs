@@ -67,6 +67,29 @@ namespace Office365_Backup_and_Restore.Tests
             return !Control<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !Control<Button>(form, "btnStop").Enabled;
         }
 
+        /// <summary>
+        /// Ends the progress screen's job as a user would: closes the box that ends it on the box's
+        /// own thread, then pumps until the worker has completed. Mono's drawing is not safe from
+        /// two threads, so until the box is gone this thread makes no window call. Returns the
+        /// number of boxes closed.
+        /// </summary>
+        private static int EndJob(frm_backupstatus form)
+        {
+            int boxes = 0;
+            Form box;
+            var watch = Stopwatch.StartNew();
+            while ((box = TestStore.OpenForms().FirstOrDefault(f => f.Modal && f.IsHandleCreated)) == null && watch.ElapsedMilliseconds < 60000)
+                Thread.Sleep(10);
+            if (box != null)
+            {
+                boxes++;
+                box.BeginInvoke(new Action(box.Close));
+                SpinWait.SpinUntil(() => !TestStore.OpenForms().Contains(box), 60000);
+            }
+            PumpUntil(() => Finished(form));
+            return boxes;
+        }
+
         /// <summary>Starts the progress screen's EML backup of an Inbox of count mails.</summary>
         private frm_backupstatus StartEmlBackup(int count)
         {
@@ -77,7 +100,7 @@ namespace Office365_Backup_and_Restore.Tests
             global_var.msgCount = 0;
             var form = new frm_backupstatus();
             Click(form, "frm_backupstatus_Shown");
-            PumpUntil(() => global_var.msgCount >= 10);
+            SpinWait.SpinUntil(() => global_var.msgCount >= 10, 60000);
             return form;
         }
 
@@ -193,7 +216,8 @@ namespace Office365_Backup_and_Restore.Tests
             global_var.stop = true;
             var form = new frm_backupstatus();
 
-            TestStore.Run(() => { Click(form, "frm_backupstatus_Shown"); PumpUntil(() => Finished(form)); });
+            Click(form, "frm_backupstatus_Shown");
+            EndJob(form);
 
             Assert.Equal(new[] { "alice@contoso.example/Inbox/Hello.eml" }, store.Files("Backup/EML"));
         }
@@ -204,26 +228,17 @@ namespace Office365_Backup_and_Restore.Tests
             global_var.backUp = false;
             global_var.pstPath = Path.Combine(store.Root, "missing.pst");
             var form = new frm_backupstatus();
-            int boxes = 0;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) => boxes += Application.OpenForms.Cast<Form>().Count(f => f.Modal);
-                timer.Start();
-                TestStore.Run(() => { Click(form, "frm_backupstatus_Shown"); PumpUntil(() => Finished(form)); });
-            }
-            Assert.True(boxes > 0);
+
+            Click(form, "frm_backupstatus_Shown");
+            Assert.True(EndJob(form) > 0);
         }
 
         [Fact]
         public void StopDuringAFolderEndsTheJobEarly()
         {
-            frm_backupstatus form = null;
-            TestStore.Run(() =>
-            {
-                form = StartEmlBackup(300);
-                Click(form, "btnStop_Click");
-                PumpUntil(() => Finished(form));
-            });
+            frm_backupstatus form = StartEmlBackup(300);
+            Click(form, "btnStop_Click");
+            EndJob(form);
 
             Assert.True(Finished(form));
             Assert.InRange(store.Files("Backup/EML").Length, 10, 299);
@@ -233,20 +248,17 @@ namespace Office365_Backup_and_Restore.Tests
         [Fact]
         public void PauseHoldsTheJobUntilResume()
         {
-            TestStore.Run(() =>
-            {
-                frm_backupstatus form = StartEmlBackup(200);
-                Click(form, "btnPause_Click");
-                PumpUntil(() => false, 200);
-                int held = global_var.msgCount;
-                PumpUntil(() => false, 300);
-                Assert.Equal(held, global_var.msgCount);
-                Assert.Equal("Resume", Control<Button>(form, "btnPause").Text);
+            frm_backupstatus form = StartEmlBackup(200);
+            Click(form, "btnPause_Click");
+            Thread.Sleep(200);
+            int held = global_var.msgCount;
+            Thread.Sleep(300);
+            Assert.Equal(held, global_var.msgCount);
+            Assert.Equal("Resume", Control<Button>(form, "btnPause").Text);
 
-                Click(form, "btnPause_Click");
-                PumpUntil(() => Finished(form));
-                Assert.True(global_var.msgCount > held);
-            });
+            Click(form, "btnPause_Click");
+            EndJob(form);
+            Assert.True(global_var.msgCount > held);
 
             Assert.Equal(200, store.Files("Backup/EML").Length);
         }
@@ -288,11 +300,11 @@ namespace Office365_Backup_and_Restore.Tests
             Control<CheckBox>(form, "chkbContacts").Checked = true;
             Assert.False(global_var.rstrMail);
             Assert.True(global_var.rstrContct);
-            TestStore.Run(() =>
-            {
-                Click(form, "btnNext_Click");
-                PumpUntil(() => Application.OpenForms.OfType<frm_backupstatus>().Any(Finished));
-            });
+            TestStore.Run(() => Click(form, "btnNext_Click"));
+            frm_backupstatus status = TestStore.OpenForms().OfType<frm_backupstatus>().Single();
+            // The screen's Shown handler, which starts the job, runs from the message loop.
+            PumpUntil(() => Control<System.ComponentModel.BackgroundWorker>(status, "backgroundWorker1").IsBusy);
+            EndJob(status);
 
             string alice = Path.Combine(store.Store, "alice@contoso.example");
             Assert.Empty(Directory.GetFiles(Path.Combine(alice, "Inbox")));

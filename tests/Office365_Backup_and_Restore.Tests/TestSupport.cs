@@ -105,6 +105,16 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         /// <summary>
+        /// A copy of Application.OpenForms, taken under the lock that Mono adds and removes forms
+        /// under, so it can be read while a worker opens or closes a message box.
+        /// </summary>
+        public static List<Form> OpenForms()
+        {
+            lock (Application.OpenForms)
+                return Application.OpenForms.Cast<Form>().ToList();
+        }
+
+        /// <summary>
         /// Runs a job; the message box that ends every job is closed by a timer, as a user would.
         /// </summary>
         public static void Run(Action job)
