@@ -168,6 +168,10 @@ namespace Office365_Backup_and_Restore
             asLic.SetLicense("Aspose.Email.lic");
             string pstPath = global_var.pstPath;
             var pst = PersonalStorage.FromFile(pstPath);
+            var folderStructure = pst.RootFolder.GetSubFolders();
+            global_var.ttlFlder = folderStructure.Count;
+            global_var.fldrCount = 0;
+            FldrCount(folderStructure);
             WalkAllFolders(pst);
 
         }

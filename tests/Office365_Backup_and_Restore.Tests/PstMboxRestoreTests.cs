@@ -153,9 +153,14 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 string pst = AliceInboxPst(store);
                 store.Folder(Bob, "Inbox");
+                // As at the program's start: the backup that made the PST left its own folder totals.
+                global_var.ttlFlder = global_var.fldrCount = 0;
                 RestoreAs(Bob, pst, () => global_var.rstrMail = true);
                 Assert.Equal(new[] { "Bob Baker", "Call Bob", "Hello", "Meeting" }, Subjects(store, Bob, "Inbox"));
                 Assert.Equal(new[] { "Plan" }, Subjects(store, Bob, "Inbox/Projects"));
+                // The Folders bar is full: Inbox and Inbox/Projects are the PST's folders below its root.
+                Assert.Equal(2, global_var.ttlFlder);
+                Assert.Equal(2, global_var.fldrCount);
             }
         }
 
