@@ -115,20 +115,27 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         /// <summary>
-        /// Runs a job; the message box that ends every job is closed by a timer, as a user would.
+        /// Runs a job; the message box that ends every job, and any error box before it, is closed
+        /// by a timer, as a user would. Returns the captions of the boxes in the order shown.
         /// </summary>
-        public static void Run(Action job)
+        public static List<string> Run(Action job)
         {
+            var boxes = new List<Form>();
             using (var timer = new Timer { Interval = 100 })
             {
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        if (!boxes.Contains(form))
+                            boxes.Add(form);
                         form.Close();
+                    }
                 };
                 timer.Start();
                 job();
             }
+            return boxes.Select(f => f.Text).ToList();
         }
     }
 }
