@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -347,11 +348,11 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                             {
                                 String attachString = null;
-                                // The date is formatted with slashes and the separators then
-                                // turned into hyphens, because culture date separators and slashes
-                                // are not allowed in Windows file names. For example 5 March 2024
-                                // becomes "05-03-2024".
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy");
+                                // The date is formatted with slashes, whatever the culture, and
+                                // the slashes then turned into hyphens, because they are not
+                                // allowed in Windows file names. For example 5 March 2024 becomes
+                                // "05-03-2024".
+                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -415,7 +416,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy");
+                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -426,21 +427,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var i2 = 0;
-                                // In the "From" naming formats the prefix is the mailbox user
-                                // name, not the message sender, so every file in the backup starts
-                                // with the same account name.
-                                if (File.Exists(folderPath + global_var.userName + "-" + subject + "-" + dateTime + ".pdf"))
+                                if (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
                                     i2 = 1;
-                                    while (File.Exists(folderPath + global_var.userName + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
+                                    while (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
                                     {
                                         i2++;
                                     }
-                                    File.WriteAllBytes(folderPath + global_var.userName + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + global_var.userName + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
@@ -468,7 +466,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception)
                                         {
@@ -482,7 +480,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd");
+                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -494,18 +492,18 @@ namespace Office365_Backup_and_Restore
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var i2 = 0;
 
-                                if (File.Exists(folderPath + global_var.userName + "-" + subject + "-" + dateTime + ".pdf"))
+                                if (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
                                     i2 = 1;
-                                    while (File.Exists(folderPath + global_var.userName + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
+                                    while (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
                                     {
                                         i2++;
                                     }
-                                    File.WriteAllBytes(folderPath + global_var.userName + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + global_var.userName + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
@@ -535,7 +533,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception)
                                         {
@@ -549,7 +547,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy");
+                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -560,18 +558,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
                                 {
                                     i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
                                     {
                                         i2++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
@@ -600,7 +598,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception)
                                         {
@@ -614,7 +612,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd");
+                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -625,18 +623,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
                                 {
                                     i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
                                     {
                                         i2++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
@@ -666,7 +664,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception)
                                         {
@@ -680,7 +678,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("MM/dd/yyyy");
+                                var dateTime = OneMsgInfo.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
@@ -691,19 +689,19 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
                                 {
                                     i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
                                     {
                                         i2++;
                                     }
 
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + global_var.userName + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
@@ -732,7 +730,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception)
                                         {
@@ -747,7 +745,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd");
+                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
                                 OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);

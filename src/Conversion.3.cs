@@ -5,6 +5,7 @@ using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Tools.Search;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -435,111 +436,107 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        // In a custom format, '/' is the current culture's date separator, so the
-                        // result is normalised to '-' either way. Day 5 of month 3 gives "05-03-"
-                        // followed by the four-digit year.
-                        string newdate = msg.Date.ToString("dd/MM/yyyy");
+                        // With the invariant culture '/' stays '/', and is then replaced by '-'.
+                        // Day 5 of month 3 gives "05-03-" followed by the four-digit year.
+                        string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        // itame is used here as a name prefix, followed by the subject and then
-                        // the date.
-                        if (File.Exists(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
+                        if (File.Exists(savePath + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
                             checkfile = 1;
-                            while (File.Exists(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
+                            while (File.Exists(savePath + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
                             {
                                 checkfile++;
                             }
-                            msg.Save(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + ".eml");
+                            msg.Save(savePath + newSubject.ToString() + "-" + newdate + ".eml");
                         }
                         newSubject.Clear();
                     }
                     else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("dd/MM/yyyy");
+                        string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        if (File.Exists(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
+                        if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
                             checkfile = 1;
-                            while (File.Exists(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
+                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
                             {
                                 checkfile++;
                             }
-                            msg.Save(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + itame + "-" + newSubject.ToString() + "-" + newdate + ".eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml");
                         }
                         newSubject.Clear();
                     }
                     else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("yyyy/MM/dd");
+                        string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        // This order puts the date first, then itame, then the subject.
-                        if (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
                             checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
                             {
                                 checkfile++;
                             }
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml");
                         }
                         newSubject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("dd/MM/yyyy");
+                        string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        if (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
                         {
                             checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
                             {
                                 checkfile++;
                             }
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
                         }
                         newSubject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("yyyy/MM/dd");
+                        string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        if (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
                         {
                             checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
                             {
                                 checkfile++;
                             }
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + itame + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
                         }
                         newSubject.Clear();
 
@@ -547,10 +544,30 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                     {
                         Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("MM/dd/yyyy");
+                        string newdate = msg.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int checkfile = 0;
-                        // This format has no itame part, only the date and then the subject.
+                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
+                        {
+                            checkfile = 1;
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            {
+                                checkfile++;
+                            }
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                        }
+                        else
+                        {
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
+                        }
+                        newSubject.Clear();
+                    }
+                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
+                    {
+                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                        newdate = newdate.Replace("/", "-").Replace(@"\", "-");
+                        int checkfile = 0;
                         if (File.Exists(savePath + newdate + "-" + newSubject.ToString() + ".eml"))
                         {
                             checkfile = 1;
@@ -564,15 +581,6 @@ namespace Office365_Backup_and_Restore
                         {
                             msg.Save(savePath + newdate + "-" + newSubject.ToString() + ".eml");
                         }
-                        newSubject.Clear();
-                    }
-                    else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
-                    {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
-                        string newdate = msg.Date.ToString("yyyy/MM/dd");
-                        newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        // Unlike the other formats, this branch has no collision suffix.
-                        msg.Save(savePath + newdate + "-" + newSubject.ToString() + ".eml");
                         newSubject.Clear();
                     }
                     // Here the count rises only after a successful save, because it sits inside

@@ -1,6 +1,7 @@
 using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Clients.Exchange.WebService;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -101,7 +102,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".msg"))
@@ -123,21 +124,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -145,21 +146,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -167,21 +168,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -189,21 +190,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -211,21 +212,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("MM/dd/yyyy");
+                        string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -233,7 +234,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".msg"))
@@ -405,7 +406,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".emlx"))
@@ -428,21 +429,21 @@ namespace Office365_Backup_and_Restore
                     {
 
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -450,21 +451,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + itame + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -472,21 +473,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("dd/MM/yyyy");
+                        string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -494,21 +495,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -516,21 +517,21 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("MM/dd/yyyy");
+                        string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
                             {
                                 val = val + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + itame + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -538,7 +539,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        string subdate = message.Date.ToString("yyyy/MM/dd");
+                        string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int val = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".emlx"))

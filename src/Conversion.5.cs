@@ -4,6 +4,7 @@ using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Storage.Pst;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -134,8 +135,8 @@ namespace Office365_Backup_and_Restore
 
         /// <summary>
         /// Backs up one folder and then recurses into its children. rootFolder is the path of the
-        /// parent relative to savePath. itame is the user name, used as the "From" part of some
-        /// file names.
+        /// parent relative to savePath. itame is the user name, whose folder holds the user's
+        /// Attachments folder.
         /// </summary>
         private static void PdfAdminBackupSub(Aspose.Email.Clients.Exchange.WebService.IEWSClient client, Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo, string rootFolder, string itame)
         {
@@ -334,10 +335,10 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
                         string pdfAttachmnt = null;
-                        // "/" in a custom date format is the culture's date separator, so it is
-                        // replaced to get a valid file name. For example, day 5 of month 3 gives
-                        // "05-03-" followed by the year.
-                        string dd1 = message.Date.ToString("dd/MM/yyyy");
+                        // "/" stays "/" with the invariant culture and is replaced to get a valid
+                        // file name. For example, day 5 of month 3 gives "05-03-" followed by the
+                        // year.
+                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test.ToString() + "-" + dd1 + ".html", p);
@@ -401,7 +402,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("dd/MM/yyyy");
+                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         // In this and the following formats the temp HTML is named with jeff,
@@ -415,20 +416,20 @@ namespace Office365_Backup_and_Restore
                         byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
 
                         var flCounter = 0;
-                        // The user name stands in for the sender here, giving names like
-                        // "user-Subject-05-03-YYYY.pdf".
-                        if (File.Exists(savePath + itame + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
+                        // The sender's address comes first, giving names like
+                        // "sender-Subject-05-03-YYYY.pdf".
+                        if (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + itame + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + itame + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + itame + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -454,7 +455,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -469,7 +470,7 @@ namespace Office365_Backup_and_Restore
                     {
                         string pdfAttachmnt = null;
                         // Year-first order makes the files sort by date when listed by name.
-                        string dd1 = message.Date.ToString("yyyy/MM/dd");
+                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test + "-" + jeff + ".html", p);
@@ -480,18 +481,18 @@ namespace Office365_Backup_and_Restore
                         byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + itame + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
+                        if (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + itame + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + itame + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + itame + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -518,7 +519,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -532,7 +533,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("dd/MM/yyyy");
+                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test + "-" + jeff + ".html", p);
@@ -545,18 +546,18 @@ namespace Office365_Backup_and_Restore
                         var flCounter = 0;
                         // The date comes first, so files in a folder sort by date before sender
                         // and subject.
-                        if (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -585,7 +586,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -599,7 +600,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("yyyy/MM/dd");
+                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test + "-" + jeff + ".html", p);
@@ -611,18 +612,18 @@ namespace Office365_Backup_and_Restore
 
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -649,7 +650,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -665,7 +666,7 @@ namespace Office365_Backup_and_Restore
                         string pdfAttachmnt = null;
                         // Month-first order is used here. For example, day 5 of month 3 gives
                         // "03-05-" followed by the year.
-                        string dd1 = message.Date.ToString("MM/dd/yyyy");
+                        string dd1 = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test + "-" + jeff + ".html", p);
@@ -676,18 +677,18 @@ namespace Office365_Backup_and_Restore
                         byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + itame + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -714,7 +715,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -728,7 +729,7 @@ namespace Office365_Backup_and_Restore
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("yyyy/MM/dd");
+                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         dd1 = dd1.Replace("/", "-").Replace("\\", "-");
 
                         message.Save(tempPath1 + test + "-" + jeff + ".html", p);

@@ -4,6 +4,7 @@ using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients;
 using Aspose.Email.Tools.Search;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -185,9 +186,9 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                // "/" in a custom format is the culture's separator and is
-                                // replaced so the date stays in the file name, e.g. "03-04-2021".
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                // "/" (kept by the invariant culture) is replaced so the date
+                                // stays in the file name, e.g. "03-04-2021".
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
                                 if (File.Exists(subSavepath + name.ToString() + "-" + date + ".eml"))
@@ -211,24 +212,23 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                // userName is the mailbox account, not the sender of the message.
-                                if (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".eml"))
+                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
 
                                 {
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".eml");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml");
 
                                 }
                                 count++;
@@ -237,22 +237,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".eml"))
+                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".eml");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml");
 
                                 }
                                 count++;
@@ -261,22 +261,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;
@@ -285,22 +285,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;
@@ -309,22 +309,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("MM/dd/yyyy");
+                                string date = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;
@@ -333,7 +333,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
                                 if (File.Exists(subSavepath + date + "-" + name.ToString() + ".eml"))

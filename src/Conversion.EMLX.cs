@@ -4,6 +4,7 @@ using Aspose.Email.Clients.Exchange.WebService;
 using Aspose.Email.Clients;
 using Aspose.Email.Tools.Search;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -129,10 +130,10 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                // In a custom format "/" is the culture's date separator, so it is
-                                // replaced with "-" to keep the date from becoming a path. For
-                                // example 3 April 2021 gives "03-04-2021".
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                // "/" (kept by the invariant culture) is replaced with "-" to keep
+                                // the date from becoming a path. For example 3 April 2021 gives
+                                // "03-04-2021".
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
                                 if (File.Exists(subSavepath + name.ToString() + "-" + date + ".emlx"))
@@ -156,25 +157,23 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                // The "From" part is the mailbox user's name, not the message
-                                // sender, so every file in these formats shares the same prefix.
-                                if (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".emlx"))
+                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
 
                                 {
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".emlx");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx");
 
                                 }
                                 count++;
@@ -185,22 +184,22 @@ namespace Office365_Backup_and_Restore
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
                                 // The year-first form sorts by name in date order, e.g.
                                 // "2021-04-03".
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".emlx"))
+                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + global_var.userName + "-" + name.ToString() + "-" + date + ".emlx");
+                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx");
 
                                 }
                                 count++;
@@ -209,22 +208,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("dd/MM/yyyy");
+                                string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;
@@ -233,22 +232,22 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;
@@ -258,22 +257,22 @@ namespace Office365_Backup_and_Restore
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
                                 // The month-first form, e.g. "04-03-2021" for 3 April 2021.
-                                string date = message.Date.ToString("MM/dd/yyyy");
+                                string date = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + global_var.userName + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;
@@ -282,7 +281,7 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
-                                string date = message.Date.ToString("yyyy/MM/dd");
+                                string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
                                 if (File.Exists(subSavepath + date + "-" + name.ToString() + ".emlx"))

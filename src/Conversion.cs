@@ -6,6 +6,7 @@ using Aspose.Email.Storage.Pst;
 using Aspose.Email.Tools.Search;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
+using System.Globalization;
 using System.DirectoryServices.ActiveDirectory;
 using System.IO;
 using System.Linq;
@@ -464,10 +465,10 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                // The "/" in a .NET date format is the culture's date separator,
-                                // so it is replaced after formatting. The result is always
-                                // "dd-MM-yyyy" with hyphens, which is legal in a file name.
-                                string time7 = eml.Date.ToString("dd/MM/yyyy");
+                                // With the invariant culture the "/" stays "/", and is replaced
+                                // after formatting. The result is always "dd-MM-yyyy" with
+                                // hyphens, which is legal in a file name.
+                                string time7 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 time7 = time7.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
                                 if (System.IO.File.Exists(savepath1 + stringBuilder.ToString() + "-" + time7 + ".msg"))
@@ -488,86 +489,84 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time8 = eml.Date.ToString("dd/MM/yyyy");
+                                string time8 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 time8 = time8.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                // These formats insert the account user name as the "From" part,
-                                // not the sender of each message.
-                                if (System.IO.File.Exists(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time8 + ".msg"))
+                                if (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time8 + ".msg");
+                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time9 = eml.Date.ToString("yyyy/MM/dd");
+                                string time9 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 time9 = time9.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time9 + ".msg"))
+                                if (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + global_var.userName + "-" + stringBuilder.ToString() + "-" + time9 + ".msg");
+                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time10 = eml.Date.ToString("dd/MM/yyyy");
+                                string time10 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 time10 = time10.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time10 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time10 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time10 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time10 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time11 = eml.Date.ToString("yyyy/MM/dd");
+                                string time11 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 time11 = time11.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time11 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time11 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time11 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time11 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -575,28 +574,28 @@ namespace Office365_Backup_and_Restore
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
                                 // Month first, so names sort by month rather than chronologically.
-                                string time12 = eml.Date.ToString("MM/dd/yyyy");
+                                string time12 = eml.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 time12 = time12.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time12 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time12 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time12 + "-" + global_var.userName + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time12 + "-" + global_var.userName + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time13 = eml.Date.ToString("yyyy/MM/dd");
+                                string time13 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 time13 = time13.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
                                 if (System.IO.File.Exists(savepath1 + time13 + "-" + stringBuilder.ToString() + ".msg"))

@@ -157,8 +157,7 @@ namespace Office365_Backup_and_Restore.Tests
 
         /// <summary>
         /// The eight naming conventions of the options screen, with the subject cut down to file name
-        /// characters, and "(1)", "(2)" for a taken name. "From" is the signed-in user for one user and
-        /// the mailbox for an administrator; the admin EML job names three conventions its own way.
+        /// characters, and "(1)", "(2)" for a taken name. "From" is the message's sender.
         /// </summary>
         [Fact]
         public void EveryNamingConventionNamesFilesAndNumbersTakenNames()
@@ -174,12 +173,6 @@ namespace Office365_Backup_and_Restore.Tests
                 { "Date(MM - DD - YYYY) + From + Subject", "03-04-2026-U-S" },
                 { "Date(YYYY - MM - DD) + Subject", "2026-03-04-S" },
             };
-            var emlAdmin = new Dictionary<string, string>
-            {
-                { "Subject +Date(DD-MM-YYYY)", "U-S-04-03-2026" },
-                { "From + Subject + Date(YYYY - MM - DD)", "2026-03-04-U-S" },
-                { "Date(MM - DD - YYYY) + From + Subject", "03-04-2026-S" },
-            };
             using (var store = new TestStore())
             {
                 for (int i = 0; i < 3; i++)
@@ -194,11 +187,8 @@ namespace Office365_Backup_and_Restore.Tests
                     foreach (var convention in conventions)
                     {
                         string user = job.Admin ? Bob : Alice;
-                        string pattern = job == EmlAdmin && emlAdmin.ContainsKey(convention.Key) ? emlAdmin[convention.Key] : convention.Value;
-                        string name = pattern.Replace("U", user).Replace("S", "Re Plan");
-                        // The admin EML job's last convention has no "(n)": each copy replaces the last.
-                        var names = job == EmlAdmin && convention.Key == "Date(YYYY - MM - DD) + Subject"
-                            ? new[] { name } : new[] { name, name + "(1)", name + "(2)" };
+                        string name = convention.Value.Replace("U", "carol@contoso.example").Replace("S", "Re Plan");
+                        var names = new[] { name, name + "(1)", name + "(2)" };
                         expected.AddRange(names.Select(n => job + ": " + user + "/Inbox/" + n + job.Extension).OrderBy(n => n, StringComparer.Ordinal));
                         global_var.nameFormat = convention.Key;
                         global_var.outputName = job + "-" + actual.Count;

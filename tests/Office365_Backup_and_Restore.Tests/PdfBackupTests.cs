@@ -105,7 +105,7 @@ namespace Office365_Backup_and_Restore.Tests
                 Choose(true, false);
                 TestStore.Run(Conversion.PdfBackup);
 
-                Assert.Equal(new[] { Alice + "/Inbox/03-01-2026-" + Alice + "-Hello there(1).pdf", Alice + "/Inbox/03-01-2026-" + Alice + "-Hello there.pdf" },
+                Assert.Equal(new[] { Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there(1).pdf", Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there.pdf" },
                     store.Files("Backup/PDF"));
             }
         }
