@@ -130,9 +130,9 @@ namespace Office365_Backup_and_Restore
                         {
                             Application.DoEvents();
                         }
-                        // A message that fails to fetch or convert is dropped without notice. The
-                        // counter below still advances, so progress counts attempted messages, not
-                        // saved ones.
+                        // A message that fails to fetch or convert is reported in a box, and the
+                        // loop goes on. The counter below still advances, so progress counts
+                        // attempted messages, not saved ones.
                         try
                         {
                             //Get Message
@@ -141,9 +141,9 @@ namespace Office365_Backup_and_Restore
                             inboxfolder.AddMessage(MapiMessage.FromMailMessage(fileMsg));
 
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            MessageBox.Show(ex.Message);
                         }
                         global_var.msgCount++;
                     }
@@ -222,7 +222,7 @@ namespace Office365_Backup_and_Restore
                 }
                 else
                 {
-                    inboxfolder = inboxfolder.GetSubFolder(fldf.DisplayName);
+                    inboxfolder = fi.GetSubFolder(fldf.DisplayName);
                 }
                 global_var.currentFilePath = global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
                 global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
@@ -265,9 +265,9 @@ namespace Office365_Backup_and_Restore
                         inboxfolder.AddMessage(MapiMessage.FromMailMessage(fileMsg));
 
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        MessageBox.Show(ex.Message);
                     }
                     global_var.msgCount++;
                 }
@@ -351,8 +351,8 @@ namespace Office365_Backup_and_Restore
         //function eml backup, sub folder included
         private static void Eml_AdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
         {
-            // One builder holds the cleaned subject. Each naming branch clears it after saving so
-            // the next message starts empty.
+            // One builder holds the cleaned subject. It is cleared at the start of each message, so
+            // a message that failed or matched no naming branch leaves nothing in the next name.
             StringBuilder newSubject = new StringBuilder();
             // Each mailbox folder becomes one directory level, and the parent path is carried down
             // through the recursion.
@@ -396,7 +396,8 @@ namespace Office365_Backup_and_Restore
                 try
                 {
                     //Clean Subject
-                    string cSubject = mgInfo.Subject;
+                    newSubject.Clear();
+                    string cSubject = mgInfo.Subject ?? "";
                     // Keeps only ASCII letters, digits, '.', '_', ' ' and '-', so the subject is
                     // usable as a file name. For example, "Re: Q3/Plan?" becomes "Re Q3Plan". A
                     // subject made entirely of other characters leaves an empty name.
@@ -576,12 +577,12 @@ namespace Office365_Backup_and_Restore
                         newSubject.Clear();
                     }
                     // Here the count rises only after a successful save, because it sits inside
-                    // the try block. A failed message is skipped without counting it.
+                    // the try block. A failed message is reported in a box and not counted.
                     global_var.msgCount++;
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
                 }
             }
             // An error while listing or walking subfolders is shown to the user, and the remaining
