@@ -70,7 +70,8 @@ namespace Office365_Backup_and_Restore
                 }
                 try
                 {
-                    string sub = messageInfo.Subject;
+                    stringBuilder.Clear();
+                    string sub = messageInfo.Subject ?? "";
 
                     foreach (char c in sub)
                     {
@@ -255,9 +256,9 @@ namespace Office365_Backup_and_Restore
                     global_var.msgCount++;
 
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
                 }
             }
 
@@ -276,9 +277,9 @@ namespace Office365_Backup_and_Restore
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
         public static void EmlxAdminBackup()
@@ -375,7 +376,8 @@ namespace Office365_Backup_and_Restore
                 }
                 try
                 {
-                    string sub = messageInfo.Subject;
+                    stringBuilder.Clear();
+                    string sub = messageInfo.Subject ?? "";
                     foreach (char c in sub)
                     {
                         if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == ' ' || c == '-')
@@ -560,9 +562,9 @@ namespace Office365_Backup_and_Restore
                     global_var.msgCount++;
 
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    MessageBox.Show(ex.Message);
                 }
             }
             try
@@ -615,8 +617,6 @@ namespace Office365_Backup_and_Restore
                     queryBuilder.InternalDate.Since(global_var.frmDate);
                     MailQuery query = queryBuilder.GetQuery();
 
-                    ExchangeMessageInfoCollection messageInfoCol = global_var.client.ListMessages(mailInfo.InboxUri, query, false);
-
                     foreach (ExchangeFolderInfo folderInfo in subFolder)
                     {
 
@@ -647,9 +647,26 @@ namespace Office365_Backup_and_Restore
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            global_var.client.Backup(fc, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                            // Backup takes no query, so the PST is written as Backup writes it, but
+                            // from each collected folder's messages within the date window.
+                            using (PersonalStorage filteredStorage = PersonalStorage.Create(folderFilePath + ".pst", FileFormatVersion.Unicode))
+                            {
+                                foreach (ExchangeFolderInfo collected in fc)
+                                {
+                                    FolderInfo target = filteredStorage.RootFolder.GetSubFolder(collected.DisplayName) ?? filteredStorage.RootFolder.AddSubFolder(collected.DisplayName);
+                                    foreach (ExchangeMessageInfo messageInfo in global_var.client.ListMessages(collected.Uri, query, false))
+                                    {
+                                        target.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(global_var.client.FetchMessage(messageInfo.UniqueUri)));
+                                    }
+                                }
+                            }
                         }
-                        catch (Exception) { }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                            global_var.fldrCount++;
+                            continue;
+                        }
                         MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
                         PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
                         MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
@@ -694,7 +711,12 @@ namespace Office365_Backup_and_Restore
                         {
                             global_var.client.Backup(fc, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
                         }
-                        catch (Exception) { }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                            global_var.fldrCount++;
+                            continue;
+                        }
                         MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
                         PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
                         MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
@@ -743,9 +765,9 @@ namespace Office365_Backup_and_Restore
                     MboxAdminBackupSub(client, info);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
     }

@@ -135,6 +135,27 @@ namespace Office365_Backup_and_Restore.Tests
         [Fact]
         public void EmlAdminBackupWritesEveryListedMailbox() { BacksUpEveryListedMailbox(EmlAdmin); }
 
+        /// <summary>A message whose name is too long to save is reported and leaves nothing in the
+        /// next name; a message with no Subject header is saved with an empty subject.</summary>
+        [Fact]
+        public void MsgAndEmlxAdminBackupsReportAFailedMessageAndGoOn()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Bob, "Inbox", new string('x', 300), new DateTime(2026, 3, 1));
+                store.Message(Bob, "Inbox", "Short", new DateTime(2026, 3, 1));
+                File.WriteAllText(Path.Combine(store.Folder(Bob, "Inbox"), "003.eml"), "From: carol@contoso.example\r\nDate: Sun, 1 Mar 2026 00:00:00 +0000\r\n\r\nNo subject\r\n");
+                global_var.nameFormat = "Date(YYYY - MM - DD) + Subject";
+                foreach (Job job in new[] { MsgAdmin, EmlxAdmin })
+                {
+                    global_var.backupFormat = job.Format;
+                    store.SignInAdmin(Bob);
+                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(job.Run));
+                    Assert.Equal(new[] { Bob + "/Inbox/2026-03-01-" + job.Extension, Bob + "/Inbox/2026-03-01-Short" + job.Extension }, store.Files(job.Folder));
+                }
+            }
+        }
+
         [Fact]
         public void EmlAdminBackupFiltersEachFolderByDateWithoutTheAdminsInbox()
         {

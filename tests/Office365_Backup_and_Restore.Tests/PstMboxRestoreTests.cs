@@ -144,6 +144,27 @@ namespace Office365_Backup_and_Restore.Tests
             }
         }
 
+        /// <summary>The date window holds for each folder's subtree; a folder whose files cannot be
+        /// written (a name too long) is reported, and the other folders are still written.</summary>
+        [Fact]
+        public void MboxAdminBackupKeepsTheDateWindowAndReportsAFolderItCannotWrite()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Early", Day.AddDays(-1));
+                store.Message(Alice, "Inbox", "Inside", Day);
+                store.Message(Alice, "Inbox/Projects", "Late", Day.AddDays(1));
+                store.Message(Alice, new string('x', 252), "Long", Day);
+                store.SignInAdmin(Alice);
+                global_var.chkDate = true;
+                global_var.frmDate = Day;
+                global_var.toDate = Day.AddDays(1);
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.MboxAdminBackup));
+                Assert.Equal(new[] { "Drafts.mbox", "Inbox.mbox", "Sent Items.mbox" }, store.Files("Backup/MBOX/" + Alice));
+                Assert.Equal(new[] { "Inside" }, MboxSubjects(store, Alice, "Inbox"));
+            }
+        }
+
         // ---- Restore: PstRestore, AdminRestore, their category branches and date window ----
 
         [Fact]
