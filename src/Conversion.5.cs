@@ -222,8 +222,8 @@ namespace Office365_Backup_and_Restore
                 }
 
 
-                // Any failure on a single message is swallowed, so that message is skipped,
-                // msgCount is not increased, and the loop goes on with the next one.
+                // Any failure on a single message is reported in a box, msgCount is not
+                // increased, and the loop goes on with the next one.
                 try
                 {
 
@@ -231,7 +231,10 @@ namespace Office365_Backup_and_Restore
                     // Builds a file-name-friendly subject by keeping only ASCII letters, digits,
                     // dot, underscore, space and hyphen. For example, "Re: Q3/Plan!" becomes "Re
                     // Q3Plan". A subject with none of these characters gives an empty base name.
-                    foreach (char c in item.Subject)
+                    // The buffer is cleared first, so a message that failed or matched no naming
+                    // branch leaves nothing in the next name.
+                    test.Clear();
+                    foreach (char c in item.Subject ?? "")
                     {
                         if (((((c >= '0') && (c <= '9')) || ((c >= 'A') && (c <= 'Z'))) || ((c >= 'a') && (c <= 'z'))) || ((((c == '.') || (c == '_')) || (c == ' ')) || (c == '-')))
                         {
@@ -315,10 +318,9 @@ namespace Office365_Backup_and_Restore
                                 try
                                 {
                                     // The path is passed without ".pdf" because AddAttachment
-                                    // appends it. The suffixed name from a collision is not
-                                    // passed, so the un-numbered file is the one that gets the
-                                    // attachments.
-                                    AddAttachment(savePath + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    // appends it. After a collision the "(n)" suffix is passed
+                                    // too, so this message's own file gets the attachments.
+                                    AddAttachment(savePath + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -387,7 +389,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -454,7 +456,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -518,7 +520,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1, pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + itame + "-" + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -585,7 +587,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -649,7 +651,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -714,7 +716,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + itame + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -778,7 +780,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + test.ToString(), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + dd1 + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
                                 }
                                 catch (Exception ex)
                                 {
@@ -791,8 +793,9 @@ namespace Office365_Backup_and_Restore
 
                     global_var.msgCount++;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
                 }
 
             }

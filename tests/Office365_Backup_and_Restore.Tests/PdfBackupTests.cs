@@ -119,14 +119,34 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 store.Message(Alice, "Inbox", "Hello there", Day, "note.txt");
                 store.Message(Bob, "Inbox", "Bob mail", Day, "bob.txt");
+                store.Message(Bob, "Inbox", "Bob mail", Day, "second.txt");
                 store.SignInAdmin(Alice, Bob);
                 Choose(true, true);
                 TestStore.Run(Conversion.PdfAdminBackup);
 
-                Assert.Equal(new[] { Alice + "/Inbox/Hello there.pdf", Bob + "/Inbox/Bob mail.pdf" }, store.Files("Backup/PDF"));
+                Assert.Equal(new[] { Alice + "/Inbox/Hello there.pdf", Bob + "/Inbox/Bob mail(1).pdf", Bob + "/Inbox/Bob mail.pdf" }, store.Files("Backup/PDF"));
                 var pdf = Read(store, "Backup/PDF/" + Bob + "/Inbox/Bob mail.pdf");
                 Assert.Contains("Subject:Bob mail", pdf.Text);
                 Assert.Equal(new[] { "bob.txt=attachment of Bob mail" }, pdf.Embedded);
+                // The second message of the same subject carries its own attachment in its numbered PDF.
+                Assert.Equal(new[] { "second.txt=attachment of Bob mail" }, Read(store, "Backup/PDF/" + Bob + "/Inbox/Bob mail(1).pdf").Embedded);
+            }
+        }
+
+        /// <summary>A message whose name is too long to save is reported and leaves nothing in the
+        /// next name; a message with no Subject header is saved with an empty subject.</summary>
+        [Fact]
+        public void PdfAdminBackupReportsAFailedMessageAndGoesOn()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", new string('x', 300), Day);
+                store.Message(Alice, "Inbox", "Short", Day);
+                File.WriteAllText(Path.Combine(store.Folder(Alice, "Inbox"), "003.eml"), "From: carol@contoso.example\r\nDate: Sun, 1 Mar 2026 10:00:00 +0000\r\n\r\nNo subject\r\n");
+                store.SignInAdmin(Alice);
+                Choose(true, false);
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfAdminBackup));
+                Assert.Equal(new[] { Alice + "/Inbox/.pdf", Alice + "/Inbox/Short.pdf" }, store.Files("Backup/PDF"));
             }
         }
 
