@@ -15,19 +15,19 @@ namespace Office365_Backup_and_Restore
     partial class Conversion
     {
         /// <summary>
-        /// Backs up one mailbox folder as .emlx files into savePath\rootFolder\DisplayName, then
-        /// recurses into its child folders. Messages are written only when the folder's display
-        /// name is in folderList; the directory is created even when it is not.
+        /// Backs up one mailbox folder as .emlx files into savePath\rootFolder\DisplayName (made a
+        /// valid directory name), then recurses into its child folders. Messages are written only
+        /// when the folder's display name is in folderList; the directory is created even when it
+        /// is not.
         /// </summary>
         private static void EmlxBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder)
         {
-            // One builder serves every message. It is cleared only at the end of a matched naming
-            // branch, so an unknown nameFormat or an exception before the clear carries the
-            // cleaned subject into the next message's name.
+            // One builder serves every message. It is cleared before each message's subject is
+            // added, so a failed save or an unknown nameFormat leaves nothing for the next name.
             StringBuilder name = new StringBuilder();
             // A child's path nests under its parent's, e.g. "user\Inbox" and then "user\Inbox\Sub"
             // on the recursive call.
-            string filepath = rootFolder + "\\" + folderInfo.DisplayName;
+            string filepath = rootFolder + "\\" + ToPathSegment(folderInfo.DisplayName);
             Directory.CreateDirectory(global_var.savePath + filepath);
             string subSavepath = global_var.savePath + filepath + "\\";
             // Duplicate entries in folderList run the whole folder again. The second pass finds
@@ -80,16 +80,17 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        // Any failure in fetching, naming or saving is swallowed and msgCount is
-                        // not advanced, so a failed message is skipped silently.
+                        // A failure in fetching, naming or saving is shown in an error box and
+                        // msgCount is not advanced; the loop goes on with the next message.
                         try
                         {
 
                             // Only ASCII letters, digits, '.', '_', ' ' and '-' are kept, which
-                            // removes characters Windows forbids in file names. An all-symbol
-                            // subject gives an empty name such as ".emlx" or "-03-04-2021.emlx". A
-                            // null subject throws and the message is skipped.
-                            string subject = messageInfo.Subject;
+                            // removes characters Windows forbids in file names. An all-symbol or
+                            // missing subject gives an empty name such as ".emlx" or
+                            // "-03-04-2021.emlx".
+                            name.Clear();
+                            string subject = messageInfo.Subject ?? "";
                             foreach (var c in subject)
                             {
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') ||
@@ -306,9 +307,9 @@ namespace Office365_Backup_and_Restore
                             global_var.msgCount++;
 
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            MessageBox.Show(ex.Message);
                         }
                     }
                     // This is counted once per matched folder entry, including child folders that

@@ -423,11 +423,12 @@ namespace Office365_Backup_and_Restore
       
 
                             //keep only valid file name characters
-                            foreach (char c in messageInfo.Subject)
+                            stringBuilder.Clear();
+                            foreach (char c in messageInfo.Subject ?? "")
                             {
                                 // Only ASCII letters, digits, '.', '_', ' ' and '-' are kept. For
-                                // example "Re: Q3/Plan?" becomes "Re Q3Plan". An all-symbol or
-                                // empty subject yields an empty base name.
+                                // example "Re: Q3/Plan?" becomes "Re Q3Plan". An all-symbol,
+                                // empty or missing subject yields an empty base name.
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c == '.' || c == '_' || c == ' ' || c == '-'))
                                 {
        
@@ -619,6 +620,7 @@ namespace Office365_Backup_and_Restore
                         }//end try
                         catch (Exception ex)
                         {
+                            MessageBox.Show(ex.Message);
                         }
                     }//end of messages
                     // fldrCount rises once per matching list entry. A name listed twice copies the
@@ -629,7 +631,7 @@ namespace Office365_Backup_and_Restore
             }//end of same folder as selected
 
             // Children are visited whether or not this folder matched, so selected folders nested
-            // under unselected ones are still found. Listing errors end this branch silently.
+            // under unselected ones are still found. Listing errors are shown and end this branch.
             try
             {
                 //check for child folder
@@ -650,6 +652,7 @@ namespace Office365_Backup_and_Restore
             }//end try
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }//end of msgBackupSub
         /// <summary>
