@@ -54,8 +54,9 @@ namespace Office365_Backup_and_Restore
                 if (global_var.stop)
                     break;
                 // Only entries containing a backslash are processed. Two segments ("user\Folder")
-                // select or create a top-level PST folder. Deeper entries reuse folder1 from an
-                // earlier entry.
+                // select or create a top-level PST folder. Deeper entries are copied by
+                // PstBackupSub under their parent; here they only show folder1 from an earlier
+                // entry, if any.
                 if (pst.Contains("\\"))
                 {
                     string[] p = pst.Split('\\');
@@ -74,8 +75,8 @@ namespace Office365_Backup_and_Restore
 
                     }
                     
-                    global_var.currentFilePath = global_var.userName + "\\" + folder1.RetrieveFullPath();
-                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + folder1.RetrieveFullPath();
+                    global_var.currentFilePath = global_var.userName + "\\" + folder1?.RetrieveFullPath();
+                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + folder1?.RetrieveFullPath();
                     // Lets the form redraw and handle Stop or Pause clicks between folders.
                     Application.DoEvents();
                     //Read every folder in a mailbox, back up subfolders based on backup folder list.
@@ -103,7 +104,8 @@ namespace Office365_Backup_and_Restore
                         }//find files folder
                         else
                         {
-                            if (p[p.Length - 1] == folderInfo.DisplayName) {
+                            // Only a two-segment entry names a folder at the mailbox root.
+                            if (count == 2 && p[p.Length - 1] == folderInfo.DisplayName) {
                                 ExchangeMessageInfoCollection collection2 = null;
 
                                 //Check if get backup by date range
@@ -135,15 +137,15 @@ namespace Office365_Backup_and_Restore
                                     // the UI thread, clears the flag.
                                     while (global_var.pause)
                                         Application.DoEvents();
-                                    // A message that fails to fetch or convert is skipped
-                                    // silently. msgCount still advances, so the per-folder
-                                    // progress reaches ttlMsgCount.
+                                    // A message that fails to fetch or convert is shown in an
+                                    // error box and skipped. msgCount still advances, so the
+                                    // per-folder progress reaches ttlMsgCount.
                                     try
                                     {
                                         MailMessage msg = ewsClient.FetchMessage(messageInfo.UniqueUri);
                                         folder1.AddMessage(MapiMessage.FromMailMessage(msg));
                                     }
-                                    catch { }
+                                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                                     global_var.msgCount += 1;
                                 }
 
@@ -241,7 +243,7 @@ namespace Office365_Backup_and_Restore
                             inboxfolder = folder1.AddSubFolder(folder.DisplayName);
                         }
                         else
-                            inboxfolder = inboxfolder.GetSubFolder(folder.DisplayName);
+                            inboxfolder = folder0;
 
                         global_var.currentFilePath = global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
                         global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
@@ -273,7 +275,7 @@ namespace Office365_Backup_and_Restore
                                 MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);//get message
                                 inboxfolder.AddMessage(MapiMessage.FromMailMessage(msg));
                             }
-                            catch { }
+                            catch (Exception ex) { MessageBox.Show(ex.Message); }
 
                             global_var.msgCount += 1;//current finished message count
                         }

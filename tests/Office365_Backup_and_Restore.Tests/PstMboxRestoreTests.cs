@@ -36,6 +36,27 @@ namespace Office365_Backup_and_Restore.Tests
             }
         }
 
+        /// <summary>
+        /// A checked sub-folder named like a folder at the mailbox root does not pull that root folder
+        /// into its parent's PST folder; a sub-folder checked without its parent ends the job normally.
+        /// </summary>
+        [Fact]
+        public void PstBackupTakesANestedFolderOnlyFromItsOwnPath()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Hello", Day);
+                store.Message(Alice, "Inbox/Archive", "Filed", Day);
+                store.Message(Alice, "Archive", "Not checked", Day);
+                CheckFolders(Alice, "Inbox", "Inbox\\Archive");
+                TestStore.Run(Conversion.PstBackup);
+                Assert.Equal(new[] { "Hello" }, Items(Pst(store, Alice), "Inbox").Select(m => m.Subject));
+                Assert.Equal(new[] { "Filed" }, Items(Pst(store, Alice), "Inbox/Archive").Select(m => m.Subject));
+                CheckFolders(Alice, "Inbox\\Archive");
+                Assert.Equal(new[] { "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PstBackup));
+            }
+        }
+
         [Fact]
         public void PstAdminBackupWritesOnePstPerUserWithoutCalendarAndContacts()
         {
