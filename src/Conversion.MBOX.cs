@@ -7,6 +7,7 @@ using Aspose.Email.Storage;
 using Aspose.Email.Storage.Mbox;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using System.Data.SqlClient;
@@ -36,8 +37,8 @@ namespace Office365_Backup_and_Restore
             global_var.fldrCount = 0;
             // The folder total comes from prgsPst rather than from folderList.
             global_var.ttlFlder = global_var.prgsPst;
-            // Both branches run the same export. The date query result is not used, so the whole
-            // folder is exported either way.
+            // Without the date option the server backup exports whole folders. With it, each
+            // folder's .pst is written from that folder's messages in the date range.
             if (global_var.chkDate)
             {
                 ExchangeQueryBuilder builder = new ExchangeQueryBuilder();
@@ -67,24 +68,37 @@ namespace Office365_Backup_and_Restore
                                 // folder so that earlier folders are not exported again.
                                 fc = new ExchangeFolderInfoCollection();
                                 MboxBachupSub(client, folderInfo);
-                                // A failed backup is ignored. The following FromFile then fails on
-                                // a missing .pst or converts one left over from an earlier run.
+                                // Each collected folder (once, though fc may hold it twice) gets a
+                                // PST folder by its display name, as the server backup makes them,
+                                // holding its messages in the date range. A failed write is shown
+                                // and the folder is skipped, so no missing or left-over .pst is
+                                // converted.
                                 try
                                 {
-                                    client.Backup(fc, pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
-
+                                    using (Aspose.Email.Storage.Pst.PersonalStorage datedStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+                                    {
+                                        foreach (ExchangeFolderInfo collected in fc.Distinct())
+                                        {
+                                            Aspose.Email.Storage.Pst.FolderInfo datedFolder = datedStorage.RootFolder.GetSubFolder(collected.DisplayName) ?? datedStorage.RootFolder.AddSubFolder(collected.DisplayName);
+                                            foreach (ExchangeMessageInfo datedInfo in client.ListMessages(collected.Uri, query, false))
+                                                datedFolder.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(client.FetchMessage(datedInfo.UniqueUri)));
+                                        }
+                                    }
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    MessageBox.Show(ex.Message);
+                                    continue;
                                 }
-                                MboxStorageWriter destinationStorageWriter = new MboxrdStorageWriter(pstPath + folderInfo.DisplayName + @".mbox", false);
-                                Aspose.Email.Storage.Pst.PersonalStorage sourceStorage = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(pstPath + folderInfo.DisplayName + @".pst", false);
-                                // The .pst must stay open until conversion ends, and is disposed
-                                // before it is deleted so that the file is not locked.
-                                MailboxConverter.ConvertPersonalStorageToMbox(sourceStorage, destinationStorageWriter);
-                                sourceStorage.Dispose();
+                                // The writer and the .pst are disposed even when the conversion
+                                // throws. The .pst must stay open until conversion ends, and is
+                                // disposed before it is deleted so that the file is not locked.
+                                using (MboxStorageWriter destinationStorageWriter = new MboxrdStorageWriter(pstPath + folderInfo.DisplayName + @".mbox", false))
+                                using (Aspose.Email.Storage.Pst.PersonalStorage sourceStorage = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(pstPath + folderInfo.DisplayName + @".pst", false))
+                                {
+                                    MailboxConverter.ConvertPersonalStorageToMbox(sourceStorage, destinationStorageWriter);
+                                }
                                 File.Delete(pstPath + folderInfo.DisplayName + @".pst");
-                                destinationStorageWriter.Dispose();
                             }
                             global_var.fldrCount++;
                         }
@@ -110,20 +124,24 @@ namespace Office365_Backup_and_Restore
                                 global_var.currentFlder = folderInfo.DisplayName.ToString();
                                 fc = new ExchangeFolderInfoCollection();
                                 MboxBachupSub(client, folderInfo);
+                                // A failed backup is shown and the folder is skipped, so no
+                                // missing or left-over .pst is converted.
                                 try
                                 {
                                     client.Backup(fc, pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
 
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    MessageBox.Show(ex.Message);
+                                    continue;
                                 }
-                                MboxStorageWriter destinationStorageWriter = new MboxrdStorageWriter(pstPath + folderInfo.DisplayName + @".mbox", false);
-                                Aspose.Email.Storage.Pst.PersonalStorage sourceStorage = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(pstPath + folderInfo.DisplayName + @".pst", false);
-                                MailboxConverter.ConvertPersonalStorageToMbox(sourceStorage, destinationStorageWriter);
-                                sourceStorage.Dispose();
+                                using (MboxStorageWriter destinationStorageWriter = new MboxrdStorageWriter(pstPath + folderInfo.DisplayName + @".mbox", false))
+                                using (Aspose.Email.Storage.Pst.PersonalStorage sourceStorage = Aspose.Email.Storage.Pst.PersonalStorage.FromFile(pstPath + folderInfo.DisplayName + @".pst", false))
+                                {
+                                    MailboxConverter.ConvertPersonalStorageToMbox(sourceStorage, destinationStorageWriter);
+                                }
                                 File.Delete(pstPath + folderInfo.DisplayName + @".pst");
-                                destinationStorageWriter.Dispose();
                             }
                             global_var.fldrCount++;
                         }
@@ -160,7 +178,7 @@ namespace Office365_Backup_and_Restore
             {
 
                 // Children are always walked, even when ChildFolderCount is zero, and errors are
-                // swallowed.
+                // shown in a box.
                 ExchangeFolderInfoCollection exchangeFolderInfos = client.ListSubFolders(folderInfo.Uri);
                 foreach (ExchangeFolderInfo exchangeFolderInfo in exchangeFolderInfos)
                 {
@@ -180,8 +198,9 @@ namespace Office365_Backup_and_Restore
                     MboxBachupSub(client, exchangeFolderInfo);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
     }

@@ -147,6 +147,46 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         [Fact]
+        public void MboxBackupWithDatesKeepsOnlyMessagesFromFromDateUpToBeforeToDate()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Too early", Day.AddSeconds(-1));
+                store.Message(Alice, "Inbox", "First", Day);
+                store.Message(Alice, "Inbox/Projects", "Last", Day.AddDays(1).AddSeconds(-1));
+                store.Message(Alice, "Inbox/Projects", "Too late", Day.AddDays(1));
+                CheckFolders(Alice, "Inbox", "Inbox\\Projects");
+                global_var.chkDate = true;
+                global_var.frmDate = Day;
+                global_var.toDate = Day.AddDays(1);
+                TestStore.Run(Conversion.MboxBachup);
+                Assert.Equal(new[] { "First", "Last" }, MboxSubjects(store, Alice, "Inbox"));
+            }
+        }
+
+        /// <summary>A folder whose backup fails (its name is too long for the .pst) shows an error box; the next folder is still written.</summary>
+        [Fact]
+        public void MboxBackupReportsAFolderItCannotBackUpAndGoesOn()
+        {
+            using (var store = new TestStore())
+            {
+                string longName = new string('A', 252);
+                store.Message(Alice, longName, "Lost", Day);
+                store.Message(Alice, "Inbox", "Hello", Day);
+                CheckFolders(Alice, longName, "Inbox");
+                global_var.frmDate = Day;
+                global_var.toDate = Day.AddDays(1);
+                foreach (bool dates in new[] { false, true })
+                {
+                    global_var.chkDate = dates;
+                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.MboxBachup));
+                    Assert.Equal(new[] { "Hello" }, MboxSubjects(store, Alice, "Inbox"));
+                    File.Delete(Path.Combine(store.Root, "out/Backup/MBOX", Alice, "Inbox.mbox"));
+                }
+            }
+        }
+
+        [Fact]
         public void MboxAdminBackupWritesEachFolderOnlyWithItsOwnSubtree()
         {
             using (var store = new TestStore())
