@@ -55,8 +55,9 @@ namespace Office365_Backup_and_Restore
                 if (global_var.stop)
                     break;
                 // Only entries containing a backslash are processed. Two segments ("user\Folder")
-                // select or create a top-level PST folder. Deeper entries reuse folder1 from an
-                // earlier entry.
+                // select or create a top-level PST folder. Deeper entries are copied by
+                // PstBackupSub under their parent; here they only show folder1 from an earlier
+                // entry, if any.
                 if (pst.Contains("\\"))
                 {
                     string[] p = pst.Split('\\');
@@ -75,8 +76,8 @@ namespace Office365_Backup_and_Restore
 
                     }
                     
-                    global_var.currentFilePath = global_var.userName + "\\" + folder1.RetrieveFullPath();
-                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + folder1.RetrieveFullPath();
+                    global_var.currentFilePath = global_var.userName + "\\" + folder1?.RetrieveFullPath();
+                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + folder1?.RetrieveFullPath();
                     // Lets the form redraw and handle Stop or Pause clicks between folders.
                     Application.DoEvents();
                     //Read every folder in a mailbox, back up subfolders based on backup folder list.
@@ -104,7 +105,8 @@ namespace Office365_Backup_and_Restore
                         }//find files folder
                         else
                         {
-                            if (p[p.Length - 1] == folderInfo.DisplayName) {
+                            // Only a two-segment entry names a folder at the mailbox root.
+                            if (count == 2 && p[p.Length - 1] == folderInfo.DisplayName) {
                                 ExchangeMessageInfoCollection collection2 = null;
 
                                 //Check if get backup by date range
@@ -136,15 +138,15 @@ namespace Office365_Backup_and_Restore
                                     // the UI thread, clears the flag.
                                     while (global_var.pause)
                                         Application.DoEvents();
-                                    // A message that fails to fetch or convert is skipped
-                                    // silently. msgCount still advances, so the per-folder
-                                    // progress reaches ttlMsgCount.
+                                    // A message that fails to fetch or convert is shown in an
+                                    // error box and skipped. msgCount still advances, so the
+                                    // per-folder progress reaches ttlMsgCount.
                                     try
                                     {
                                         MailMessage msg = ewsClient.FetchMessage(messageInfo.UniqueUri);
                                         folder1.AddMessage(MapiMessage.FromMailMessage(msg));
                                     }
-                                    catch { }
+                                    catch (Exception ex) { MessageBox.Show(ex.Message); }
                                     global_var.msgCount += 1;
                                 }
 
@@ -242,7 +244,7 @@ namespace Office365_Backup_and_Restore
                             inboxfolder = folder1.AddSubFolder(folder.DisplayName);
                         }
                         else
-                            inboxfolder = inboxfolder.GetSubFolder(folder.DisplayName);
+                            inboxfolder = folder0;
 
                         global_var.currentFilePath = global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
                         global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
@@ -274,7 +276,7 @@ namespace Office365_Backup_and_Restore
                                 MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);//get message
                                 inboxfolder.AddMessage(MapiMessage.FromMailMessage(msg));
                             }
-                            catch { }
+                            catch (Exception ex) { MessageBox.Show(ex.Message); }
 
                             global_var.msgCount += 1;//current finished message count
                         }
@@ -424,11 +426,12 @@ namespace Office365_Backup_and_Restore
       
 
                             //keep only valid file name characters
-                            foreach (char c in messageInfo.Subject)
+                            stringBuilder.Clear();
+                            foreach (char c in messageInfo.Subject ?? "")
                             {
                                 // Only ASCII letters, digits, '.', '_', ' ' and '-' are kept. For
-                                // example "Re: Q3/Plan?" becomes "Re Q3Plan". An all-symbol or
-                                // empty subject yields an empty base name.
+                                // example "Re: Q3/Plan?" becomes "Re Q3Plan". An all-symbol,
+                                // empty or missing subject yields an empty base name.
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c == '.' || c == '_' || c == ' ' || c == '-'))
                                 {
        
@@ -618,6 +621,7 @@ namespace Office365_Backup_and_Restore
                         }//end try
                         catch (Exception ex)
                         {
+                            MessageBox.Show(ex.Message);
                         }
                     }//end of messages
                     // fldrCount rises once per matching list entry. A name listed twice copies the
@@ -628,7 +632,7 @@ namespace Office365_Backup_and_Restore
             }//end of same folder as selected
 
             // Children are visited whether or not this folder matched, so selected folders nested
-            // under unselected ones are still found. Listing errors end this branch silently.
+            // under unselected ones are still found. Listing errors are shown and end this branch.
             try
             {
                 //check for child folder
@@ -649,6 +653,7 @@ namespace Office365_Backup_and_Restore
             }//end try
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }//end of msgBackupSub
         /// <summary>

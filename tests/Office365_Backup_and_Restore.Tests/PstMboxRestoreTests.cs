@@ -36,6 +36,27 @@ namespace Office365_Backup_and_Restore.Tests
             }
         }
 
+        /// <summary>
+        /// A checked sub-folder named like a folder at the mailbox root does not pull that root folder
+        /// into its parent's PST folder; a sub-folder checked without its parent ends the job normally.
+        /// </summary>
+        [Fact]
+        public void PstBackupTakesANestedFolderOnlyFromItsOwnPath()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Hello", Day);
+                store.Message(Alice, "Inbox/Archive", "Filed", Day);
+                store.Message(Alice, "Archive", "Not checked", Day);
+                CheckFolders(Alice, "Inbox", "Inbox\\Archive");
+                TestStore.Run(Conversion.PstBackup);
+                Assert.Equal(new[] { "Hello" }, Items(Pst(store, Alice), "Inbox").Select(m => m.Subject));
+                Assert.Equal(new[] { "Filed" }, Items(Pst(store, Alice), "Inbox/Archive").Select(m => m.Subject));
+                CheckFolders(Alice, "Inbox\\Archive");
+                Assert.Equal(new[] { "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PstBackup));
+            }
+        }
+
         [Fact]
         public void PstAdminBackupWritesOnePstPerUserWithoutCalendarAndContacts()
         {
@@ -122,6 +143,46 @@ namespace Office365_Backup_and_Restore.Tests
                 Assert.Contains("\n>From the desk of Carol\n", inbox);
                 Assert.Contains("Subject: Plan\n", inbox);
                 Assert.DoesNotContain("Not selected", inbox);
+            }
+        }
+
+        [Fact]
+        public void MboxBackupWithDatesKeepsOnlyMessagesFromFromDateUpToBeforeToDate()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Too early", Day.AddSeconds(-1));
+                store.Message(Alice, "Inbox", "First", Day);
+                store.Message(Alice, "Inbox/Projects", "Last", Day.AddDays(1).AddSeconds(-1));
+                store.Message(Alice, "Inbox/Projects", "Too late", Day.AddDays(1));
+                CheckFolders(Alice, "Inbox", "Inbox\\Projects");
+                global_var.chkDate = true;
+                global_var.frmDate = Day;
+                global_var.toDate = Day.AddDays(1);
+                TestStore.Run(Conversion.MboxBachup);
+                Assert.Equal(new[] { "First", "Last" }, MboxSubjects(store, Alice, "Inbox"));
+            }
+        }
+
+        /// <summary>A folder whose backup fails (its name is too long for the .pst) shows an error box; the next folder is still written.</summary>
+        [Fact]
+        public void MboxBackupReportsAFolderItCannotBackUpAndGoesOn()
+        {
+            using (var store = new TestStore())
+            {
+                string longName = new string('A', 252);
+                store.Message(Alice, longName, "Lost", Day);
+                store.Message(Alice, "Inbox", "Hello", Day);
+                CheckFolders(Alice, longName, "Inbox");
+                global_var.frmDate = Day;
+                global_var.toDate = Day.AddDays(1);
+                foreach (bool dates in new[] { false, true })
+                {
+                    global_var.chkDate = dates;
+                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.MboxBachup));
+                    Assert.Equal(new[] { "Hello" }, MboxSubjects(store, Alice, "Inbox"));
+                    File.Delete(Path.Combine(store.Root, "out/Backup/MBOX", Alice, "Inbox.mbox"));
+                }
             }
         }
 
