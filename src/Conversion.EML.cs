@@ -93,8 +93,7 @@ namespace Office365_Backup_and_Restore
         /// </summary>
         private static void EmlBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder)
         {
-            // Shared by all messages and cleared only inside a matched naming branch, so a failed
-            // or unmatched message leaks its subject into the next name.
+            // Shared by all messages of the folder and cleared at the start of each message.
             StringBuilder name = new StringBuilder();
             string filepath = rootFolder + "\\" + folderInfo.DisplayName;
             Directory.CreateDirectory(global_var.savePath + filepath);
@@ -142,14 +141,15 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        // All per-message errors are swallowed and msgCount is not advanced for
-                        // that message.
+                        // A per-message error is shown in a message box, msgCount is not
+                        // advanced for that message and the next message follows.
                         try
                         {
 
                             // Keeps only [0-9A-Za-z._ -], e.g. "Re: Q1/Q2 plan?" becomes "Re Q1Q2
-                            // plan". A null subject throws and the message is skipped.
-                            string subject = messageInfo.Subject;
+                            // plan". A message with no subject gets an empty subject part.
+                            string subject = messageInfo.Subject ?? "";
+                            name.Clear();
                             foreach (var c in subject)
                             {
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') ||
@@ -357,9 +357,9 @@ namespace Office365_Backup_and_Restore
                             global_var.msgCount++;
 
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            MessageBox.Show(ex.Message);
                         }
                     }
                     // Incremented once per matched folder entry, nested folders included.

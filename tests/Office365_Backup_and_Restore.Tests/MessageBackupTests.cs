@@ -106,6 +106,24 @@ namespace Office365_Backup_and_Restore.Tests
         [Fact]
         public void EmlBackupWritesEachSelectedFolder() { BacksUpTheSelectedFolders(Eml); }
 
+        /// <summary>A subject too long for a file name fails that message alone, with an error box;
+        /// a message with no Subject header is kept with an empty name.</summary>
+        [Fact]
+        public void EmlBackupReportsAFailedMessageAndGoesOn()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", new string('x', 300), new DateTime(2026, 3, 1));
+                store.Message(Alice, "Inbox", "Hello", new DateTime(2026, 3, 2));
+                string file = store.Message(Alice, "Inbox", "None", new DateTime(2026, 3, 3));
+                File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
+                global_var.folderList.Add("Inbox");
+                global_var.backupFormat = Eml.Format;
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Eml.Run));
+                Assert.Equal(new[] { Alice + "/Inbox/.eml", Alice + "/Inbox/Hello.eml" }, store.Files(Eml.Folder));
+            }
+        }
+
         [Fact]
         public void EmlxBackupWritesAppleMailFiles() { BacksUpTheSelectedFolders(Emlx); }
 
