@@ -225,8 +225,9 @@ namespace Office365_Backup_and_Restore
                             // Only ASCII letters, digits, dot, underscore, hyphen and space
                             // survive, so the subject can be used as a file name. For example "Re:
                             // Q3 report!" becomes "Re Q3 report". A subject with none of these
-                            // characters yields an empty name.
-                            foreach (char c in message.Subject)
+                            // characters, or no subject, yields an empty name.
+                            subject.Clear();
+                            foreach (char c in message.Subject ?? "")
                             {
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == '-' || c == ' ')
                                 {
@@ -338,9 +339,8 @@ namespace Office365_Backup_and_Restore
                                     }
                                 }
                                 n++;
-                                // The builder is shared by all messages of the folder and is
-                                // cleared only at the end of a naming branch. The extraction loop
-                                // above always appends to whatever it still holds.
+                                // The builder is shared by all messages of the folder. It is
+                                // cleared here and again before each message's subject is read.
                                 subject.Clear();
 
                             }
@@ -813,12 +813,12 @@ namespace Office365_Backup_and_Restore
 
                             // This is reached only when the message went through without an
                             // exception. A message that throws somewhere in the try block is
-                            // skipped silently and does not count toward msgCount.
+                            // reported in a message box and does not count toward msgCount.
                             global_var.msgCount++;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            MessageBox.Show(ex.Message);
                         }
                     }
                     // In merged mode the single PDFs written above are combined into one PDF for

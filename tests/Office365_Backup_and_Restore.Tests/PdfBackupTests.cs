@@ -110,6 +110,23 @@ namespace Office365_Backup_and_Restore.Tests
             }
         }
 
+        [Fact]
+        public void PdfBackupReportsAFailedMessageAndKeepsOneWithNoSubject()
+        {
+            using (var store = new TestStore())
+            {
+                string file = store.Message(Alice, "Inbox", "None", Day);
+                File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
+                // A subject too long for a file name fails that message alone, with an error box.
+                store.Message(Alice, "Inbox", new string('x', 300), Day);
+                global_var.folderList.Add("Inbox");
+                Choose(true, true);
+
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfBackup));
+                Assert.Equal(new[] { Alice + "/Inbox/.pdf" }, store.Files("Backup/PDF"));
+            }
+        }
+
         // ---- PdfAdminBackup ----
 
         [Fact]
