@@ -126,6 +126,21 @@ namespace Office365_Backup_and_Restore
         }
 
         /// <summary>
+        /// The attachment's path in folder. A taken name gets the first free "(n)" before its
+        /// extension, so a second "note.txt" is saved as "note(1).txt" and replaces nothing.
+        /// </summary>
+        private static string FreeAttachmentPath(string folder, Aspose.Email.Attachment attachment)
+        {
+            string name = AttachmentFileName(attachment);
+            string path = folder + name;
+            for (int i = 1; File.Exists(path); i++)
+            {
+                path = folder + Path.GetFileNameWithoutExtension(name) + "(" + i + ")" + Path.GetExtension(name);
+            }
+            return path;
+        }
+
+        /// <summary>
         /// Backs up one mailbox folder: writes a PDF per message named by nameFormat, handles its
         /// attachments, optionally merges the folder, then recurses into child folders. rootFolder
         /// is the relative parent path, the user name at the top level.
@@ -287,9 +302,9 @@ namespace Office365_Backup_and_Restore
                                     {
                                         // When attachments are not embedded, every attachment of
                                         // every message in this mailbox lands in the one shared
-                                        // Attachments folder, so a later attachment with the same
-                                        // name replaces an earlier one.
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        // Attachments folder. A name already taken there gets a
+                                        // "(n)" suffix, so no earlier attachment is replaced.
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -307,12 +322,12 @@ namespace Office365_Backup_and_Restore
                                             // after the folder loop.
                                             if (global_var.mltplPdf == false)
                                             {
-                                                attachment.Save(attchPath + AttachmentFileName(attachment));
+                                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                             }
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                     // totalAttch counts attachments across the whole folder, not
@@ -326,14 +341,13 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            // The base name passed here has no "(n)" suffix and no
-                                            // ".pdf" extension. It matches the file just written
-                                            // only when no duplicate suffix was needed.
-                                            AddAttachment(getPath + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            // The name passed here is the file just written,
+                                            // "(n)" suffix included, without the ".pdf" extension.
+                                            AddAttachment(getPath + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
 
                                     }
@@ -380,7 +394,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -389,7 +403,7 @@ namespace Office365_Backup_and_Restore
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                     }
                                     totalAttch++;
@@ -401,11 +415,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -448,7 +462,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -456,7 +470,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -468,11 +482,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -513,7 +527,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -521,7 +535,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -535,11 +549,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + global_var.userName + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -578,7 +592,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -586,7 +600,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -600,11 +614,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -643,7 +657,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -651,7 +665,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -666,11 +680,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -710,7 +724,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -718,7 +732,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -732,11 +746,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + global_var.userName + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
 
@@ -776,7 +790,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -784,7 +798,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -799,11 +813,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }

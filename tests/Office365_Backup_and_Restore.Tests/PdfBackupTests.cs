@@ -24,14 +24,17 @@ namespace Office365_Backup_and_Restore.Tests
             using (var store = new TestStore())
             {
                 store.Message(Alice, "Inbox", "Hello there", Day, "note.txt");
+                store.Message(Alice, "Inbox", "Hello there", Day, "memo.txt");
                 global_var.folderList.Add("Inbox");
                 Choose(true, true);
                 TestStore.Run(Conversion.PdfBackup);
 
-                Assert.Equal(new[] { Alice + "/Inbox/Hello there.pdf" }, store.Files("Backup/PDF"));
+                Assert.Equal(new[] { Alice + "/Inbox/Hello there(1).pdf", Alice + "/Inbox/Hello there.pdf" }, store.Files("Backup/PDF"));
                 var pdf = Read(store, "Backup/PDF/" + Alice + "/Inbox/Hello there.pdf");
                 Assert.Contains("Subject:Hello there", pdf.Text);
                 Assert.Equal(new[] { "note.txt=attachment of Hello there" }, pdf.Embedded);
+                // The second message's attachment goes into its own, numbered PDF.
+                Assert.Equal(new[] { "memo.txt=attachment of Hello there" }, Read(store, "Backup/PDF/" + Alice + "/Inbox/Hello there(1).pdf").Embedded);
             }
         }
 
@@ -66,12 +69,16 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 store.Message(Alice, "Inbox", "Hello there", Day, "note.txt");
                 store.Message(Alice, "Inbox/Projects", "Project news", Day, "plan.txt");
+                store.Message(Alice, "Inbox/Projects", "Old plan", Day, "plan.txt");
                 global_var.folderList.AddRange(new[] { "Inbox", "Projects" });
                 Choose(true, false);
                 TestStore.Run(Conversion.PdfBackup);
 
-                Assert.Equal(new[] { Alice + "/Attachments/note.txt", Alice + "/Attachments/plan.txt", Alice + "/Inbox/Hello there.pdf", Alice + "/Inbox/Projects/Project news.pdf" },
-                    store.Files("Backup/PDF"));
+                Assert.Equal(new[] { Alice + "/Attachments/note.txt", Alice + "/Attachments/plan(1).txt", Alice + "/Attachments/plan.txt", Alice + "/Inbox/Hello there.pdf",
+                    Alice + "/Inbox/Projects/Old plan.pdf", Alice + "/Inbox/Projects/Project news.pdf" }, store.Files("Backup/PDF"));
+                // A second attachment of the same name is numbered, not written over the first.
+                Assert.Equal("attachment of Project news", File.ReadAllText(store.Output + "Backup/PDF/" + Alice + "/Attachments/plan.txt"));
+                Assert.Equal("attachment of Old plan", File.ReadAllText(store.Output + "Backup/PDF/" + Alice + "/Attachments/plan(1).txt"));
                 Assert.Empty(Read(store, "Backup/PDF/" + Alice + "/Inbox/Hello there.pdf").Embedded);
                 // The folder the options screen made is an empty stray: the job removes it.
                 Assert.False(Directory.Exists(store.Output + "Backup/PDF/Attachments"));
@@ -117,13 +124,15 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 string file = store.Message(Alice, "Inbox", "None", Day);
                 File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
-                // A subject too long for a file name fails that message alone, with an error box.
+                // Embedding an attachment whose name holds the list's comma fails, and so does a
+                // subject too long for a file name: each shows an error box.
+                store.Message(Alice, "Inbox", "Invoice", Day, "Invoice 1,2.txt");
                 store.Message(Alice, "Inbox", new string('x', 300), Day);
                 global_var.folderList.Add("Inbox");
                 Choose(true, true);
 
-                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfBackup));
-                Assert.Equal(new[] { Alice + "/Inbox/.pdf" }, store.Files("Backup/PDF"));
+                Assert.Equal(new[] { "", "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfBackup));
+                Assert.Equal(new[] { Alice + "/Inbox/.pdf", Alice + "/Inbox/Invoice.pdf" }, store.Files("Backup/PDF"));
             }
         }
 
