@@ -127,6 +127,21 @@ namespace Office365_Backup_and_Restore
         }
 
         /// <summary>
+        /// The attachment's path in folder. A taken name gets the first free "(n)" before its
+        /// extension, so a second "note.txt" is saved as "note(1).txt" and replaces nothing.
+        /// </summary>
+        private static string FreeAttachmentPath(string folder, Aspose.Email.Attachment attachment)
+        {
+            string name = AttachmentFileName(attachment);
+            string path = folder + name;
+            for (int i = 1; File.Exists(path); i++)
+            {
+                path = folder + Path.GetFileNameWithoutExtension(name) + "(" + i + ")" + Path.GetExtension(name);
+            }
+            return path;
+        }
+
+        /// <summary>
         /// Backs up one mailbox folder: writes a PDF per message named by nameFormat, handles its
         /// attachments, optionally merges the folder, then recurses into child folders. rootFolder
         /// is the relative parent path, the user name at the top level.
@@ -226,8 +241,9 @@ namespace Office365_Backup_and_Restore
                             // Only ASCII letters, digits, dot, underscore, hyphen and space
                             // survive, so the subject can be used as a file name. For example "Re:
                             // Q3 report!" becomes "Re Q3 report". A subject with none of these
-                            // characters yields an empty name.
-                            foreach (char c in message.Subject)
+                            // characters, or no subject, yields an empty name.
+                            subject.Clear();
+                            foreach (char c in message.Subject ?? "")
                             {
                                 if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '.' || c == '_' || c == '-' || c == ' ')
                                 {
@@ -287,9 +303,9 @@ namespace Office365_Backup_and_Restore
                                     {
                                         // When attachments are not embedded, every attachment of
                                         // every message in this mailbox lands in the one shared
-                                        // Attachments folder, so a later attachment with the same
-                                        // name replaces an earlier one.
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        // Attachments folder. A name already taken there gets a
+                                        // "(n)" suffix, so no earlier attachment is replaced.
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -307,12 +323,12 @@ namespace Office365_Backup_and_Restore
                                             // after the folder loop.
                                             if (global_var.mltplPdf == false)
                                             {
-                                                attachment.Save(attchPath + AttachmentFileName(attachment));
+                                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                             }
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                     // totalAttch counts attachments across the whole folder, not
@@ -326,22 +342,20 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            // The base name passed here has no "(n)" suffix and no
-                                            // ".pdf" extension. It matches the file just written
-                                            // only when no duplicate suffix was needed.
-                                            AddAttachment(getPath + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            // The name passed here is the file just written,
+                                            // "(n)" suffix included, without the ".pdf" extension.
+                                            AddAttachment(getPath + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
 
                                     }
                                 }
                                 n++;
-                                // The builder is shared by all messages of the folder and is
-                                // cleared only at the end of a naming branch. The extraction loop
-                                // above always appends to whatever it still holds.
+                                // The builder is shared by all messages of the folder. It is
+                                // cleared here and again before each message's subject is read.
                                 subject.Clear();
 
                             }
@@ -381,7 +395,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -390,7 +404,7 @@ namespace Office365_Backup_and_Restore
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                     }
                                     totalAttch++;
@@ -402,11 +416,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -446,7 +460,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -454,7 +468,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -466,11 +480,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -511,7 +525,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -519,7 +533,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -533,11 +547,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime, attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -576,7 +590,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -584,7 +598,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -598,11 +612,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -641,7 +655,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -649,7 +663,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
                                     }
@@ -664,11 +678,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -708,7 +722,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -716,7 +730,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (global_var.mltplPdf == false)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -730,11 +744,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
 
@@ -774,7 +788,7 @@ namespace Office365_Backup_and_Restore
                                 {
                                     if (global_var.embedAttch == false)
                                     {
-                                        attachment.Save(attchPath + AttachmentFileName(attachment));
+                                        attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                     }
 
                                     else
@@ -782,7 +796,7 @@ namespace Office365_Backup_and_Restore
                                         attachment.Save(tmpPath + AttachmentFileName(attachment));
                                         if (!global_var.mltplPdf)
                                         {
-                                            attachment.Save(attchPath + AttachmentFileName(attachment));
+                                            attachment.Save(FreeAttachmentPath(attchPath, attachment));
 
                                         }
                                         attachString = attachString + AttachmentFileName(attachment) + ",";
@@ -797,11 +811,11 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + subject.ToString(), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
-
+                                            MessageBox.Show(ex.Message);
                                         }
                                     }
                                 }
@@ -811,12 +825,12 @@ namespace Office365_Backup_and_Restore
 
                             // This is reached only when the message went through without an
                             // exception. A message that throws somewhere in the try block is
-                            // skipped silently and does not count toward msgCount.
+                            // reported in a message box and does not count toward msgCount.
                             global_var.msgCount++;
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            MessageBox.Show(ex.Message);
                         }
                     }
                     // In merged mode the single PDFs written above are combined into one PDF for
