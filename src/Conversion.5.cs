@@ -292,7 +292,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -302,7 +302,7 @@ namespace Office365_Backup_and_Restore
                                 // afterwards.
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                 // The list is comma-separated with a trailing comma, for example
                                 // "a.txt,b.png,". AddAttachment skips the empty last entry.
@@ -370,7 +370,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -378,7 +378,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -438,14 +438,14 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
                                 attachment.Save(tmpPath + AttachmentFileName(attachment));
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -501,7 +501,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -509,7 +509,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -566,7 +566,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -574,7 +574,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -632,7 +632,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -640,7 +640,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -697,7 +697,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -705,7 +705,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -760,7 +760,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -768,7 +768,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(savePath2 + AttachmentFileName(attachment));
+                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
                                 }
 
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
