@@ -118,12 +118,13 @@ namespace Office365_Backup_and_Restore
         }
 
         /// <summary>
-        /// Colons are removed and any directory part is dropped, so an attachment name like
-        /// "dir\x:y.txt" is saved as "xy.txt" inside the target folder.
+        /// Colons and commas are removed and any directory part is dropped, so an attachment name
+        /// like "dir\x:y,z.txt" is saved as "xyz.txt" inside the target folder. AddAttachment reads
+        /// the names as a comma-separated list.
         /// </summary>
         private static string AttachmentFileName(Aspose.Email.Attachment attachment)
         {
-            return Path.GetFileName(attachment.Name.Replace(":", ""));
+            return Path.GetFileName(attachment.Name.Replace(":", "").Replace(",", ""));
         }
 
         /// <summary>

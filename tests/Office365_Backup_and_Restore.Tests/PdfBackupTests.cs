@@ -124,15 +124,16 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 string file = store.Message(Alice, "Inbox", "None", Day);
                 File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
-                // Embedding an attachment whose name holds the list's comma fails, and so does a
-                // subject too long for a file name: each shows an error box.
+                // A subject too long for a file name shows an error box; an attachment whose name
+                // holds a comma is embedded without it.
                 store.Message(Alice, "Inbox", "Invoice", Day, "Invoice 1,2.txt");
                 store.Message(Alice, "Inbox", new string('x', 300), Day);
                 global_var.folderList.Add("Inbox");
                 Choose(true, true);
 
-                Assert.Equal(new[] { "", "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfBackup));
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.PdfBackup));
                 Assert.Equal(new[] { Alice + "/Inbox/.pdf", Alice + "/Inbox/Invoice.pdf" }, store.Files("Backup/PDF"));
+                Assert.Equal(new[] { "Invoice 12.txt=attachment of Invoice" }, Read(store, "Backup/PDF/" + Alice + "/Inbox/Invoice.pdf").Embedded);
             }
         }
 
