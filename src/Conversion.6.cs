@@ -317,7 +317,7 @@ namespace Office365_Backup_and_Restore
                     {
                         var mapiMessage = pst.ExtractMessage(message);
                         // A message that is not a contact makes this cast throw. The catch below
-                        // swallows it, so the item is skipped but still counted.
+                        // shows the error, and the item is skipped but still counted.
                         var mapiContact = (MapiContact)mapiMessage.ToMapiMessageItem();
                         client.CreateContact(mapiContact);
                     }
@@ -341,7 +341,7 @@ namespace Office365_Backup_and_Restore
                     }
 
                 }
-                catch (Exception) { } //if any error ocurrs
+                catch (Exception ex) { MessageBox.Show(ex.Message); } //if any error ocurrs
                 // This counts every attempted message, failed ones included, so the progress bar
                 // reaches ttlMsgCount even when items were dropped.
                 global_var.msgCount++;
@@ -527,7 +527,7 @@ namespace Office365_Backup_and_Restore
 
                                     }
                                 }
-                                catch { }
+                                catch (Exception ex) { MessageBox.Show(ex.Message); }
                                 global_var.msgCount++;
                             }
                             
@@ -654,7 +654,7 @@ namespace Office365_Backup_and_Restore
                                     }
                                 }
                             }
-                            catch{}
+                            catch (Exception ex) { MessageBox.Show(ex.Message); }
                             global_var.msgCount++;
                         }
                         

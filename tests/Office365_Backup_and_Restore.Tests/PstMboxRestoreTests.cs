@@ -171,7 +171,8 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 string pst = AliceInboxPst(store);
                 store.Folder(Bob, "Inbox");
-                RestoreAs(Bob, pst, () => global_var.rstrContct = true);
+                // Each message that is not a contact fails and shows its error before the closing box.
+                Assert.Equal(new[] { "", "", "", "", "Office 365 Backup & Restore" }, RestoreAs(Bob, pst, () => global_var.rstrContct = true));
                 Assert.Equal(new[] { "Bob Baker" }, Subjects(store, Bob, "Contacts"));
                 Assert.Empty(Subjects(store, Bob, "Inbox"));
                 // Calendar comes before Task: only the appointment is made.
@@ -245,6 +246,7 @@ namespace Office365_Backup_and_Restore.Tests
                 store.Message(Bob, "Calendar", "Meeting", Day, messageClass: "IPM.Appointment");
                 store.Message(Bob, "Contacts", "Carol", Day, messageClass: "IPM.Contact");
                 store.Message(Bob, "Tasks", "Call", Day, messageClass: "IPM.Task");
+                store.Message(Bob, "Contacts", "Team", Day, messageClass: "IPM.DistList");
                 store.Folder(Dave, "Inbox");
                 // The admin, alice, restores into dave's mailbox.
                 store.SignInAdmin(Dave);
@@ -255,7 +257,8 @@ namespace Office365_Backup_and_Restore.Tests
                 global_var.client.Backup(folders, pst, Aspose.Email.Storage.Pst.BackupOptions.None);
                 global_var.pstPaths = new List<string> { pst };
                 global_var.rstrMail = global_var.rstrContct = global_var.rstrCaldr = true;
-                TestStore.Run(Conversion.AdminRestore);
+                // The contact group is no contact: its error is shown before the closing box.
+                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.AdminRestore));
                 Assert.Equal(new[] { "Mail" }, Subjects(store, Dave, "Inbox"));
                 Assert.Equal(new[] { "Carol" }, Subjects(store, Dave, "Contacts"));
                 Assert.Equal(new[] { "Meeting" }, Subjects(store, Dave, "Calendar"));
@@ -288,15 +291,16 @@ namespace Office365_Backup_and_Restore.Tests
             return Pst(store, Alice);
         }
 
-        /// <summary>PstRestore of pst into user's mailbox, with the restore options set by options.</summary>
-        static void RestoreAs(string user, string pst, Action options)
+        /// <summary>PstRestore of pst into user's mailbox, with the restore options set by options;
+        /// returns the captions of the boxes shown.</summary>
+        static List<string> RestoreAs(string user, string pst, Action options)
         {
             global_var.userName = user;
             global_var.pstPath = pst;
             global_var.chkItemName = new List<string> { "Inbox" };
             global_var.rstrMail = global_var.rstrContct = global_var.rstrCaldr = global_var.rstrTask = global_var.rstrJournl = false;
             options();
-            TestStore.Run(Conversion.PstRestore);
+            return TestStore.Run(Conversion.PstRestore);
         }
 
         static void Big(TestStore store, string user, string folder, string subject, int seed)
