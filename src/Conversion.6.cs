@@ -251,9 +251,9 @@ namespace Office365_Backup_and_Restore
             foreach (var exchSubFldr in exchnFldrs)                                     //To loop through the folder list
             {
 
-                // The checkbox list only repeats the same comparison, and its items are never
-                // used. If chkItemName is empty, no root folder can match and str stays at drafts
-                // or a SubFolder match.
+                // The checkbox list only repeats the same comparison. Its items are the top
+                // folders ticked on the folder screen, to which the subfolder loop at the end of
+                // this method keeps the walk.
                 foreach (string chkFldr in global_var.chkItemName)                            //if the output data need to restorfrom the front end checkbox list..
                 {
                     if (displayName == exchSubFldr.DisplayName)
@@ -359,6 +359,8 @@ namespace Office365_Backup_and_Restore
             foreach (var subFolder in subFolders)
             {
                 if (global_var.stop) break;  //if stop button was pressed important
+                // Below the PST root only the top folders ticked on the folder screen are restored.
+                if (parentFolderName == "N/A" && !global_var.chkItemName.Contains(subFolder.DisplayName)) continue;
                 WalkFolders(subFolder, displayName, folderData, pst);
             }
         }

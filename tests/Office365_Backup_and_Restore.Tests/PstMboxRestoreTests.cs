@@ -185,6 +185,22 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         [Fact]
+        public void PstRestoreRestoresOnlyTheTopFoldersTickedOnTheFolderScreen()
+        {
+            using (var store = new TestStore())
+            {
+                store.Message(Alice, "Inbox", "Hello", Day);
+                store.Message(Alice, "Sent Items", "Not ticked", Day);
+                CheckFolders(Alice, "Inbox", "Sent Items");
+                TestStore.Run(Conversion.PstBackup);
+                store.Folder(Bob, "Inbox");
+                RestoreAs(Bob, Pst(store, Alice), () => global_var.rstrMail = true);
+                Assert.Equal(new[] { "Hello" }, Subjects(store, Bob, "Inbox"));
+                Assert.Empty(Subjects(store, Bob, "Sent Items"));
+            }
+        }
+
+        [Fact]
         public void PstRestoreJournalWritesOneEntryPerMessageIntoThePst()
         {
             using (var store = new TestStore())
