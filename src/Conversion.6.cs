@@ -181,10 +181,16 @@ namespace Office365_Backup_and_Restore
         private static void WalkAllFolders(PersonalStorage pst)
         {
             var folderStructure = new List<string>();
-            WalkFolders(pst.RootFolder, "N/A", folderStructure, pst);
             // The PST is disposed only after the whole recursive walk, because WalkFolders
-            // extracts messages from it throughout.
-            pst.Dispose();
+            // extracts messages from it throughout, and also when the walk throws.
+            try
+            {
+                WalkFolders(pst.RootFolder, "N/A", folderStructure, pst);
+            }
+            finally
+            {
+                pst.Dispose();
+            }
             // When the walk finishes, the folder counter is set to the total so the progress bar
             // shows complete even if Stop cut the walk short.
             global_var.fldrCount = global_var.ttlFlder;
@@ -544,6 +550,8 @@ namespace Office365_Backup_and_Restore
                     global_var.fldrCount++;
 
                 }
+
+                pst.Dispose();
                 
             }
 
