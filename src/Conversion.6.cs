@@ -26,10 +26,11 @@ namespace Office365_Backup_and_Restore
             if (pdfList.Count() == 0) return;
 
             iTextSharp.text.Document sourceDoc = new iTextSharp.text.Document();
-            // The output file is created before the try block. A failure while merging leaves a
-            // partial file and an open stream, because the catch does nothing.
+            // The output file is created before the try block. A failure while merging closes it
+            // and the current reader in the catch, and removes the partial file.
             FileStream pdfOut = new FileStream(path2 + "\\" + f_name + ".pdf", FileMode.Create);
             iTextSharp.text.pdf.PdfCopy pdfCpy = new iTextSharp.text.pdf.PdfCopy(sourceDoc, pdfOut);
+            iTextSharp.text.pdf.PdfReader pdfrdr = null;
 
             try
             {
@@ -39,7 +40,7 @@ namespace Office365_Backup_and_Restore
                 //Loop through the files list
                 foreach (var f in pdfList)
                 {
-                    var pdfrdr = new iTextSharp.text.pdf.PdfReader(f);
+                    pdfrdr = new iTextSharp.text.pdf.PdfReader(f);
                     // Named destinations are consolidated before the pages are copied, so internal
                     // links still resolve inside the merged file.
                     pdfrdr.ConsolidateNamedDestinations();
@@ -61,13 +62,18 @@ namespace Office365_Backup_and_Restore
                 sourceDoc.Close();
                 pdfOut.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (pdfrdr != null) pdfrdr.Close();
+                pdfOut.Close();
+                File.Delete(path2 + "\\" + f_name + ".pdf");
+                MessageBox.Show(ex.Message);
+                // The single PDFs are kept when the merge failed.
+                return;
             }
 
-            // The per-item PDF folder path+name is deleted after merging, even if the merge
-            // failed. Directory.Delete without recursion throws if anything other than PDFs
-            // remains.
+            // The per-item PDF folder path+name is deleted after a successful merge.
+            // Directory.Delete without recursion throws if anything other than PDFs remains.
             if (Directory.Exists(path2 + "\\" + f_name))
             {
                 string[] getallpdfs = Directory.GetFiles(path2 + "\\" + f_name + "\\", "*.pdf");
@@ -86,6 +92,7 @@ namespace Office365_Backup_and_Restore
         /////Merge attachments into a single pdf /////
         public static void MergAttch(string savePath, string filePath)
         {   
+            iTextSharp.text.pdf.PdfReader reader = null;
             try
             {
                 // The base PDF is copied to a fixed temp name so it can be read while savePath.pdf
@@ -94,7 +101,7 @@ namespace Office365_Backup_and_Restore
                 File.Copy(savePath + ".pdf", tmpPath + "attachment.pdf");
 
                // PdfReader : get the base pdf file
-                iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(tmpPath + "attachment.pdf");
+                reader = new iTextSharp.text.pdf.PdfReader(tmpPath + "attachment.pdf");
 
                iTextSharp.text.Document document = new iTextSharp.text.Document();
 
@@ -153,8 +160,10 @@ namespace Office365_Backup_and_Restore
                 memoryStream.Close();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (reader != null) reader.Close();
+                MessageBox.Show(ex.Message);
             }
 
         }

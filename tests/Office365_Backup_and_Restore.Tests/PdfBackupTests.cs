@@ -79,6 +79,18 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         [Fact]
+        public void MergeThatCannotReadAPdfShowsTheErrorAndKeepsTheSinglePdfs()
+        {
+            using (var store = new TestStore())
+            {
+                string inbox = Directory.CreateDirectory(store.Output + "Inbox").FullName;
+                File.WriteAllText(Path.Combine(inbox, "Hello.pdf"), "not a PDF");
+                Assert.Equal(new[] { "" }, TestStore.Run(() => Conversion.MergPdf(inbox, "Inbox", store.Output)));
+                Assert.Equal(new[] { "Inbox/Hello.pdf" }, store.Files(""));
+            }
+        }
+
+        [Fact]
         public void PdfBackupMergedWithoutEmbeddingKeepsTheAttachmentsFolder()
         {
             using (var store = new TestStore())
