@@ -672,7 +672,7 @@ namespace Office365_Backup_and_Restore
 
         /// <summary>
         /// The format boxes are tested in a fixed order: PST, PDF, EML, MBOX, MSG, EMLX. The first
-        /// ticked box sets backupFormat.
+        /// ticked box sets backupFormat. With none ticked the form stays open.
         /// </summary>
         private void btnNext_Click(object sender, EventArgs e)
         {
@@ -765,6 +765,11 @@ namespace Office365_Backup_and_Restore
                 else if (chkbEmlx.Checked == true)
                 {
                     global_var.backupFormat = "EMLx";
+                }
+                else
+                {
+                    MessageBox.Show("Please Select the Backup Format...");
+                    return;
                 }
 
                 // Only PDF, EML, EMLX and MSG require a naming choice. Without one the form stays

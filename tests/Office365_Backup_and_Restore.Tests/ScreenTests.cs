@@ -326,5 +326,17 @@ namespace Office365_Backup_and_Restore.Tests
             form.chkbDtFilter.Checked = false;
             Assert.False(global_var.chkDate);
         }
+
+        [Fact]
+        public void BackupOptionsWithNoFormatTickedStay()
+        {
+            var form = new frm_backup_option();
+            form.Show();
+            form.chkbPst.Checked = false;
+
+            Assert.Equal(new[] { "" }, TestStore.Run(() => Click(form, "btnNext_Click")));
+            Assert.True(form.Visible);
+            Assert.False(Opened<frm_backupstatus>());
+        }
     }
 }
