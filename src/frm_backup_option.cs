@@ -1541,6 +1541,8 @@ namespace Office365_Backup_and_Restore
             this.num_updwn.BorderStyle = BorderStyle.FixedSingle;
             this.num_updwn.Enabled = false;
             this.num_updwn.Location = new Point(113, 55);
+            this.num_updwn.Maximum = new decimal(new int[] { 1023, 0, 0, 0 });
+            this.num_updwn.Minimum = new decimal(new int[] { 100, 0, 0, 0 });
             this.num_updwn.Name = "num_updwn";
             this.num_updwn.Size = new Size(76, 20);
             this.num_updwn.TabIndex = 59;

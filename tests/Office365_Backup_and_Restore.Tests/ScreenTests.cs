@@ -328,6 +328,18 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         [Fact]
+        public void BackupOptionsSplitInMegabytesGoesNoLowerThan100()
+        {
+            var form = new frm_backup_option();
+            form.Show();
+
+            Control<CheckBox>(form, "chkbSplitOptn").Checked = true;
+            NumericUpDown size = Control<NumericUpDown>(form, "num_updwn");
+            size.DownButton();
+            Assert.Equal(100, size.Value);
+        }
+
+        [Fact]
         public void BackupOptionsWithNoFormatTickedStay()
         {
             var form = new frm_backup_option();
