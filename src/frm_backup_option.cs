@@ -213,15 +213,15 @@ namespace Office365_Backup_and_Restore
             {
                 global_var.chkDate = true;
 
-                dtpFrom.Enabled = true;
-                dtpTo.Enabled = true;
+                dateTimePicker2.Enabled = true;
+                dateTimePicker1.Enabled = true;
             }
             else
             {
                 global_var.chkDate = false;
 
-                dtpFrom.Enabled = false;
-                dtpTo.Enabled = false;
+                dateTimePicker2.Enabled = false;
+                dateTimePicker1.Enabled = false;
             }
         }
 
