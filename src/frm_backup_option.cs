@@ -106,6 +106,11 @@ namespace Office365_Backup_and_Restore
         /// </summary>
         private void frm_backup_option_Load(object sender, EventArgs e)
         {
+            // A screen opened again after Back starts with its date filter and restore boxes
+            // unticked, so the flags an earlier one left are reset to match them.
+            global_var.chkDate = false;
+            global_var.rstrMail = global_var.rstrContct = global_var.rstrCaldr = global_var.rstrTask = global_var.rstrJournl = false;
+
             if (global_var.backUp == true)
             {
                 label1.Text = "Office 365 Backup Options";

@@ -325,6 +325,11 @@ namespace Office365_Backup_and_Restore.Tests
             Assert.True(global_var.chkDate);
             form.chkbDtFilter.Checked = false;
             Assert.False(global_var.chkDate);
+
+            // After Back, the screen opened again shows the filter off, and it is off.
+            form.chkbDtFilter.Checked = true;
+            new frm_backup_option().Show();
+            Assert.False(global_var.chkDate);
         }
 
         [Fact]
