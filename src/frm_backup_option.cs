@@ -131,8 +131,9 @@ namespace Office365_Backup_and_Restore
                     label3.Visible = false;
                     cmbNameFormat.Visible = false;
                 }
-                // Visible on a child control reads false until the form is shown, so during Load
-                // this first branch runs and both PDF radio buttons start unchecked.
+                // Show() raises Load once the form counts as visible, so panel4 (Next and Back)
+                // reads visible and the else branch keeps the designer defaults: separate PDFs
+                // with embedded attachments.
                 if (panel5.Visible == false && panel4.Visible == false)
                 {
                     rdbMultiPdf.Checked = false;
