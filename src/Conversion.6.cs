@@ -26,10 +26,11 @@ namespace Office365_Backup_and_Restore
             if (pdfList.Count() == 0) return;
 
             iTextSharp.text.Document sourceDoc = new iTextSharp.text.Document();
-            // The output file is created before the try block. A failure while merging leaves a
-            // partial file and an open stream, because the catch does nothing.
+            // The output file is created before the try block. A failure while merging closes it
+            // and the current reader in the catch, and removes the partial file.
             FileStream pdfOut = new FileStream(path2 + "\\" + f_name + ".pdf", FileMode.Create);
             iTextSharp.text.pdf.PdfCopy pdfCpy = new iTextSharp.text.pdf.PdfCopy(sourceDoc, pdfOut);
+            iTextSharp.text.pdf.PdfReader pdfrdr = null;
 
             try
             {
@@ -39,7 +40,7 @@ namespace Office365_Backup_and_Restore
                 //Loop through the files list
                 foreach (var f in pdfList)
                 {
-                    var pdfrdr = new iTextSharp.text.pdf.PdfReader(f);
+                    pdfrdr = new iTextSharp.text.pdf.PdfReader(f);
                     // Named destinations are consolidated before the pages are copied, so internal
                     // links still resolve inside the merged file.
                     pdfrdr.ConsolidateNamedDestinations();
@@ -61,13 +62,18 @@ namespace Office365_Backup_and_Restore
                 sourceDoc.Close();
                 pdfOut.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (pdfrdr != null) pdfrdr.Close();
+                pdfOut.Close();
+                File.Delete(path2 + "\\" + f_name + ".pdf");
+                MessageBox.Show(ex.Message);
+                // The single PDFs are kept when the merge failed.
+                return;
             }
 
-            // The per-item PDF folder path+name is deleted after merging, even if the merge
-            // failed. Directory.Delete without recursion throws if anything other than PDFs
-            // remains.
+            // The per-item PDF folder path+name is deleted after a successful merge.
+            // Directory.Delete without recursion throws if anything other than PDFs remains.
             if (Directory.Exists(path2 + "\\" + f_name))
             {
                 string[] getallpdfs = Directory.GetFiles(path2 + "\\" + f_name + "\\", "*.pdf");
@@ -86,6 +92,7 @@ namespace Office365_Backup_and_Restore
         /////Merge attachments into a single pdf /////
         public static void MergAttch(string savePath, string filePath)
         {   
+            iTextSharp.text.pdf.PdfReader reader = null;
             try
             {
                 // The base PDF is copied to a fixed temp name so it can be read while savePath.pdf
@@ -94,7 +101,7 @@ namespace Office365_Backup_and_Restore
                 File.Copy(savePath + ".pdf", tmpPath + "attachment.pdf");
 
                // PdfReader : get the base pdf file
-                iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(tmpPath + "attachment.pdf");
+                reader = new iTextSharp.text.pdf.PdfReader(tmpPath + "attachment.pdf");
 
                iTextSharp.text.Document document = new iTextSharp.text.Document();
 
@@ -153,8 +160,10 @@ namespace Office365_Backup_and_Restore
                 memoryStream.Close();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (reader != null) reader.Close();
+                MessageBox.Show(ex.Message);
             }
 
         }
@@ -181,10 +190,16 @@ namespace Office365_Backup_and_Restore
         private static void WalkAllFolders(PersonalStorage pst)
         {
             var folderStructure = new List<string>();
-            WalkFolders(pst.RootFolder, "N/A", folderStructure, pst);
             // The PST is disposed only after the whole recursive walk, because WalkFolders
-            // extracts messages from it throughout.
-            pst.Dispose();
+            // extracts messages from it throughout, and also when the walk throws.
+            try
+            {
+                WalkFolders(pst.RootFolder, "N/A", folderStructure, pst);
+            }
+            finally
+            {
+                pst.Dispose();
+            }
             // When the walk finishes, the folder counter is set to the total so the progress bar
             // shows complete even if Stop cut the walk short.
             global_var.fldrCount = global_var.ttlFlder;
@@ -251,9 +266,9 @@ namespace Office365_Backup_and_Restore
             foreach (var exchSubFldr in exchnFldrs)                                     //To loop through the folder list
             {
 
-                // The checkbox list only repeats the same comparison, and its items are never
-                // used. If chkItemName is empty, no root folder can match and str stays at drafts
-                // or a SubFolder match.
+                // The checkbox list only repeats the same comparison. Its items are the top
+                // folders ticked on the folder screen, to which the subfolder loop at the end of
+                // this method keeps the walk.
                 foreach (string chkFldr in global_var.chkItemName)                            //if the output data need to restorfrom the front end checkbox list..
                 {
                     if (displayName == exchSubFldr.DisplayName)
@@ -317,7 +332,7 @@ namespace Office365_Backup_and_Restore
                     {
                         var mapiMessage = pst.ExtractMessage(message);
                         // A message that is not a contact makes this cast throw. The catch below
-                        // swallows it, so the item is skipped but still counted.
+                        // shows the error, and the item is skipped but still counted.
                         var mapiContact = (MapiContact)mapiMessage.ToMapiMessageItem();
                         client.CreateContact(mapiContact);
                     }
@@ -341,7 +356,7 @@ namespace Office365_Backup_and_Restore
                     }
 
                 }
-                catch (Exception) { } //if any error ocurrs
+                catch (Exception ex) { MessageBox.Show(ex.Message); } //if any error ocurrs
                 // This counts every attempted message, failed ones included, so the progress bar
                 // reaches ttlMsgCount even when items were dropped.
                 global_var.msgCount++;
@@ -359,6 +374,8 @@ namespace Office365_Backup_and_Restore
             foreach (var subFolder in subFolders)
             {
                 if (global_var.stop) break;  //if stop button was pressed important
+                // Below the PST root only the top folders ticked on the folder screen are restored.
+                if (parentFolderName == "N/A" && !global_var.chkItemName.Contains(subFolder.DisplayName)) continue;
                 WalkFolders(subFolder, displayName, folderData, pst);
             }
         }
@@ -527,7 +544,7 @@ namespace Office365_Backup_and_Restore
 
                                     }
                                 }
-                                catch { }
+                                catch (Exception ex) { MessageBox.Show(ex.Message); }
                                 global_var.msgCount++;
                             }
                             
@@ -542,6 +559,8 @@ namespace Office365_Backup_and_Restore
                     global_var.fldrCount++;
 
                 }
+
+                pst.Dispose();
                 
             }
 
@@ -654,7 +673,7 @@ namespace Office365_Backup_and_Restore
                                     }
                                 }
                             }
-                            catch{}
+                            catch (Exception ex) { MessageBox.Show(ex.Message); }
                             global_var.msgCount++;
                         }
                         

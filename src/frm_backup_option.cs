@@ -106,6 +106,11 @@ namespace Office365_Backup_and_Restore
         /// </summary>
         private void frm_backup_option_Load(object sender, EventArgs e)
         {
+            // A screen opened again after Back starts with its date filter and restore boxes
+            // unticked, so the flags an earlier one left are reset to match them.
+            global_var.chkDate = false;
+            global_var.rstrMail = global_var.rstrContct = global_var.rstrCaldr = global_var.rstrTask = global_var.rstrJournl = false;
+
             if (global_var.backUp == true)
             {
                 label1.Text = "Office 365 Backup Options";
@@ -126,8 +131,9 @@ namespace Office365_Backup_and_Restore
                     label3.Visible = false;
                     cmbNameFormat.Visible = false;
                 }
-                // Visible on a child control reads false until the form is shown, so during Load
-                // this first branch runs and both PDF radio buttons start unchecked.
+                // Show() raises Load once the form counts as visible, so panel4 (Next and Back)
+                // reads visible and the else branch keeps the designer defaults: separate PDFs
+                // with embedded attachments.
                 if (panel5.Visible == false && panel4.Visible == false)
                 {
                     rdbMultiPdf.Checked = false;
@@ -213,15 +219,15 @@ namespace Office365_Backup_and_Restore
             {
                 global_var.chkDate = true;
 
-                dtpFrom.Enabled = true;
-                dtpTo.Enabled = true;
+                dateTimePicker2.Enabled = true;
+                dateTimePicker1.Enabled = true;
             }
             else
             {
                 global_var.chkDate = false;
 
-                dtpFrom.Enabled = false;
-                dtpTo.Enabled = false;
+                dateTimePicker2.Enabled = false;
+                dateTimePicker1.Enabled = false;
             }
         }
 
@@ -672,7 +678,7 @@ namespace Office365_Backup_and_Restore
 
         /// <summary>
         /// The format boxes are tested in a fixed order: PST, PDF, EML, MBOX, MSG, EMLX. The first
-        /// ticked box sets backupFormat.
+        /// ticked box sets backupFormat. With none ticked the form stays open.
         /// </summary>
         private void btnNext_Click(object sender, EventArgs e)
         {
@@ -765,6 +771,11 @@ namespace Office365_Backup_and_Restore
                 else if (chkbEmlx.Checked == true)
                 {
                     global_var.backupFormat = "EMLx";
+                }
+                else
+                {
+                    MessageBox.Show("Please Select the Backup Format...");
+                    return;
                 }
 
                 // Only PDF, EML, EMLX and MSG require a naming choice. Without one the form stays
@@ -1536,6 +1547,8 @@ namespace Office365_Backup_and_Restore
             this.num_updwn.BorderStyle = BorderStyle.FixedSingle;
             this.num_updwn.Enabled = false;
             this.num_updwn.Location = new Point(113, 55);
+            this.num_updwn.Maximum = new decimal(new int[] { 1023, 0, 0, 0 });
+            this.num_updwn.Minimum = new decimal(new int[] { 100, 0, 0, 0 });
             this.num_updwn.Name = "num_updwn";
             this.num_updwn.Size = new Size(76, 20);
             this.num_updwn.TabIndex = 59;
