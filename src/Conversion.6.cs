@@ -332,7 +332,7 @@ namespace Office365_Backup_and_Restore
                     {
                         var mapiMessage = pst.ExtractMessage(message);
                         // A message that is not a contact makes this cast throw. The catch below
-                        // shows the error, and the item is skipped but still counted.
+                        // skips that item quietly, as one of a kind not restored, but still counts it.
                         var mapiContact = (MapiContact)mapiMessage.ToMapiMessageItem();
                         client.CreateContact(mapiContact);
                     }
@@ -356,6 +356,7 @@ namespace Office365_Backup_and_Restore
                     }
 
                 }
+                catch (InvalidCastException) { } //an item of another kind than the one restored
                 catch (Exception ex) { MessageBox.Show(ex.Message); } //if any error ocurrs
                 // This counts every attempted message, failed ones included, so the progress bar
                 // reaches ttlMsgCount even when items were dropped.

@@ -253,8 +253,8 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 string pst = AliceInboxPst(store);
                 store.Folder(Bob, "Inbox");
-                // Each message that is not a contact fails and shows its error before the closing box.
-                Assert.Equal(new[] { "", "", "", "", "Office 365 Backup & Restore" }, RestoreAs(Bob, pst, () => global_var.rstrContct = true));
+                // The messages that are not contacts are skipped without an error box.
+                Assert.Equal(new[] { "Office 365 Backup & Restore" }, RestoreAs(Bob, pst, () => global_var.rstrContct = true));
                 Assert.Equal(new[] { "Bob Baker" }, Subjects(store, Bob, "Contacts"));
                 Assert.Empty(Subjects(store, Bob, "Inbox"));
                 // Calendar comes before Task: only the appointment is made.

@@ -68,23 +68,20 @@ namespace Office365_Backup_and_Restore.Tests
         }
 
         /// <summary>
-        /// Ends the progress screen's job as a user would: closes the count boxes that end it (any
-        /// error boxes, then the closing one), one after the other on each box's own thread, then
-        /// pumps until the worker has completed. Mono's drawing is not safe from two threads, so
-        /// until the last box is gone this thread makes no window call. Returns the number of
-        /// boxes closed.
+        /// Ends the progress screen's job as a user would: closes the box that ends it on the box's
+        /// own thread, then pumps until the worker has completed. Mono's drawing is not safe from
+        /// two threads, so until the box is gone this thread makes no window call. Returns the
+        /// number of boxes closed.
         /// </summary>
-        private static int EndJob(frm_backupstatus form, int count = 1)
+        private static int EndJob(frm_backupstatus form)
         {
             int boxes = 0;
             Form box;
             var watch = Stopwatch.StartNew();
-            while (boxes < count)
+            while ((box = TestStore.OpenForms().FirstOrDefault(f => f.Modal && f.IsHandleCreated)) == null && watch.ElapsedMilliseconds < 60000)
+                Thread.Sleep(10);
+            if (box != null)
             {
-                while ((box = TestStore.OpenForms().FirstOrDefault(f => f.Modal && f.IsHandleCreated)) == null && watch.ElapsedMilliseconds < 60000)
-                    Thread.Sleep(10);
-                if (box == null)
-                    break;
                 boxes++;
                 box.BeginInvoke(new Action(box.Close));
                 SpinWait.SpinUntil(() => !TestStore.OpenForms().Contains(box), 60000);
@@ -307,8 +304,7 @@ namespace Office365_Backup_and_Restore.Tests
             frm_backupstatus status = TestStore.OpenForms().OfType<frm_backupstatus>().Single();
             // The screen's Shown handler, which starts the job, runs from the message loop.
             PumpUntil(() => Control<System.ComponentModel.BackgroundWorker>(status, "backgroundWorker1").IsBusy);
-            // The mail is no contact: its error box comes before the closing one.
-            Assert.Equal(2, EndJob(status, 2));
+            EndJob(status);
 
             string alice = Path.Combine(store.Store, "alice@contoso.example");
             Assert.Empty(Directory.GetFiles(Path.Combine(alice, "Inbox")));
