@@ -96,7 +96,7 @@ namespace Office365_Backup_and_Restore
         {
             // Shared by all messages of the folder and cleared at the start of each message.
             StringBuilder name = new StringBuilder();
-            string filepath = rootFolder + "\\" + folderInfo.DisplayName;
+            string filepath = rootFolder + "\\" + ToPathSegment(folderInfo.DisplayName);
             Directory.CreateDirectory(global_var.savePath + filepath);
             string subSavepath = global_var.savePath + filepath + "\\";
             // A duplicated folderList entry processes the folder twice, and the second pass
