@@ -106,10 +106,14 @@ namespace Office365_Backup_and_Restore.Tests
         [Fact]
         public void EmlBackupWritesEachSelectedFolder() { BacksUpTheSelectedFolders(Eml); }
 
-        /// <summary>A subject too long for a file name fails that message alone, with an error box;
-        /// a message with no Subject header is kept with an empty name.</summary>
         [Fact]
-        public void EmlBackupReportsAFailedMessageAndGoesOn()
+        public void EmlxBackupWritesAppleMailFiles() { BacksUpTheSelectedFolders(Emlx); }
+
+        /// <summary>A subject too long for a file name fails that message alone, with an error box,
+        /// and leaves nothing in the next name; a message with no Subject header is kept with an
+        /// empty name.</summary>
+        [Fact]
+        public void OneUserJobsReportAFailedMessageAndKeepOneWithoutSubject()
         {
             using (var store = new TestStore())
             {
@@ -118,43 +122,11 @@ namespace Office365_Backup_and_Restore.Tests
                 string file = store.Message(Alice, "Inbox", "None", new DateTime(2026, 3, 3));
                 File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
                 global_var.folderList.Add("Inbox");
-                global_var.backupFormat = Eml.Format;
-                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Eml.Run));
-                Assert.Equal(new[] { Alice + "/Inbox/.eml", Alice + "/Inbox/Hello.eml" }, store.Files(Eml.Folder));
-            }
-        }
-
-        [Fact]
-        public void EmlxBackupWritesAppleMailFiles() { BacksUpTheSelectedFolders(Emlx); }
-
-        /// <summary>A subject too long for a file name fails that save with an error box; the next message keeps its own name.</summary>
-        [Fact]
-        public void EmlxBackupReportsAFailedSaveAndNamesTheNextMessageByItsOwnSubject()
-        {
-            using (var store = new TestStore())
-            {
-                store.Message(Alice, "Inbox", new string('x', 300), new DateTime(2026, 3, 1));
-                store.Message(Alice, "Inbox", "Hello", new DateTime(2026, 3, 2));
-                global_var.folderList.Add("Inbox");
-                global_var.backupFormat = Emlx.Format;
-                Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Emlx.Run));
-                Assert.Equal(new[] { Alice + "/Inbox/Hello.emlx" }, store.Files(Emlx.Folder));
-            }
-        }
-
-        /// <summary>A message with no Subject header is backed up, named by its empty subject.</summary>
-        [Fact]
-        public void MsgAndEmlxBackupsKeepAMessageWithoutSubject()
-        {
-            using (var store = new TestStore())
-            {
-                string file = store.Message(Alice, "Inbox", "Dropped header", new DateTime(2026, 3, 1));
-                File.WriteAllLines(file, File.ReadAllLines(file).Where(l => !l.StartsWith("Subject:")));
-                global_var.folderList.Add("Inbox");
-                foreach (Job job in new[] { Msg, Emlx })
+                foreach (Job job in new[] { Msg, Eml, Emlx })
                 {
-                    Run(store, job);
-                    Assert.Equal(new[] { Alice + "/Inbox/" + job.Extension }, store.Files(job.Folder));
+                    global_var.backupFormat = job.Format;
+                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(job.Run));
+                    Assert.Equal(new[] { Alice + "/Inbox/" + job.Extension, Alice + "/Inbox/Hello" + job.Extension }, store.Files(job.Folder));
                 }
             }
         }
