@@ -648,19 +648,7 @@ namespace Office365_Backup_and_Restore
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            // Backup takes no query, so the PST is written as Backup writes it, but
-                            // from each collected folder's messages within the date window.
-                            using (PersonalStorage filteredStorage = PersonalStorage.Create(folderFilePath + ".pst", FileFormatVersion.Unicode))
-                            {
-                                foreach (ExchangeFolderInfo collected in fc)
-                                {
-                                    FolderInfo target = filteredStorage.RootFolder.GetSubFolder(collected.DisplayName) ?? filteredStorage.RootFolder.AddSubFolder(collected.DisplayName);
-                                    foreach (ExchangeMessageInfo messageInfo in global_var.client.ListMessages(collected.Uri, query, false))
-                                    {
-                                        target.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(global_var.client.FetchMessage(messageInfo.UniqueUri)));
-                                    }
-                                }
-                            }
+                            BackupByDate(global_var.client, fc, folderFilePath + ".pst", query);
                         }
                         catch (Exception ex)
                         {

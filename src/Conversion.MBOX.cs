@@ -17,6 +17,24 @@ namespace Office365_Backup_and_Restore
     partial class Conversion
     {
         /// <summary>
+        /// Writes pstFile as Backup writes the folders, a PST folder for each by its display name
+        /// (once, though the collection may hold it twice), but with only the messages that query
+        /// keeps: Backup takes no query.
+        /// </summary>
+        private static void BackupByDate(IEWSClient client, ExchangeFolderInfoCollection folders, string pstFile, MailQuery query)
+        {
+            using (Aspose.Email.Storage.Pst.PersonalStorage pst = Aspose.Email.Storage.Pst.PersonalStorage.Create(pstFile, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+            {
+                foreach (ExchangeFolderInfo folder in folders.Distinct())
+                {
+                    Aspose.Email.Storage.Pst.FolderInfo pstFolder = pst.RootFolder.GetSubFolder(folder.DisplayName) ?? pst.RootFolder.AddSubFolder(folder.DisplayName);
+                    foreach (ExchangeMessageInfo messageInfo in client.ListMessages(folder.Uri, query, false))
+                        pstFolder.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(client.FetchMessage(messageInfo.UniqueUri)));
+                }
+            }
+        }
+
+        /// <summary>
         /// Entry point for MBOX backup. Each selected top-level folder and its subtree is exported
         /// to a temporary .pst through the server backup, converted to &lt;folder&gt;.mbox, and the
         /// .pst is deleted.
@@ -68,22 +86,11 @@ namespace Office365_Backup_and_Restore
                                 // folder so that earlier folders are not exported again.
                                 fc = new ExchangeFolderInfoCollection();
                                 MboxBachupSub(client, folderInfo);
-                                // Each collected folder (once, though fc may hold it twice) gets a
-                                // PST folder by its display name, as the server backup makes them,
-                                // holding its messages in the date range. A failed write is shown
-                                // and the folder is skipped, so no missing or left-over .pst is
-                                // converted.
+                                // A failed write is shown and the folder is skipped, so no missing
+                                // or left-over .pst is converted.
                                 try
                                 {
-                                    using (Aspose.Email.Storage.Pst.PersonalStorage datedStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
-                                    {
-                                        foreach (ExchangeFolderInfo collected in fc.Distinct())
-                                        {
-                                            Aspose.Email.Storage.Pst.FolderInfo datedFolder = datedStorage.RootFolder.GetSubFolder(collected.DisplayName) ?? datedStorage.RootFolder.AddSubFolder(collected.DisplayName);
-                                            foreach (ExchangeMessageInfo datedInfo in client.ListMessages(collected.Uri, query, false))
-                                                datedFolder.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(client.FetchMessage(datedInfo.UniqueUri)));
-                                        }
-                                    }
+                                    BackupByDate(client, fc, pstPath + folderInfo.DisplayName + @".pst", query);
                                 }
                                 catch (Exception ex)
                                 {
