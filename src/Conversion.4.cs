@@ -656,12 +656,13 @@ namespace Office365_Backup_and_Restore
                             global_var.fldrCount++;
                             continue;
                         }
-                        MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
-                        PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
-                        MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
-                        personalStorage.Dispose();
-                        File.Delete(folderFilePath + ".pst");
-                        mboxWriter.Dispose();
+                        // The writer and the .pst are disposed also when the conversion throws.
+                        using (MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false))
+                        {
+                            using (PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false))
+                                MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
+                            File.Delete(folderFilePath + ".pst");
+                        }
                         global_var.fldrCount++;
 
                     }
@@ -706,12 +707,13 @@ namespace Office365_Backup_and_Restore
                             global_var.fldrCount++;
                             continue;
                         }
-                        MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false);
-                        PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false);
-                        MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
-                        personalStorage.Dispose();
-                        File.Delete(folderFilePath + ".pst");
-                        mboxWriter.Dispose();
+                        // The writer and the .pst are disposed also when the conversion throws.
+                        using (MboxStorageWriter mboxWriter = new MboxrdStorageWriter(folderFilePath + ".mbox", false))
+                        {
+                            using (PersonalStorage personalStorage = PersonalStorage.FromFile(folderFilePath + ".pst", false))
+                                MailboxConverter.ConvertPersonalStorageToMbox(personalStorage, mboxWriter);
+                            File.Delete(folderFilePath + ".pst");
+                        }
                         global_var.fldrCount++;
 
                     }
