@@ -823,16 +823,14 @@ namespace Office365_Backup_and_Restore
                                 n++;
                                 subject.Clear();
                             }
-
-                            // This is reached only when the message went through without an
-                            // exception. A message that throws somewhere in the try block is
-                            // reported in a message box and does not count toward msgCount.
-                            global_var.msgCount++;
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
+                        // A message that throws somewhere in the try block is reported in a
+                        // message box and still counts toward msgCount.
+                        global_var.msgCount++;
                     }
                     // In merged mode the single PDFs written above are combined into one PDF for
                     // the folder. This happens after the message loop, so a stop request still

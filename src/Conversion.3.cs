@@ -584,14 +584,13 @@ namespace Office365_Backup_and_Restore
                         }
                         newSubject.Clear();
                     }
-                    // Here the count rises only after a successful save, because it sits inside
-                    // the try block. A failed message is reported in a box and not counted.
-                    global_var.msgCount++;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
                 }
+                // A failed message is reported in a box and still counted.
+                global_var.msgCount++;
             }
             // An error while listing or walking subfolders is shown to the user, and the remaining
             // sibling subfolders of this folder are not visited.

@@ -254,13 +254,12 @@ namespace Office365_Backup_and_Restore
                         stringBuilder.Clear();
                     }
 
-                    global_var.msgCount++;
-
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
                 }
+                global_var.msgCount++;
             }
 
             try
@@ -560,13 +559,12 @@ namespace Office365_Backup_and_Restore
                         stringBuilder.Clear();
                     }
 
-                    global_var.msgCount++;
-
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
                 }
+                global_var.msgCount++;
             }
             try
             {

@@ -223,7 +223,7 @@ namespace Office365_Backup_and_Restore
                 }
 
 
-                // Any failure on a single message is reported in a box, msgCount is not
+                // Any failure on a single message is reported in a box, msgCount is still
                 // increased, and the loop goes on with the next one.
                 try
                 {
@@ -792,12 +792,12 @@ namespace Office365_Backup_and_Restore
                         test.Clear();
                     }
 
-                    global_var.msgCount++;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
                 }
+                global_var.msgCount++;
 
             }
 

@@ -142,8 +142,8 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        // A per-message error is shown in a message box, msgCount is not
-                        // advanced for that message and the next message follows.
+                        // A per-message error is shown in a message box, msgCount still
+                        // advances for that message and the next message follows.
                         try
                         {
 
@@ -354,13 +354,13 @@ namespace Office365_Backup_and_Restore
                                 count++;
                                 name.Clear();
                             }
-                            global_var.msgCount++;
 
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
+                        global_var.msgCount++;
                     }
                     // Incremented once per matched folder entry, nested folders included.
                     global_var.fldrCount++;

@@ -81,8 +81,8 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        // A failure in fetching, naming or saving is shown in an error box and
-                        // msgCount is not advanced; the loop goes on with the next message.
+                        // A failure in fetching, naming or saving is shown in an error box,
+                        // msgCount still advances and the loop goes on with the next message.
                         try
                         {
 
@@ -303,13 +303,13 @@ namespace Office365_Backup_and_Restore
                                 count++;
                                 name.Clear();
                             }
-                            global_var.msgCount++;
 
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
+                        global_var.msgCount++;
                     }
                     // This is counted once per matched folder entry, including child folders that
                     // match folderList.

@@ -616,13 +616,13 @@ namespace Office365_Backup_and_Restore
                                 }
                                 stringBuilder.Clear();
                             }
-                            //value will be 1 for 1st message
-                            global_var.msgCount += 1;
                         }//end try
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
+                        //value will be 1 for 1st message, failed or saved
+                        global_var.msgCount += 1;
                     }//end of messages
                     // fldrCount rises once per matching list entry. A name listed twice copies the
                     // folder twice, with numbered file names.
