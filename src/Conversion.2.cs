@@ -852,11 +852,11 @@ namespace Office365_Backup_and_Restore
                             }
 
                             // MergAttch runs only when the folder listed at least one message.
-                            // Afterwards the shared Attachments folder is emptied, so the next
-                            // folder starts with none of this folder's files.
-                            if (collection.Count > 0)
+                            // After a merge the shared Attachments folder is emptied, so the next
+                            // folder starts with none of this folder's files. A failed merge
+                            // leaves them there.
+                            if (collection.Count > 0 && MergAttch(filePath + "\\" + folderInfo.DisplayName, attchPath))
                             {
-                                MergAttch(filePath + "\\" + folderInfo.DisplayName, attchPath);
                                 String[] filePaths = Directory.GetFiles(attchPath);
                                 foreach (String file in filePaths)
                                 {

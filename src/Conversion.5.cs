@@ -804,7 +804,7 @@ namespace Office365_Backup_and_Restore
 
             // In merged mode the per-message PDFs are combined into one file per folder.
             // Attachments are then merged from the Attachments folder, which is emptied
-            // afterwards.
+            // after a successful merge.
             if (global_var.mltplPdf == false)
             {
                 MergPdf(savePath, folderInfo.DisplayName, attachmntPath);
@@ -825,9 +825,8 @@ namespace Office365_Backup_and_Restore
                     // folder PDF actually exists in the parent path.
                     if (messageInfoCollection.Count > 0)
                     {
-                        if (File.Exists(attachmntPath + "\\" + folderInfo.DisplayName + ".pdf") == true)
+                        if (File.Exists(attachmntPath + "\\" + folderInfo.DisplayName + ".pdf") == true && MergAttch(attachmntPath + "\\" + folderInfo.DisplayName, savePath2))
                         {
-                            MergAttch(attachmntPath + "\\" + folderInfo.DisplayName, savePath2);
                             string[] file = Directory.GetFiles(savePath2);
                             foreach (string fileName in file)
                             {

@@ -90,7 +90,8 @@ namespace Office365_Backup_and_Restore
         }
 
         /////Merge attachments into a single pdf /////
-        public static void MergAttch(string savePath, string filePath)
+        // Returns false when the merge failed, so the caller keeps the attachments.
+        public static bool MergAttch(string savePath, string filePath)
         {   
             iTextSharp.text.pdf.PdfReader reader = null;
             try
@@ -158,12 +159,13 @@ namespace Office365_Backup_and_Restore
                 File.WriteAllBytes(savePath + ".pdf", memoryStream.ToArray());
 
                 memoryStream.Close();
-
+                return true;
             }
             catch (Exception ex)
             {
                 if (reader != null) reader.Close();
                 MessageBox.Show(ex.Message);
+                return false;
             }
 
         }
