@@ -341,7 +341,7 @@ namespace Office365_Backup_and_Restore
                     global_var.ttlFlder = folderInfos.Count;
                     // The user's address is passed as the name prefix used by several naming
                     // formats.
-                    Eml_AdminBackupSub(global_var.client, folderInfo, rootFolder, user);
+                    EmlAdminBackupSub(global_var.client, folderInfo, rootFolder, user);
                     global_var.fldrCount++;
                 }
                 global_var.fldrCount = global_var.ttlFlder;
@@ -350,7 +350,7 @@ namespace Office365_Backup_and_Restore
         }
 
         //function eml backup, sub folder included
-        private static void Eml_AdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        private static void EmlAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
         {
             // One builder holds the cleaned subject. It is cleared at the start of each message, so
             // a message that failed or matched no naming branch leaves nothing in the next name.
@@ -606,7 +606,7 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        Eml_AdminBackupSub(client, exchangeFolderInfo, subFolder, itame);
+                        EmlAdminBackupSub(client, exchangeFolderInfo, subFolder, itame);
                     }
                 }
             }

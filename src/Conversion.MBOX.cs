@@ -39,7 +39,7 @@ namespace Office365_Backup_and_Restore
         /// to a temporary .pst through the server backup, converted to &lt;folder&gt;.mbox, and the
         /// .pst is deleted.
         /// </summary>
-        public static void MboxBachup()
+        public static void MboxBackup()
         {
             License license = new License();
             license.SetLicense("Aspose.Email.lic");
@@ -81,11 +81,11 @@ namespace Office365_Backup_and_Restore
                                 global_var.currentFilePath = global_var.userName + "/" + folderInfo.DisplayName.ToString();
                                 global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                                 global_var.currentFlder = folderInfo.DisplayName.ToString();
-                                // fc is filled by MboxBachupSub with this folder and all of its
+                                // fc is filled by MboxBackupSub with this folder and all of its
                                 // descendants, then handed to Backup. It must be new for each
                                 // folder so that earlier folders are not exported again.
                                 fc = new ExchangeFolderInfoCollection();
-                                MboxBachupSub(client, folderInfo);
+                                MboxBackupSub(client, folderInfo);
                                 // A failed write is shown and the folder is skipped, so no missing
                                 // or left-over .pst is converted.
                                 try
@@ -130,7 +130,7 @@ namespace Office365_Backup_and_Restore
                                 global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                                 global_var.currentFlder = folderInfo.DisplayName.ToString();
                                 fc = new ExchangeFolderInfoCollection();
-                                MboxBachupSub(client, folderInfo);
+                                MboxBackupSub(client, folderInfo);
                                 // A failed backup is shown and the folder is skipped, so no
                                 // missing or left-over .pst is converted.
                                 try
@@ -161,7 +161,7 @@ namespace Office365_Backup_and_Restore
         /// <summary>
         /// Collects folderInfo into fc when its name is in folderList, then walks every descendant.
         /// </summary>
-        private static void MboxBachupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
+        private static void MboxBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
         {
             global_var.msgCount = 0;
             foreach (var item in global_var.folderList)
@@ -202,7 +202,7 @@ namespace Office365_Backup_and_Restore
                     global_var.ttlMsgCount = folderInfo.ChildFolderCount;
                     global_var.msgCount++;
                     global_var.fldrCount = folderInfo.ChildFolderCount + 1;
-                    MboxBachupSub(client, exchangeFolderInfo);
+                    MboxBackupSub(client, exchangeFolderInfo);
                 }
             }
             catch (Exception ex)

@@ -101,7 +101,7 @@ namespace Office365_Backup_and_Restore
                 }
                 else if (global_var.backupFormat == "MBOX")
                 {
-                    if (admin) Conversion.MboxAdminBackup(); else Conversion.MboxBachup();
+                    if (admin) Conversion.MboxAdminBackup(); else Conversion.MboxBackup();
                 }
                 else if (global_var.backupFormat == "PDF")
                 {

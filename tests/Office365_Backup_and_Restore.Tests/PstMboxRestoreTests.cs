@@ -124,7 +124,7 @@ namespace Office365_Backup_and_Restore.Tests
             }
         }
 
-        // ---- MBOX backup: MboxBachup, MboxAdminBackup ----
+        // ---- MBOX backup: MboxBackup, MboxAdminBackup ----
 
         [Fact]
         public void MboxBackupWritesOneMboxPerTopFolderWithItsSelectedSubFolders()
@@ -136,7 +136,7 @@ namespace Office365_Backup_and_Restore.Tests
                 store.Message(Alice, "Inbox/Old", "Not selected", Day);
                 store.Message(Alice, "Sent Items", "Sent", Day);
                 CheckFolders(Alice, "Inbox", "Inbox\\Projects", "Sent Items");
-                TestStore.Run(Conversion.MboxBachup);
+                TestStore.Run(Conversion.MboxBackup);
                 Assert.Equal(new[] { "Inbox.mbox", "Sent Items.mbox" }, store.Files("Backup/MBOX/" + Alice));
                 string inbox = File.ReadAllText(Path.Combine(store.Root, "out/Backup/MBOX", Alice, "Inbox.mbox"));
                 Assert.Equal(2, inbox.Split('\n').Count(l => l.StartsWith("From carol@contoso.example ")));
@@ -159,7 +159,7 @@ namespace Office365_Backup_and_Restore.Tests
                 global_var.chkDate = true;
                 global_var.frmDate = Day;
                 global_var.toDate = Day.AddDays(1);
-                TestStore.Run(Conversion.MboxBachup);
+                TestStore.Run(Conversion.MboxBackup);
                 Assert.Equal(new[] { "First", "Last" }, MboxSubjects(store, Alice, "Inbox"));
             }
         }
@@ -179,7 +179,7 @@ namespace Office365_Backup_and_Restore.Tests
                 foreach (bool dates in new[] { false, true })
                 {
                     global_var.chkDate = dates;
-                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.MboxBachup));
+                    Assert.Equal(new[] { "", "Office 365 Backup & Restore" }, TestStore.Run(Conversion.MboxBackup));
                     Assert.Equal(new[] { "Hello" }, MboxSubjects(store, Alice, "Inbox"));
                     File.Delete(Path.Combine(store.Root, "out/Backup/MBOX", Alice, "Inbox.mbox"));
                 }
