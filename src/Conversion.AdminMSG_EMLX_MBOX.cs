@@ -641,12 +641,12 @@ namespace Office365_Backup_and_Restore
                         global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
                         global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                         global_var.currentFlder = folderInfo.DisplayName.ToString();
-                        fc = new ExchangeFolderInfoCollection();
+                        backupFolders = new ExchangeFolderInfoCollection();
                         MboxAdminBackupSub(global_var.client, folderInfo);
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            BackupByDate(global_var.client, fc, folderFilePath + ".pst", query);
+                            BackupByDate(global_var.client, backupFolders, folderFilePath + ".pst", query);
                         }
                         catch (Exception ex)
                         {
@@ -692,12 +692,12 @@ namespace Office365_Backup_and_Restore
                         global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
                         global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                         global_var.currentFlder = folderInfo.DisplayName.ToString();
-                        fc = new ExchangeFolderInfoCollection();
+                        backupFolders = new ExchangeFolderInfoCollection();
                         MboxAdminBackupSub(global_var.client, folderInfo);
                         string folderFilePath = savePathBack + FolderFileName(folderInfo.DisplayName);
                         try
                         {
-                            global_var.client.Backup(fc, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                            global_var.client.Backup(backupFolders, folderFilePath + ".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
                         }
                         catch (Exception ex)
                         {
@@ -733,7 +733,7 @@ namespace Office365_Backup_and_Restore
             }
             try
             {
-                fc.Add(folderInfo);
+                backupFolders.Add(folderInfo);
                 ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
 
                 foreach (ExchangeFolderInfo info in subFolders)

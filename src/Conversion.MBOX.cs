@@ -81,16 +81,16 @@ namespace Office365_Backup_and_Restore
                                 global_var.currentFilePath = global_var.userName + "/" + folderInfo.DisplayName.ToString();
                                 global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                                 global_var.currentFlder = folderInfo.DisplayName.ToString();
-                                // fc is filled by MboxBackupSub with this folder and all of its
+                                // backupFolders is filled by MboxBackupSub with this folder and all of its
                                 // descendants, then handed to Backup. It must be new for each
                                 // folder so that earlier folders are not exported again.
-                                fc = new ExchangeFolderInfoCollection();
+                                backupFolders = new ExchangeFolderInfoCollection();
                                 MboxBackupSub(client, folderInfo);
                                 // A failed write is shown and the folder is skipped, so no missing
                                 // or left-over .pst is converted.
                                 try
                                 {
-                                    BackupByDate(client, fc, pstPath + folderInfo.DisplayName + @".pst", query);
+                                    BackupByDate(client, backupFolders, pstPath + folderInfo.DisplayName + @".pst", query);
                                 }
                                 catch (Exception ex)
                                 {
@@ -129,13 +129,13 @@ namespace Office365_Backup_and_Restore
                                 global_var.currentFilePath = global_var.userName + "/" + folderInfo.DisplayName.ToString();
                                 global_var.currentSavePath = global_var.outputPath + global_var.outputName + "\\MBOX\\" + folderInfo.DisplayName.ToString();
                                 global_var.currentFlder = folderInfo.DisplayName.ToString();
-                                fc = new ExchangeFolderInfoCollection();
+                                backupFolders = new ExchangeFolderInfoCollection();
                                 MboxBackupSub(client, folderInfo);
                                 // A failed backup is shown and the folder is skipped, so no
                                 // missing or left-over .pst is converted.
                                 try
                                 {
-                                    client.Backup(fc, pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
+                                    client.Backup(backupFolders, pstPath + folderInfo.DisplayName + @".pst", Aspose.Email.Storage.Pst.BackupOptions.None);
 
                                 }
                                 catch (Exception ex)
@@ -159,7 +159,7 @@ namespace Office365_Backup_and_Restore
             MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
         /// <summary>
-        /// Collects folderInfo into fc when its name is in folderList, then walks every descendant.
+        /// Collects folderInfo into backupFolders when its name is in folderList, then walks every descendant.
         /// </summary>
         private static void MboxBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
         {
@@ -178,7 +178,7 @@ namespace Office365_Backup_and_Restore
                 {
                     // Added once per matching entry in folderList, so duplicates add the folder
                     // more than once.
-                    fc.Add(folderInfo);
+                    backupFolders.Add(folderInfo);
                 }
             }
             try

@@ -230,7 +230,7 @@ namespace Office365_Backup_and_Restore
             IEWSClient client = EWSClient.GetEWSClient(ewsUrl, credentials);
             
             // set destination draft folder URI as default target
-            str = client.MailboxInfo.DraftsUri;
+            targetFolderUri = client.MailboxInfo.DraftsUri;
 
             // The PST root folder usually has an empty display name, so it is shown and matched as
             // "ROOT".
@@ -275,7 +275,7 @@ namespace Office365_Backup_and_Restore
                 {
                     if (displayName == exchSubFldr.DisplayName)
                     {
-                        str = exchSubFldr.Uri;
+                        targetFolderUri = exchSubFldr.Uri;
                         folderFound = true;
                         break;
                     }
@@ -328,7 +328,7 @@ namespace Office365_Backup_and_Restore
                     {
 
                         // add message to folder in Exchange user account
-                        client.AppendMessage(str, message_extract, true);
+                        client.AppendMessage(targetFolderUri, message_extract, true);
                     }
                     else if (global_var.rstrContct)
                     {
@@ -396,7 +396,7 @@ namespace Office365_Backup_and_Restore
                 {
                     // There is no break here, so if several nested folders share the display name,
                     // the deepest one visited last becomes the target.
-                    str = subSubFolder.Uri;
+                    targetFolderUri = subSubFolder.Uri;
                     
                 }
          
@@ -470,7 +470,7 @@ namespace Office365_Backup_and_Restore
                         // folder name further down, not from the folder class.
                         if (folder.DisplayName == exchFldr.DisplayName)
                         {
-                            str = exchFldr.Uri;
+                            targetFolderUri = exchFldr.Uri;
                             
                             var queryBuilder = new PersonalStorageQueryBuilder();
                             queryBuilder.InternalDate.Before(global_var.toDate);
@@ -506,7 +506,7 @@ namespace Office365_Backup_and_Restore
                                         if (global_var.rstrCaldr)
                                         {
                                             var mapiMessage = (MapiCalendar)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                            global_var.client.CreateAppointment(str, mapiMessage);
+                                            global_var.client.CreateAppointment(targetFolderUri, mapiMessage);
                                         }
                                     }
                                     else if (folder.DisplayName.Contains("Contact"))
@@ -515,7 +515,7 @@ namespace Office365_Backup_and_Restore
                                         {
                                             var src = pst.ExtractMessage(mail_message);
                                             var mapiContact = (MapiContact)src.ToMapiMessageItem();
-                                            global_var.client.CreateContact(str, mapiContact);
+                                            global_var.client.CreateContact(targetFolderUri, mapiContact);
                                         }
                                     }
                                     else if (folder.DisplayName == "Tasks")
@@ -523,7 +523,7 @@ namespace Office365_Backup_and_Restore
                                         if (global_var.rstrTask)
                                         {
                                             var mapiMessage = (MapiTask)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                            global_var.client.CreateTask(str, mapiMessage);
+                                            global_var.client.CreateTask(targetFolderUri, mapiMessage);
                                         }
                                     }
                                     else if (folder.DisplayName == "Journal")
@@ -542,7 +542,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         if (global_var.rstrMail)
                                         {
-                                            global_var.client.AppendMessage(str, message_extract, true);
+                                            global_var.client.AppendMessage(targetFolderUri, message_extract, true);
                                         }
 
                                     }
@@ -603,7 +603,7 @@ namespace Office365_Backup_and_Restore
                     if (global_var.stop) break;
                     if (subFolder.DisplayName == exchSubFldr.DisplayName)
                     {
-                        str = exchSubFldr.Uri;
+                        targetFolderUri = exchSubFldr.Uri;
 
                         var queryBuilder = new PersonalStorageQueryBuilder();
                         queryBuilder.InternalDate.Before(global_var.toDate);
@@ -636,7 +636,7 @@ namespace Office365_Backup_and_Restore
                                     if (global_var.rstrCaldr)
                                     {
                                         var mapiMessage = (MapiCalendar)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                        global_var.client.CreateAppointment(str, mapiMessage);
+                                        global_var.client.CreateAppointment(targetFolderUri, mapiMessage);
                                     }
                                 }
                                 else if (subFolder.DisplayName.Contains("Contact"))
@@ -645,7 +645,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         var src = pst.ExtractMessage(mail_message);
                                         var mapiContact = (MapiContact)src.ToMapiMessageItem();
-                                        global_var.client.CreateContact(str, mapiContact);
+                                        global_var.client.CreateContact(targetFolderUri, mapiContact);
                                     }
                                 }
                                 else if (subFolder.DisplayName == "Tasks")
@@ -653,7 +653,7 @@ namespace Office365_Backup_and_Restore
                                     if (global_var.rstrTask)
                                     {
                                         var mapiMessage = (MapiTask)pst.ExtractMessage(mail_message).ToMapiMessageItem();
-                                        global_var.client.CreateTask(str, mapiMessage);
+                                        global_var.client.CreateTask(targetFolderUri, mapiMessage);
                                     }
                                 }
                                 else if (subFolder.DisplayName == "Journal")
@@ -672,7 +672,7 @@ namespace Office365_Backup_and_Restore
                                 {   
                                     if (global_var.rstrMail)
                                     {
-                                        global_var.client.AppendMessage(str, message_extract, true);
+                                        global_var.client.AppendMessage(targetFolderUri, message_extract, true);
                                     }
                                 }
                             }
@@ -716,7 +716,7 @@ namespace Office365_Backup_and_Restore
             }
         }
 
-        static ExchangeFolderInfoCollection fc = null;
+        static ExchangeFolderInfoCollection backupFolders = null;
 
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace Office365_Backup_and_Restore
         /// folder matched last. Every restore path writes it, so it holds only while one restore
         /// runs at a time.
         /// </summary>
-        static string str = null;
+        static string targetFolderUri = null;
 
     }
 
