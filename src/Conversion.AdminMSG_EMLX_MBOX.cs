@@ -34,7 +34,7 @@ namespace Office365_Backup_and_Restore
             return result;
         }
 
-        static private void MsgAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        static private void MsgAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string userName)
         {
             StringBuilder stringBuilder = new StringBuilder();
             string folderPath = rootFolder + "\\" + FolderFileName(folderInfo.DisplayName);
@@ -273,7 +273,7 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        MsgAdminBackupSub(client, info, folderPath, itame);
+                        MsgAdminBackupSub(client, info, folderPath, userName);
                     }
                 }
             }
@@ -339,7 +339,7 @@ namespace Office365_Backup_and_Restore
             MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        static private void EmlxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        static private void EmlxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string userName)
         {
             StringBuilder stringBuilder = new StringBuilder();
             string folderPath = rootFolder + "\\" + FolderFileName(folderInfo.DisplayName);
@@ -577,7 +577,7 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        EmlxAdminBackupSub(client, info, folderPath, itame);
+                        EmlxAdminBackupSub(client, info, folderPath, userName);
                     }
                 }
             }

@@ -135,10 +135,10 @@ namespace Office365_Backup_and_Restore
 
         /// <summary>
         /// Backs up one folder and then recurses into its children. rootFolder is the path of the
-        /// parent relative to savePath. itame is the user name, whose folder holds the user's
+        /// parent relative to savePath. The folder named userName holds the user's
         /// Attachments folder.
         /// </summary>
-        private static void PdfAdminBackupSub(Aspose.Email.Clients.Exchange.WebService.IEWSClient client, Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        private static void PdfAdminBackupSub(Aspose.Email.Clients.Exchange.WebService.IEWSClient client, Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo, string rootFolder, string userName)
         {
 
             StringBuilder test = new StringBuilder();
@@ -160,8 +160,8 @@ namespace Office365_Backup_and_Restore
 
             // Attachments from all folders of a user share this one folder, so equal attachment
             // names from different messages end up as the same file.
-            System.IO.Directory.CreateDirectory(global_var.savePath + itame  + "\\" + "Attachments");
-            string savePath2 = global_var.savePath  + itame  + "\\" + "Attachments" + "\\";
+            System.IO.Directory.CreateDirectory(global_var.savePath + userName  + "\\" + "Attachments");
+            string savePath2 = global_var.savePath  + userName  + "\\" + "Attachments" + "\\";
 
 
             System.IO.Directory.CreateDirectory(Path.GetTempPath() + "PDF_Attachments\\");
@@ -852,7 +852,7 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        PdfAdminBackupSub(client, child_folderInfo, folderPath, itame);
+                        PdfAdminBackupSub(client, child_folderInfo, folderPath, userName);
                     }
                 }
             }

@@ -350,7 +350,7 @@ namespace Office365_Backup_and_Restore
         }
 
         //function eml backup, sub folder included
-        private static void EmlAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string itame)
+        private static void EmlAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo, string rootFolder, string userName)
         {
             // One builder holds the cleaned subject. It is cleared at the start of each message, so
             // a message that failed or matched no naming branch leaves nothing in the next name.
@@ -606,7 +606,7 @@ namespace Office365_Backup_and_Restore
                         {
                             break;
                         }
-                        EmlAdminBackupSub(client, exchangeFolderInfo, subFolder, itame);
+                        EmlAdminBackupSub(client, exchangeFolderInfo, subFolder, userName);
                     }
                 }
             }

@@ -212,7 +212,7 @@ namespace Office365_Backup_and_Restore
             global_var.fldrCount = global_var.ttlFlder;
             MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
-        private static void PstBackupSub(FolderInfo inboxfolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client, string current_path1)
+        private static void PstBackupSub(FolderInfo inboxfolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client, string parent_path)
         {
             ExchangeFolderInfoCollection collection3 = client.ListSubFolders(folderInfo.Uri);
             FolderInfo folder0;
@@ -220,7 +220,7 @@ namespace Office365_Backup_and_Restore
             foreach (ExchangeFolderInfo folder in collection3)//foldername as display name
             {
                 if (global_var.stop) break;
-                string current_path = current_path1 + "\\" + folder.DisplayName;
+                string current_path = parent_path + "\\" + folder.DisplayName;
                 foreach (String pst in global_var.pstPaths)
                 {
                     // Only subfolders whose full "user\...\Name" path is listed are copied, and
@@ -288,7 +288,7 @@ namespace Office365_Backup_and_Restore
                             PstBackupSub(inboxfolder, folder, personalStorage, client, current_path);
                         }//end child folders
 
-                        current_path = current_path1;
+                        current_path = parent_path;
                         global_var.fldrCount += 1;
                         //progressbar + 1
                     }
