@@ -51,7 +51,7 @@ namespace Office365_Backup_and_Restore
                 PersonalStorage personalStorage = PersonalStorage.Create(global_var.savePath + user + ".pst", FileFormatVersion.Unicode);
                 //Get Mailbox Info
                 ExchangeMailboxInfo mailboxInfo = null;
-                FolderInfo inboxfolder = null;
+                FolderInfo pstFolder = null;
 
                 mailboxInfo = global_var.client.GetMailboxInfo(user);
                 ExchangeFolderInfoCollection fldrs = global_var.client.ListSubFolders(mailboxInfo.RootUri);
@@ -87,20 +87,20 @@ namespace Office365_Backup_and_Restore
                     }
                     global_var.msgCount = 0;
                     //Get Folder
-                    inboxfolder = personalStorage.RootFolder.GetSubFolder(exchangeFolderInfo.DisplayName);
+                    pstFolder = personalStorage.RootFolder.GetSubFolder(exchangeFolderInfo.DisplayName);
                     // A folder already present in the PST under the same display name is reused,
                     // so its messages are added to it rather than creating a duplicate folder.
-                    if (inboxfolder == null)
+                    if (pstFolder == null)
                     {
                         global_var.currentFlder = exchangeFolderInfo.DisplayName;
-                        inboxfolder = personalStorage.RootFolder.AddSubFolder(exchangeFolderInfo.DisplayName);
+                        pstFolder = personalStorage.RootFolder.AddSubFolder(exchangeFolderInfo.DisplayName);
                     }
-                    global_var.currentFilePath = global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
-                    global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
+                    global_var.currentFilePath = global_var.userId + @"\" + pstFolder.RetrieveFullPath();
+                    global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + pstFolder.RetrieveFullPath();
                     Application.DoEvents();
 
                     //List All Message
-                    ExchangeMessageInfoCollection fileMsgInfoCollection = null;
+                    ExchangeMessageInfoCollection messageInfoCollection = null;
                     if (global_var.chkDate == true)
                     {
                         //Use Query Builder to Filter Messages based on Internal Date
@@ -110,16 +110,16 @@ namespace Office365_Backup_and_Restore
                         builder.InternalDate.Before(global_var.toDate);
                         builder.InternalDate.Since(global_var.frmDate);
                         MailQuery query = builder.GetQuery();
-                        fileMsgInfoCollection = global_var.client.ListMessages(exchangeFolderInfo.Uri, query, false);
+                        messageInfoCollection = global_var.client.ListMessages(exchangeFolderInfo.Uri, query, false);
                     }
                     else
                     {
-                        fileMsgInfoCollection = global_var.client.ListMessages(exchangeFolderInfo.Uri);
+                        messageInfoCollection = global_var.client.ListMessages(exchangeFolderInfo.Uri);
                     }
                     // ttlMsgCount and msgCount describe only the folder being copied now. A
                     // subfolder overwrites them when it starts.
-                    global_var.ttlMsgCount = fileMsgInfoCollection.Count;
-                    foreach (ExchangeMessageInfo mgInfo in fileMsgInfoCollection)
+                    global_var.ttlMsgCount = messageInfoCollection.Count;
+                    foreach (ExchangeMessageInfo messageInfo in messageInfoCollection)
                     {
                         if (global_var.stop == true)
                         {
@@ -137,9 +137,9 @@ namespace Office365_Backup_and_Restore
                         try
                         {
                             //Get Message
-                            MailMessage fileMsg = global_var.client.FetchMessage(mgInfo.UniqueUri);
+                            MailMessage message = global_var.client.FetchMessage(messageInfo.UniqueUri);
                             //Add message to personal folder
-                            inboxfolder.AddMessage(MapiMessage.FromMailMessage(fileMsg));
+                            pstFolder.AddMessage(MapiMessage.FromMailMessage(message));
 
                         }
                         catch (Exception ex)
@@ -151,7 +151,7 @@ namespace Office365_Backup_and_Restore
                     //Recursive search for subfolder
                     if (exchangeFolderInfo.ChildFolderCount > 0)
                     {
-                        PstAdminBackupSub(inboxfolder, exchangeFolderInfo, personalStorage, global_var.client);
+                        PstAdminBackupSub(pstFolder, exchangeFolderInfo, personalStorage, global_var.client);
                     }
                     global_var.fldrCount++;
                 }
@@ -166,8 +166,8 @@ namespace Office365_Backup_and_Restore
                     long chunksize = 0;
 
                     //Get Pst file size to split
-                    FileInfo fi = new FileInfo(global_var.savePath + user + ".pst");
-                    long fileSize = Convert.ToInt64(fi.Length);
+                    FileInfo finfo = new FileInfo(global_var.savePath + user + ".pst");
+                    long fileSize = finfo.Length;
 
                     //Calculate split sizes in bytes
                     if (global_var.splitSize.Contains("MB"))
@@ -201,37 +201,37 @@ namespace Office365_Backup_and_Restore
         }
 
         //function included backup sub folder for pst
-        private static void PstAdminBackupSub(FolderInfo inboxfolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client)
+        private static void PstAdminBackupSub(FolderInfo pstFolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client)
         {
-            // Mirrors one Exchange folder's subtree into the PST below inboxfolder. The tree is
+            // Mirrors one Exchange folder's subtree into the PST below pstFolder. The tree is
             // walked depth first, and folders are matched by display name.
             ExchangeFolderInfoCollection fldrs = client.ListSubFolders(folderInfo.Uri);
-            // fi keeps the parent PST folder fixed, while inboxfolder is reassigned to each child
+            // parentFolder keeps the parent PST folder fixed, while pstFolder is reassigned to each child
             // in turn.
-            FolderInfo fi = inboxfolder;
-            foreach (ExchangeFolderInfo fldf in fldrs)
+            FolderInfo parentFolder = pstFolder;
+            foreach (ExchangeFolderInfo folder in fldrs)
             {
                 global_var.msgCount = 0;
                 if (global_var.stop == true)
                 {
                     break;
                 }
-                FolderInfo fcheck = fi.GetSubFolder(fldf.DisplayName);
-                if (fcheck == null)
+                FolderInfo existingFolder = parentFolder.GetSubFolder(folder.DisplayName);
+                if (existingFolder == null)
                 {
-                    inboxfolder = fi.AddSubFolder(fldf.DisplayName);
+                    pstFolder = parentFolder.AddSubFolder(folder.DisplayName);
                 }
                 else
                 {
-                    inboxfolder = fi.GetSubFolder(fldf.DisplayName);
+                    pstFolder = parentFolder.GetSubFolder(folder.DisplayName);
                 }
-                global_var.currentFilePath = global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
-                global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + inboxfolder.RetrieveFullPath();
+                global_var.currentFilePath = global_var.userId + @"\" + pstFolder.RetrieveFullPath();
+                global_var.currentSavePath = global_var.savePath + global_var.userId + @"\" + pstFolder.RetrieveFullPath();
                 Application.DoEvents();
 
 
                 //List Files
-                ExchangeMessageInfoCollection fileMsgInfoCollection = null;
+                ExchangeMessageInfoCollection messageInfoCollection = null;
                 if (global_var.chkDate == true)
                 {
                     //Use Query Builder to Filter Messages based on Internal Date
@@ -239,15 +239,15 @@ namespace Office365_Backup_and_Restore
                     builder.InternalDate.Before(global_var.toDate);
                     builder.InternalDate.Since(global_var.frmDate);
                     MailQuery query = builder.GetQuery();
-                    fileMsgInfoCollection = client.ListMessages(fldf.Uri, query, false);
+                    messageInfoCollection = client.ListMessages(folder.Uri, query, false);
                 }
                 else
                 {
-                    fileMsgInfoCollection = client.ListMessages(fldf.Uri);
+                    messageInfoCollection = client.ListMessages(folder.Uri);
                 }
 
-                global_var.ttlMsgCount = fileMsgInfoCollection.Count;
-                foreach (ExchangeMessageInfo mgInfo in fileMsgInfoCollection)
+                global_var.ttlMsgCount = messageInfoCollection.Count;
+                foreach (ExchangeMessageInfo messageInfo in messageInfoCollection)
                 {
                     if (global_var.stop == true)
                     {
@@ -260,10 +260,10 @@ namespace Office365_Backup_and_Restore
                     try
                     {
                         //Get Message
-                        MailMessage fileMsg = client.FetchMessage(mgInfo.UniqueUri);
+                        MailMessage message = client.FetchMessage(messageInfo.UniqueUri);
 
                         //Add message to personal folder
-                        inboxfolder.AddMessage(MapiMessage.FromMailMessage(fileMsg));
+                        pstFolder.AddMessage(MapiMessage.FromMailMessage(message));
 
                     }
                     catch (Exception ex)
@@ -273,9 +273,9 @@ namespace Office365_Backup_and_Restore
                     global_var.msgCount++;
                 }
                 //Recursive search for subfolder
-                if (fldf.ChildFolderCount > 0)
+                if (folder.ChildFolderCount > 0)
                 {
-                    PstAdminBackupSub(inboxfolder, fldf, personalStorage, client);
+                    PstAdminBackupSub(pstFolder, folder, personalStorage, client);
                 }
                 Application.DoEvents();
             }
@@ -361,28 +361,28 @@ namespace Office365_Backup_and_Restore
             System.IO.Directory.CreateDirectory(global_var.savePath + subFolder);
             string savePath = global_var.savePath + subFolder + @"\";
             //Fetch Messages
-            ExchangeMessageInfoCollection fileMsgInfoCollection = null;
+            ExchangeMessageInfoCollection messageInfoCollection = null;
             if (global_var.chkDate == true)
             {
                 Aspose.Email.Clients.Exchange.ExchangeQueryBuilder search = new Aspose.Email.Clients.Exchange.ExchangeQueryBuilder();
                 search.InternalDate.Before(global_var.toDate);
                 search.InternalDate.Since(global_var.frmDate);
 
-                Aspose.Email.Tools.Search.MailQuery query1 = search.GetQuery();
-                fileMsgInfoCollection = client.ListMessages(folderInfo.Uri, query1, false);
+                Aspose.Email.Tools.Search.MailQuery query = search.GetQuery();
+                messageInfoCollection = client.ListMessages(folderInfo.Uri, query, false);
             }
             else
             {
-                fileMsgInfoCollection = client.ListMessages(folderInfo.Uri);
+                messageInfoCollection = client.ListMessages(folderInfo.Uri);
             }
             global_var.currentFilePath = subFolder;
             global_var.currentSavePath = savePath;
             global_var.currentFlder = folderInfo.DisplayName.ToString();
             // Progress counters are per folder. A recursive call for a subfolder overwrites them.
-            global_var.ttlMsgCount = fileMsgInfoCollection.Count();
+            global_var.ttlMsgCount = messageInfoCollection.Count();
             global_var.msgCount = 0;
             //export eml
-            foreach (ExchangeMessageInfo mgInfo in fileMsgInfoCollection)
+            foreach (ExchangeMessageInfo messageInfo in messageInfoCollection)
             {
                 // Pause is checked before stop here, in the opposite order to the PST loop. A stop
                 // pressed while paused therefore takes effect on the first pass after resuming.
@@ -398,7 +398,7 @@ namespace Office365_Backup_and_Restore
                 {
                     //Clean Subject
                     newSubject.Clear();
-                    string cSubject = mgInfo.Subject ?? "";
+                    string cSubject = messageInfo.Subject ?? "";
                     // Keeps only ASCII letters, digits, '.', '_', ' ' and '-', so the subject is
                     // usable as a file name. For example, "Re: Q3/Plan?" becomes "Re Q3Plan". A
                     // subject made entirely of other characters leaves an empty name.
@@ -414,19 +414,19 @@ namespace Office365_Backup_and_Restore
 
                     if (global_var.nameFormat == "Subject")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         // Name collisions get a numeric suffix. If "Report.eml" exists, the next
                         // file is "Report(1).eml", then "Report(2).eml", and so on, taking the
                         // first free number.
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newSubject.ToString() + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -436,20 +436,20 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         // With the invariant culture '/' stays '/', and is then replaced by '-'.
                         // Day 5 of month 3 gives "05-03-" followed by the four-digit year.
                         string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -459,18 +459,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -480,18 +480,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -501,18 +501,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -522,18 +522,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -544,18 +544,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
@@ -565,18 +565,18 @@ namespace Office365_Backup_and_Restore
                     }
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                     {
-                        Aspose.Email.MailMessage msg = client.FetchMessage(mgInfo.UniqueUri);
+                        Aspose.Email.MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);
                         string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
-                        int checkfile = 0;
+                        int counter = 0;
                         if (File.Exists(savePath + newdate + "-" + newSubject.ToString() + ".eml"))
                         {
-                            checkfile = 1;
-                            while (File.Exists(savePath + newdate + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml"))
+                            counter = 1;
+                            while (File.Exists(savePath + newdate + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
-                                checkfile++;
+                                counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + newSubject.ToString() + "(" + checkfile.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {

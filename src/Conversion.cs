@@ -40,15 +40,15 @@ namespace Office365_Backup_and_Restore
             global_var.ttlFlder = global_var.pstPaths.Count;
             global_var.fldrCount = 0;
 
-            FolderInfo folder1 = null;
+            FolderInfo pstFolder = null;
 
             
             Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PST\\");
-            string savepath1 = global_var.outputPath + global_var.outputName + "\\PST\\";
-            global_var.savePath = savepath1;
+            string savepath = global_var.outputPath + global_var.outputName + "\\PST\\";
+            global_var.savePath = savepath;
             // One Unicode PST is created per run, named after the account, in the PST subfolder of
             // the output location.
-            PersonalStorage personalStorage = PersonalStorage.Create(savepath1 + global_var.userName + ".pst", FileFormatVersion.Unicode);
+            PersonalStorage personalStorage = PersonalStorage.Create(savepath + global_var.userName + ".pst", FileFormatVersion.Unicode);
 
             foreach (string pst in global_var.pstPaths)
             {
@@ -56,7 +56,7 @@ namespace Office365_Backup_and_Restore
                     break;
                 // Only entries containing a backslash are processed. Two segments ("user\Folder")
                 // select or create a top-level PST folder. Deeper entries are copied by
-                // PstBackupSub under their parent; here they only show folder1 from an earlier
+                // PstBackupSub under their parent; here they only show pstFolder from an earlier
                 // entry, if any.
                 if (pst.Contains("\\"))
                 {
@@ -66,18 +66,18 @@ namespace Office365_Backup_and_Restore
                     {
                         // An existing PST folder is reused, so a name listed twice does not create
                         // a duplicate folder.
-                        folder1 = personalStorage.RootFolder.GetSubFolder(p[1]);
+                        pstFolder = personalStorage.RootFolder.GetSubFolder(p[1]);
 
-                        if (folder1 == null)
+                        if (pstFolder == null)
                         {
                             global_var.currentFlder = p[1];
-                            folder1 = personalStorage.RootFolder.AddSubFolder(p[1]);
+                            pstFolder = personalStorage.RootFolder.AddSubFolder(p[1]);
                         }
 
                     }
                     
-                    global_var.currentFilePath = global_var.userName + "\\" + folder1?.RetrieveFullPath();
-                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + folder1?.RetrieveFullPath();
+                    global_var.currentFilePath = global_var.userName + "\\" + pstFolder?.RetrieveFullPath();
+                    global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + pstFolder?.RetrieveFullPath();
                     // Lets the form redraw and handle Stop or Pause clicks between folders.
                     Application.DoEvents();
                     //Read every folder in a mailbox, back up subfolders based on backup folder list.
@@ -107,31 +107,31 @@ namespace Office365_Backup_and_Restore
                         {
                             // Only a two-segment entry names a folder at the mailbox root.
                             if (count == 2 && p[p.Length - 1] == folderInfo.DisplayName) {
-                                ExchangeMessageInfoCollection collection2 = null;
+                                ExchangeMessageInfoCollection messages = null;
 
                                 //Check if get backup by date range
                                 if (global_var.chkDate)
                                 {
-                                    ExchangeQueryBuilder eQueB1 = new ExchangeQueryBuilder();
+                                    ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
                                     // The date window is InternalDate from frmDate up to but not
                                     // including toDate.
-                                    eQueB1.InternalDate.Before(global_var.toDate);
-                                    eQueB1.InternalDate.Since(global_var.frmDate);
-                                    MailQuery mQue = eQueB1.GetQuery();
+                                    queryBuilder.InternalDate.Before(global_var.toDate);
+                                    queryBuilder.InternalDate.Since(global_var.frmDate);
+                                    MailQuery query = queryBuilder.GetQuery();
                                     // The false argument is passed through to ListMessages
                                     // together with the query.
-                                    collection2 = ewsClient.ListMessages(folderInfo.Uri, mQue,false);
+                                    messages = ewsClient.ListMessages(folderInfo.Uri, query,false);
                                 }
                                 else
                                 {
-                                    collection2 = ewsClient.ListMessages(folderInfo.Uri);
+                                    messages = ewsClient.ListMessages(folderInfo.Uri);
                                 }
 
-                                global_var.ttlMsgCount = collection2.Count;
+                                global_var.ttlMsgCount = messages.Count;
                                 global_var.msgCount = 0;
 
                                 //get messages into outlook storage
-                                foreach (ExchangeMessageInfo messageInfo in collection2)
+                                foreach (ExchangeMessageInfo messageInfo in messages)
                                 {
                                     if (global_var.stop) break;
                                     // Pausing waits here until Resume or Stop, clicked on
@@ -144,7 +144,7 @@ namespace Office365_Backup_and_Restore
                                     try
                                     {
                                         MailMessage msg = ewsClient.FetchMessage(messageInfo.UniqueUri);
-                                        folder1.AddMessage(MapiMessage.FromMailMessage(msg));
+                                        pstFolder.AddMessage(MapiMessage.FromMailMessage(msg));
                                     }
                                     catch (Exception ex) { MessageBox.Show(ex.Message); }
                                     global_var.msgCount += 1;
@@ -156,7 +156,7 @@ namespace Office365_Backup_and_Restore
                                     // pstPaths entries, or PstBackupSub will find no match for the
                                     // child folders.
                                     string current_path = global_var.userName + "\\" + folderInfo.DisplayName;
-                                    PstBackupSub(folder1, folderInfo, personalStorage, ewsClient, current_path);
+                                    PstBackupSub(pstFolder, folderInfo, personalStorage, ewsClient, current_path);
                                 }//end child folders            
 
                                 global_var.fldrCount += 1;
@@ -176,7 +176,7 @@ namespace Office365_Backup_and_Restore
             if (global_var.split)
             {
                 long splitsize = 0;
-                FileInfo finfo = new FileInfo(savepath1 + global_var.userName + ".pst");
+                FileInfo finfo = new FileInfo(savepath + global_var.userName + ".pst");
                 long length = finfo.Length;
                 if (global_var.splitSize.Contains("MB"))
                 {
@@ -194,16 +194,16 @@ namespace Office365_Backup_and_Restore
                 }
                 if (length >= splitsize)
                 {
-                    string path = savepath1 + global_var.userName + ".pst";
+                    string path = savepath + global_var.userName + ".pst";
                     using (PersonalStorage pstStorage = PersonalStorage.FromFile(path))
                     {
                         // SplitInto writes the parts into the same PST directory as the source
                         // file.
-                        pstStorage.SplitInto(splitsize, savepath1);
+                        pstStorage.SplitInto(splitsize, savepath);
                     }
                     // The single file is removed only after the split parts have been written;
                     // below the threshold it is kept as is.
-                    File.Delete(savepath1 + global_var.userName + ".pst");
+                    File.Delete(savepath + global_var.userName + ".pst");
                 }//Size of current file become bigger than select value
             }
 
@@ -212,12 +212,12 @@ namespace Office365_Backup_and_Restore
             global_var.fldrCount = global_var.ttlFlder;
             MessageBox.Show("Backup process is compeleted", "Office 365 Backup & Restore", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
-        private static void PstBackupSub(FolderInfo inboxfolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client, string parent_path)
+        private static void PstBackupSub(FolderInfo pstFolder, ExchangeFolderInfo folderInfo, PersonalStorage personalStorage, IEWSClient client, string parent_path)
         {
-            ExchangeFolderInfoCollection collection3 = client.ListSubFolders(folderInfo.Uri);
-            FolderInfo folder0;
-            FolderInfo folder1 = inboxfolder;
-            foreach (ExchangeFolderInfo folder in collection3)//foldername as display name
+            ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
+            FolderInfo existingFolder;
+            FolderInfo parentFolder = pstFolder;
+            foreach (ExchangeFolderInfo folder in subFolders)//foldername as display name
             {
                 if (global_var.stop) break;
                 string current_path = parent_path + "\\" + folder.DisplayName;
@@ -236,37 +236,37 @@ namespace Office365_Backup_and_Restore
                         if (global_var.stop) break;
                         // GetSubFolder returns null when the folder is missing, so the folder is
                         // added instead of duplicated.
-                        folder0 = folder1.GetSubFolder(folder.DisplayName);
+                        existingFolder = parentFolder.GetSubFolder(folder.DisplayName);
 
                         //make folder if not found
-                        if (folder0 == null)
+                        if (existingFolder == null)
                         {
-                            inboxfolder = folder1.AddSubFolder(folder.DisplayName);
+                            pstFolder = parentFolder.AddSubFolder(folder.DisplayName);
                         }
                         else
-                            inboxfolder = folder0;
+                            pstFolder = existingFolder;
 
-                        global_var.currentFilePath = global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
-                        global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + inboxfolder.RetrieveFullPath();
+                        global_var.currentFilePath = global_var.userName + "\\" + pstFolder.RetrieveFullPath();
+                        global_var.currentSavePath = global_var.savePath + global_var.userName + "\\" + pstFolder.RetrieveFullPath();
                         Application.DoEvents();
-                        ExchangeMessageInfoCollection collection2 = null;
+                        ExchangeMessageInfoCollection messages = null;
                         //Check if get backup by date range
                         if (global_var.chkDate)
                         {
-                            ExchangeQueryBuilder eQueB1 = new ExchangeQueryBuilder();
-                            eQueB1.InternalDate.Before(global_var.toDate);
-                            eQueB1.InternalDate.Since(global_var.frmDate);
-                            MailQuery mQue = eQueB1.GetQuery();
-                            collection2 = client.ListMessages(folder.Uri, mQue, false);
+                            ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
+                            queryBuilder.InternalDate.Before(global_var.toDate);
+                            queryBuilder.InternalDate.Since(global_var.frmDate);
+                            MailQuery query = queryBuilder.GetQuery();
+                            messages = client.ListMessages(folder.Uri, query, false);
                         }
                         else
                         {
-                            collection2 = client.ListMessages(folder.Uri);
+                            messages = client.ListMessages(folder.Uri);
                         }
 
-                        global_var.ttlMsgCount = collection2.Count;//message amount in current folder
+                        global_var.ttlMsgCount = messages.Count;//message amount in current folder
 
-                        foreach (ExchangeMessageInfo messageInfo in collection2)
+                        foreach (ExchangeMessageInfo messageInfo in messages)
                         {
                             if (global_var.stop) break;
                             while (global_var.pause)
@@ -274,7 +274,7 @@ namespace Office365_Backup_and_Restore
                             try
                             {
                                 MailMessage msg = client.FetchMessage(messageInfo.UniqueUri);//get message
-                                inboxfolder.AddMessage(MapiMessage.FromMailMessage(msg));
+                                pstFolder.AddMessage(MapiMessage.FromMailMessage(msg));
                             }
                             catch (Exception ex) { MessageBox.Show(ex.Message); }
 
@@ -285,7 +285,7 @@ namespace Office365_Backup_and_Restore
                         {
                             // Recursion passes the PST folder just filled as the parent, so the
                             // PST keeps the mailbox hierarchy.
-                            PstBackupSub(inboxfolder, folder, personalStorage, client, current_path);
+                            PstBackupSub(pstFolder, folder, personalStorage, client, current_path);
                         }//end child folders
 
                         current_path = parent_path;
@@ -378,7 +378,7 @@ namespace Office365_Backup_and_Restore
             string current_path = rootFolder + "\\" + ToPathSegment(folderInfo.DisplayName);
             //Create current folder name and directory from rootfolder
             Directory.CreateDirectory(global_var.savePath + current_path);
-            string savepath1 = global_var.savePath + current_path + "\\";
+            string savepath = global_var.savePath + current_path + "\\";
 
             // Messages are taken only when this folder's display name is in folderList, at any
             // depth. Unselected folders still get an empty directory above.
@@ -391,32 +391,32 @@ namespace Office365_Backup_and_Restore
 
                 if (folderDisplayName == folderInfo.DisplayName)
                 {
-                    ExchangeMessageInfoCollection collection3 = null;
+                    ExchangeMessageInfoCollection messages = null;
 
                     if (global_var.chkDate)
                     {
-                        ExchangeQueryBuilder eQueB1 = new ExchangeQueryBuilder();
-                        eQueB1.InternalDate.Before(global_var.toDate);
-                        eQueB1.InternalDate.Since(global_var.frmDate);
-                        MailQuery mQue = eQueB1.GetQuery();
+                        ExchangeQueryBuilder queryBuilder = new ExchangeQueryBuilder();
+                        queryBuilder.InternalDate.Before(global_var.toDate);
+                        queryBuilder.InternalDate.Since(global_var.frmDate);
+                        MailQuery query = queryBuilder.GetQuery();
 
-                                    collection3 = client.ListMessages(folderInfo.Uri, mQue, false);
+                                    messages = client.ListMessages(folderInfo.Uri, query, false);
                     }
                     else
                     {
-                        collection3 = client.ListMessages(folderInfo.Uri);
+                        messages = client.ListMessages(folderInfo.Uri);
                     }
 
                     //count folder message
                     global_var.msgCount = 0;
                     // ttlMsgCount is set per folder, so progress shows the current folder, not the
                     // whole mailbox.
-                    global_var.ttlMsgCount = collection3.Count();
+                    global_var.ttlMsgCount = messages.Count();
                     global_var.currentFilePath = current_path;
                     global_var.currentSavePath = global_var.savePath + folderInfo.DisplayName.ToString();
                     global_var.currentFlder = folderInfo.DisplayName.ToString();
 
-                    foreach (ExchangeMessageInfo messageInfo in collection3)
+                    foreach (ExchangeMessageInfo messageInfo in messages)
                     {
                         while (global_var.pause)
                             Application.DoEvents();
@@ -448,18 +448,18 @@ namespace Office365_Backup_and_Restore
                                 int msgCopyNum = 0;
                                 // Collisions are numbered, not overwritten. When "Hello.msg"
                                 // exists the next copy is "Hello(1).msg", then "Hello(2).msg".
-                                if (System.IO.File.Exists(savepath1 + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + stringBuilder.ToString() + ".msg");
                                 }
                                 // The builder is emptied after saving so the next message's name
                                 // does not start with this subject.
@@ -471,105 +471,105 @@ namespace Office365_Backup_and_Restore
                                 // With the invariant culture the "/" stays "/", and is replaced
                                 // after formatting. The result is always "dd-MM-yyyy" with
                                 // hyphens, which is legal in a file name.
-                                string time7 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                                time7 = time7.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + stringBuilder.ToString() + "-" + time7 + ".msg"))
+                                if (System.IO.File.Exists(savepath + stringBuilder.ToString() + "-" + date + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + stringBuilder.ToString() + "-" + time7 + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + stringBuilder.ToString() + "-" + time7 + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + stringBuilder.ToString() + "-" + time7 + ".msg");
+                                    eml.Save(savepath + stringBuilder.ToString() + "-" + date + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time8 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                                time8 = time8.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + ".msg"))
+                                if (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time8 + ".msg");
+                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time9 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                                time9 = time9.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + ".msg"))
+                                if (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + eml.From.Address + "-" + stringBuilder.ToString() + "-" + time9 + ".msg");
+                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time10 = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                                time10 = time10.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time10 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time11 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                                time11 = time11.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time11 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -577,42 +577,42 @@ namespace Office365_Backup_and_Restore
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
                                 // Month first, so names sort by month rather than chronologically.
-                                string time12 = eml.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                                time12 = time12.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time12 + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 MailMessage eml = client.FetchMessage(messageInfo.UniqueUri);
-                                string time13 = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                                time13 = time13.Replace("/", "-").Replace("\\", "-");
+                                string date = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath1 + time13 + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath1 + time13 + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath1 + time13 + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath1 + time13 + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -639,8 +639,8 @@ namespace Office365_Backup_and_Restore
                 if (folderInfo.ChildFolderCount > 0)
                 {
                     //call further for child folders
-                    ExchangeFolderInfoCollection collection2 = client.ListSubFolders(folderInfo.Uri);
-                    foreach (ExchangeFolderInfo subFolderInfo in collection2)
+                    ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
+                    foreach (ExchangeFolderInfo subFolderInfo in subFolders)
                     {
                         if (global_var.stop)
                         {
