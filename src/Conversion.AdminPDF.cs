@@ -141,7 +141,7 @@ namespace Office365_Backup_and_Restore
         private static void PdfAdminBackupSub(Aspose.Email.Clients.Exchange.WebService.IEWSClient client, Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo, string rootFolder, string userName)
         {
 
-            StringBuilder test = new StringBuilder();
+            StringBuilder subject = new StringBuilder();
             string folderPath;
             folderPath = rootFolder + "\\" + folderInfo.DisplayName;
             // The rendered HTML goes to a temp tree with the same relative layout as the output,
@@ -150,18 +150,18 @@ namespace Office365_Backup_and_Restore
             Directory.CreateDirectory(global_var.savePath + folderPath);
 
             string savePath = global_var.savePath + folderPath + "\\";
-            // attachmntPath is the parent folder of this folder's output. The merged folder PDF
+            // parentPath is the parent folder of this folder's output. The merged folder PDF
             // checked further down is looked for there, named after the folder.
-            string attachmntPath = global_var.savePath + rootFolder;
+            string parentPath = global_var.savePath + rootFolder;
 
             string attachmntPath1 = global_var.outputPath + global_var.outputName + "Attachments" + "\\";
             System.IO.DirectoryInfo dHTML = Directory.CreateDirectory(Path.GetTempPath() + "Office365HTML" + "\\");
-            string tempPath1 = Path.GetTempPath() + "Office365HTML" + "\\" + folderPath + "\\";
+            string tmpFilePath = Path.GetTempPath() + "Office365HTML" + "\\" + folderPath + "\\";
 
             // Attachments from all folders of a user share this one folder, so equal attachment
             // names from different messages end up as the same file.
             System.IO.Directory.CreateDirectory(global_var.savePath + userName  + "\\" + "Attachments");
-            string savePath2 = global_var.savePath  + userName  + "\\" + "Attachments" + "\\";
+            string attchPath = global_var.savePath  + userName  + "\\" + "Attachments" + "\\";
 
 
             System.IO.Directory.CreateDirectory(Path.GetTempPath() + "PDF_Attachments\\");
@@ -196,8 +196,8 @@ namespace Office365_Backup_and_Restore
                 messageInfoCollection = client.ListMessages(folderInfo.Uri);
             }
 
-            int jeff = 1;
-            int Admin_VisCount = 0;
+            int n = 1;
+            int attachmentNumber = 0;
 
             // The message counter restarts for each folder, so progress is shown per folder while
             // ttlMsgCount holds this folder's total.
@@ -234,12 +234,12 @@ namespace Office365_Backup_and_Restore
                     // Q3Plan". A subject with none of these characters gives an empty base name.
                     // The buffer is cleared first, so a message that failed or matched no naming
                     // branch leaves nothing in the next name.
-                    test.Clear();
+                    subject.Clear();
                     foreach (char c in item.Subject ?? "")
                     {
                         if (((((c >= '0') && (c <= '9')) || ((c >= 'A') && (c <= 'Z'))) || ((c >= 'a') && (c <= 'z'))) || ((((c == '.') || (c == '_')) || (c == ' ')) || (c == '-')))
                         {
-                            test.Append(c);
+                            subject.Append(c);
                         }
                     }
 
@@ -260,29 +260,29 @@ namespace Office365_Backup_and_Restore
                         string pdfAttachmnt = null;
                         // The message is rendered to HTML first, and that HTML text is what the
                         // converter turns into PDF bytes.
-                        message.Save(tempPath1 + test.ToString() + ".html", p);
-                        string file1 = File.ReadAllText(tempPath1 + test.ToString() + ".html");
+                        message.Save(tmpFilePath + subject.ToString() + ".html", p);
+                        string htmlString = File.ReadAllText(tmpFilePath + subject.ToString() + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
 
                         // Name collisions get a numbered suffix instead of overwriting. If
                         // "Report.pdf" exists, the file is written as "Report(1).pdf", or
                         // "Report(2).pdf" when (1) is also taken.
-                        if (File.Exists(savePath + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         // Without embedding, attachments are only saved to the shared Attachments
@@ -292,7 +292,7 @@ namespace Office365_Backup_and_Restore
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -302,7 +302,7 @@ namespace Office365_Backup_and_Restore
                                 // afterwards.
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                 // The list is comma-separated with a trailing comma, for example
                                 // "a.txt,b.png,". AddAttachment skips the empty last entry.
@@ -321,7 +321,7 @@ namespace Office365_Backup_and_Restore
                                     // The path is passed without ".pdf" because AddAttachment
                                     // appends it. After a collision the "(n)" suffix is passed
                                     // too, so this message's own file gets the attachments.
-                                    AddAttachment(savePath + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -332,7 +332,7 @@ namespace Office365_Backup_and_Restore
 
                         // The subject buffer is shared across messages and must be cleared, or the
                         // next subject would be appended to this one.
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "Subject +Date(DD-MM-YYYY)")
                     {
@@ -340,37 +340,37 @@ namespace Office365_Backup_and_Restore
                         // "/" stays "/" with the invariant culture and is replaced to get a valid
                         // file name. For example, day 5 of month 3 gives "05-03-" followed by the
                         // year.
-                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test.ToString() + "-" + dd1 + ".html", p);
+                        message.Save(tmpFilePath + subject.ToString() + "-" + date + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test.ToString() + "-" + dd1 + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject.ToString() + "-" + date + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
 
-                        if (File.Exists(savePath + test.ToString() + "-" + dd1 + ".pdf") == true)        
+                        if (File.Exists(savePath + subject.ToString() + "-" + date + ".pdf") == true)        
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + test.ToString() + "-" + dd1 +"(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + subject.ToString() + "-" + date +"(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + subject.ToString() + "-" + date + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -378,7 +378,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -390,7 +390,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -399,53 +399,53 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        // In this and the following formats the temp HTML is named with jeff,
+                        // In this and the following formats the temp HTML is named with n,
                         // which stays 1. Its name therefore differs from the final PDF name, and
                         // each message overwrites the previous HTML.
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
                         // The sender's address comes first, giving names like
                         // "sender-Subject-05-03-YYYY.pdf".
-                        if (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
+                        if (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
                                 attachment.Save(tmpPath + AttachmentFileName(attachment));
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -457,7 +457,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -466,42 +466,42 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                     {
                         string pdfAttachmnt = null;
                         // Year-first order makes the files sort by date when listed by name.
-                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf") == true)
+                        if (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -509,7 +509,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -521,7 +521,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + message.From.Address + "-" + test.ToString() + "-" + dd1 + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -530,43 +530,43 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
                         // The date comes first, so files in a folder sort by date before sender
                         // and subject.
-                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -574,7 +574,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -588,7 +588,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -597,42 +597,42 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -640,7 +640,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -652,7 +652,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -661,43 +661,43 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                     {
                         string pdfAttachmnt = null;
                         // Month-first order is used here. For example, day 5 of month 3 gives
                         // "03-05-" followed by the year.
-                        string dd1 = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -705,7 +705,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
                                  pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
                             }
@@ -717,7 +717,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + message.From.Address + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -726,41 +726,41 @@ namespace Office365_Backup_and_Restore
                             }
                         }
 
-                        test.Clear();
+                        subject.Clear();
                     }
                     else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                     {
                         string pdfAttachmnt = null;
-                        string dd1 = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
-                        dd1 = dd1.Replace("/", "-").Replace("\\", "-");
+                        string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                        date = date.Replace("/", "-").Replace("\\", "-");
 
-                        message.Save(tempPath1 + test + "-" + jeff + ".html", p);
+                        message.Save(tmpFilePath + subject + "-" + n + ".html", p);
 
-                        string file1 = File.ReadAllText(tempPath1 + test + "-" + jeff + ".html");
+                        string htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
 
-                        var htmlToPdfConverter1 = new NReco.PdfGenerator.HtmlToPdfConverter();
-                        byte[] pdfBytes1 = htmlToPdfConverter1.GeneratePdf(file1);
+                        var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
+                        byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + dd1 + "-" + test.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + dd1 + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + dd1 + "-" + test.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + dd1 + "-" + test.ToString() + ".pdf", pdfBytes1);
+                            File.WriteAllBytes(savePath + date + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
                         {
                             if (global_var.embedAttch == false)
                             {
-                                attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                attachment.Save(FreeAttachmentPath(attchPath, attachment));
                             }
                             else if (global_var.embedAttch == true)
                             {
@@ -768,7 +768,7 @@ namespace Office365_Backup_and_Restore
 
                                 if (global_var.mltplPdf == false)
                                 {
-                                    attachment.Save(FreeAttachmentPath(savePath2, attachment));
+                                    attachment.Save(FreeAttachmentPath(attchPath, attachment));
                                 }
 
                                 pdfAttachmnt = pdfAttachmnt + AttachmentFileName(attachment) + ",";
@@ -781,7 +781,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + dd1 + "-" + test.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + Admin_VisCount);
+                                    AddAttachment(savePath + date + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -789,7 +789,7 @@ namespace Office365_Backup_and_Restore
                                 }
                             }
                         }
-                        test.Clear();
+                        subject.Clear();
                     }
 
                 }
@@ -807,7 +807,7 @@ namespace Office365_Backup_and_Restore
             // after a successful merge.
             if (global_var.mltplPdf == false)
             {
-                MergPdf(savePath, folderInfo.DisplayName, attachmntPath);
+                MergPdf(savePath, folderInfo.DisplayName, parentPath);
                 if (global_var.embedAttch == true)
                 {
                     if (Directory.Exists(Path.GetTempPath() + "PDF_Attachments") == true)
@@ -825,9 +825,9 @@ namespace Office365_Backup_and_Restore
                     // folder PDF actually exists in the parent path.
                     if (messageInfoCollection.Count > 0)
                     {
-                        if (File.Exists(attachmntPath + "\\" + folderInfo.DisplayName + ".pdf") == true && MergAttch(attachmntPath + "\\" + folderInfo.DisplayName, savePath2))
+                        if (File.Exists(parentPath + "\\" + folderInfo.DisplayName + ".pdf") == true && MergAttch(parentPath + "\\" + folderInfo.DisplayName, attchPath))
                         {
-                            string[] file = Directory.GetFiles(savePath2);
+                            string[] file = Directory.GetFiles(attchPath);
                             foreach (string fileName in file)
                             {
                                 File.Delete(fileName);
@@ -870,7 +870,7 @@ namespace Office365_Backup_and_Restore
         /// </summary>
         public static void AddAttachment(string savePath, string file_name, string attachment)
         {
-            // Admin_VisCount is never changed by the caller, so the temp copy is always
+            // attachmentNumber is never changed by the caller, so the temp copy is always
             // "attachment0.pdf". Deleting it first lets File.Copy succeed, since Copy does not
             // overwrite.
             if (File.Exists(tmpPath + attachment + ".pdf")) File.Delete(tmpPath + attachment + ".pdf");
@@ -901,21 +901,21 @@ namespace Office365_Backup_and_Restore
             }
 
             // iTextSharp pages are numbered from 1 up to NumberOfPages inclusive.
-            for (int pags = 1; pags <= reader.NumberOfPages; pags++)
+            for (int pageNumber = 1; pageNumber <= reader.NumberOfPages; pageNumber++)
             {
                 // The size is set before NewPage so that each new page takes the size of its
                 // source page.
-                document.SetPageSize(reader.GetPageSize(pags));
+                document.SetPageSize(reader.GetPageSize(pageNumber));
                 document.NewPage();
 
                 PdfContentByte cb = writer.DirectContent;
-                PdfImportedPage ipage = writer.GetImportedPage(reader, pags);
-                int rotation = reader.GetPageRotation(pags);
+                PdfImportedPage ipage = writer.GetImportedPage(reader, pageNumber);
+                int rotation = reader.GetPageRotation(pageNumber);
                 // Pages rotated by 90 or 270 degrees are drawn with a rotation matrix shifted up
                 // by the rotated height. This keeps their content upright and on the page, while
                 // other pages are copied unchanged.
                 if (rotation == 90 || rotation == 270)
-                    cb.AddTemplate(ipage, 0, -1.0F, 1.0F, 0, 0, reader.GetPageSizeWithRotation(pags).Height);
+                    cb.AddTemplate(ipage, 0, -1.0F, 1.0F, 0, 0, reader.GetPageSizeWithRotation(pageNumber).Height);
                 else
                     cb.AddTemplate(ipage, 1.0F, 0, 0, 1.0F, 0, 0);
             }

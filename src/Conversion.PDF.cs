@@ -254,7 +254,7 @@ namespace Office365_Backup_and_Restore
 
                             // The listing only holds summary data, so the full message, with body
                             // and attachments, is fetched before saving.
-                            var OneMsgInfo = client.FetchMessage(message.UniqueUri);
+                            var mailMessage = client.FetchMessage(message.UniqueUri);
                             HtmlSaveOptions opts = new HtmlSaveOptions
                             {
                                 HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.WriteCompleteEmailAddress | HtmlFormatOptions.DisplayAsOutlook | HtmlFormatOptions.RenderCalendarEvent
@@ -267,7 +267,7 @@ namespace Office365_Backup_and_Restore
                                 // The HTML file carries the running counter n, so two messages
                                 // with the same cleaned subject never overwrite each other's
                                 // staging file, even though their PDFs share a base name.
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
@@ -278,15 +278,15 @@ namespace Office365_Backup_and_Restore
                                 // If the base name is taken, the first free "(1)", "(2)", ...
                                 // suffix is used. With "Report.pdf" and "Report(1).pdf" already
                                 // present, this message is written as "Report(2).pdf".
-                                var i2 = 0;
+                                var counter = 0;
                                 if (File.Exists(folderPath + subject + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + subject + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + subject + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
@@ -298,7 +298,7 @@ namespace Office365_Backup_and_Restore
                                 // embedded into separate PDFs.
                                 String attachString = null;
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -339,13 +339,13 @@ namespace Office365_Backup_and_Restore
                                 }
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
                                             // The name passed here is the file just written,
                                             // "(n)" suffix included, without the ".pdf" extension.
-                                            AddAttachment(getPath + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -367,32 +367,32 @@ namespace Office365_Backup_and_Restore
                                 // the slashes then turned into hyphens, because they are not
                                 // allowed in Windows file names. For example 5 March 2024 becomes
                                 // "05-03-2024".
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
+                                var counter = 0;
                                 if (File.Exists(folderPath + subject + "-" + dateTime + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + subject + "-" + dateTime + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + subject + "-" + dateTime + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
                                     File.WriteAllBytes(folderPath + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -413,11 +413,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -431,33 +431,33 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject +(DD-MM-YYYY)")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
-                                if (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
+                                var counter = 0;
+                                if (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -477,11 +477,11 @@ namespace Office365_Backup_and_Restore
                                 }
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + mailMessage.From.Address + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -495,34 +495,34 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "From + Subject + Date(YYYY - MM - DD)")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
+                                var counter = 0;
 
-                                if (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
+                                if (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + OneMsgInfo.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -544,11 +544,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + OneMsgInfo.From.Address + "-" + subject.ToString() + "-" + dateTime + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + mailMessage.From.Address + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -562,32 +562,32 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(DD - MM - YYYY) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
+                                var counter = 0;
+                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -609,11 +609,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -627,32 +627,32 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
+                                var counter = 0;
+                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -675,11 +675,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -693,33 +693,33 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(MM - DD - YYYY) + From + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf"))
+                                var counter = 0;
+                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
 
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
                                 }
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -741,11 +741,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + OneMsgInfo.From.Address + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -760,32 +760,32 @@ namespace Office365_Backup_and_Restore
                             else if (global_var.nameFormat == "Date(YYYY - MM - DD) + Subject")
                             {
                                 String attachString = null;
-                                var dateTime = OneMsgInfo.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                                var dateTime = mailMessage.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 dateTime = dateTime.Replace("/", "-").Replace("\\", "-");
 
-                                OneMsgInfo.Save(tmpFilePath + subject + "-" + n + ".html", opts);
+                                mailMessage.Save(tmpFilePath + subject + "-" + n + ".html", opts);
 
 
                                 string htmlString;
                                 htmlString = File.ReadAllText(tmpFilePath + subject + "-" + n + ".html");
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
-                                var i2 = 0;
+                                var counter = 0;
                                 if (File.Exists(folderPath + dateTime + "-" + subject + ".pdf"))
                                 {
-                                    i2 = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + subject + "(" + i2 + ").pdf"))
+                                    counter = 1;
+                                    while (File.Exists(folderPath + dateTime + "-" + subject + "(" + counter + ").pdf"))
                                     {
-                                        i2++;
+                                        counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + subject + "(" + i2 + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
                                     File.WriteAllBytes(folderPath + dateTime + "-" + subject + ".pdf", pdfBytes);
                                 }
 
-                                foreach (Aspose.Email.Attachment attachment in OneMsgInfo.Attachments)
+                                foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
                                 {
                                     if (global_var.embedAttch == false)
                                     {
@@ -808,11 +808,11 @@ namespace Office365_Backup_and_Restore
                                 if (global_var.embedAttch == true && global_var.mltplPdf == true)
                                 {
 
-                                    if (OneMsgInfo.Attachments.Count > 0)
+                                    if (mailMessage.Attachments.Count > 0)
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + subject.ToString() + (i2 > 0 ? "(" + i2 + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -879,8 +879,8 @@ namespace Office365_Backup_and_Restore
                 // child only produces output when its display name is also in folderList.
                 if (folderInfo.ChildFolderCount > 0)
                 {
-                    var childFolderClollection = client.ListSubFolders(folderInfo.Uri);
-                    foreach (ExchangeFolderInfo childEntry in childFolderClollection)
+                    var childFolderCollection = client.ListSubFolders(folderInfo.Uri);
+                    foreach (ExchangeFolderInfo childEntry in childFolderCollection)
                     {
                         if (global_var.stop)
                         {

@@ -18,7 +18,7 @@ namespace Office365_Backup_and_Restore
     {
 
         ////Merging multiple pdf into a single pdf and save it ////
-        public static void MergPdf(string getPath, string f_name, string path2)
+        public static void MergPdf(string getPath, string f_name, string parentPath)
         {
             String[] pdfList = Directory.GetFiles(getPath, "*.pdf");
             // If the folder holds no PDFs, nothing is created and the source folder is left in
@@ -28,7 +28,7 @@ namespace Office365_Backup_and_Restore
             iTextSharp.text.Document sourceDoc = new iTextSharp.text.Document();
             // The output file is created before the try block. A failure while merging closes it
             // and the current reader in the catch, and removes the partial file.
-            FileStream pdfOut = new FileStream(path2 + "\\" + f_name + ".pdf", FileMode.Create);
+            FileStream pdfOut = new FileStream(parentPath + "\\" + f_name + ".pdf", FileMode.Create);
             iTextSharp.text.pdf.PdfCopy pdfCpy = new iTextSharp.text.pdf.PdfCopy(sourceDoc, pdfOut);
             iTextSharp.text.pdf.PdfReader pdfrdr = null;
 
@@ -66,7 +66,7 @@ namespace Office365_Backup_and_Restore
             {
                 if (pdfrdr != null) pdfrdr.Close();
                 pdfOut.Close();
-                File.Delete(path2 + "\\" + f_name + ".pdf");
+                File.Delete(parentPath + "\\" + f_name + ".pdf");
                 MessageBox.Show(ex.Message);
                 // The single PDFs are kept when the merge failed.
                 return;
@@ -74,16 +74,16 @@ namespace Office365_Backup_and_Restore
 
             // The per-item PDF folder path+name is deleted after a successful merge.
             // Directory.Delete without recursion throws if anything other than PDFs remains.
-            if (Directory.Exists(path2 + "\\" + f_name))
+            if (Directory.Exists(parentPath + "\\" + f_name))
             {
-                string[] getallpdfs = Directory.GetFiles(path2 + "\\" + f_name + "\\", "*.pdf");
+                string[] getallpdfs = Directory.GetFiles(parentPath + "\\" + f_name + "\\", "*.pdf");
                 //To loop firstly to delete all pdfs
                 foreach (string getallpdf in getallpdfs)
                 {
                     File.Delete(getallpdf);
                 }
 
-                Directory.Delete(path2 + "\\" + f_name);
+                Directory.Delete(parentPath + "\\" + f_name);
 
             }
 
