@@ -84,15 +84,15 @@ namespace Office365_Backup_and_Restore
                     if (global_var.nameFormat == "Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -105,15 +105,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -127,15 +127,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -149,15 +149,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -171,15 +171,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -193,15 +193,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -215,15 +215,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -237,15 +237,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".msg"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
@@ -299,8 +299,8 @@ namespace Office365_Backup_and_Restore
                 DirectoryInfo resultsSubDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
                 global_var.savePath = global_var.outputPath + global_var.outputName + "\\EMLX\\";
 
-                string subFolAPath = User;
-                Directory.CreateDirectory(global_var.savePath + subFolAPath);
+                string rootFolder = User;
+                Directory.CreateDirectory(global_var.savePath + rootFolder);
                 ExchangeMailboxInfo mailInfo = global_var.client.GetMailboxInfo(User);
                 string mailboxrootinbox = global_var.client.GetMailboxInfo().RootUri;
                 ExchangeFolderInfoCollection subFolder = global_var.client.ListSubFolders(mailInfo.RootUri);
@@ -331,7 +331,7 @@ namespace Office365_Backup_and_Restore
                     global_var.currentFilePath = User + "/" + folderInfo.DisplayName.ToString();
                     global_var.currentSavePath = global_var.savePath + folderInfo.DisplayName.ToString();
 
-                    EmlxAdminBackupSub(global_var.client, folderInfo, subFolAPath, User);
+                    EmlxAdminBackupSub(global_var.client, folderInfo, rootFolder, User);
                     global_var.fldrCount++;
                 }
                 global_var.fldrCount = global_var.ttlFlder;
@@ -388,15 +388,15 @@ namespace Office365_Backup_and_Restore
                     if (global_var.nameFormat == "Subject")
                     {
                         var message = client.FetchMessage(messageInfo.UniqueUri);
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -409,15 +409,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -432,15 +432,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -454,15 +454,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -476,15 +476,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -498,15 +498,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -520,15 +520,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -542,15 +542,15 @@ namespace Office365_Backup_and_Restore
                         var message = client.FetchMessage(messageInfo.UniqueUri);
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
-                        int val = 0;
+                        int counter = 0;
                         if (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + ".emlx"))
                         {
-                            val = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx"))
+                            counter = 1;
+                            while (File.Exists(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
-                                val = val + 1;
+                                counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + val.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
@@ -725,7 +725,7 @@ namespace Office365_Backup_and_Restore
         static private void MboxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
         {
 
-            int val = 0;
+            int counter = 0;
 
             while (global_var.pause == true)
             {

@@ -47,8 +47,8 @@ namespace Office365_Backup_and_Restore
             System.IO.DirectoryInfo di1 = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MBOX");
             Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MBOX\" + global_var.userName);
             String pstPath = global_var.outputPath + global_var.outputName + @"\MBOX\" + global_var.userName + @"\";
-            NetworkCredential nc = new NetworkCredential(global_var.userName, global_var.userPass);
-            IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", nc);
+            NetworkCredential credentials = new NetworkCredential(global_var.userName, global_var.userPass);
+            IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", credentials);
             ExchangeMailboxInfo mailboxInfo = client.GetMailboxInfo();
             string rootFolderUri = client.GetMailboxInfo().RootUri;
             ExchangeFolderInfoCollection subFolderInfos = client.ListSubFolders(rootFolderUri);
