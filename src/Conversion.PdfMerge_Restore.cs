@@ -236,8 +236,7 @@ namespace Office365_Backup_and_Restore
             // "ROOT".
             var displayName = !string.IsNullOrEmpty(folder.DisplayName) ? folder.DisplayName : "ROOT";
 
-            var str1 = string.Format("DisplayName = {0}; Parent.DisplayName = {1}", displayName, parentFolderName);
-            folderData.Add(str1);
+            folderData.Add(string.Format("DisplayName = {0}; Parent.DisplayName = {1}", displayName, parentFolderName));
 
 
             try
@@ -287,7 +286,7 @@ namespace Office365_Backup_and_Restore
                 // root-level match always takes precedence over a nested one.
                 if (exchSubFldr.ChildFolderCount > 0)
                 {
-                    Conversion.SubFolder(exchSubFldr, displayName, client);                   //If the foleder has any subfolder will invoke this method to collect elements
+                    Conversion.SubFolder(exchSubFldr, displayName, client);                   //If the folder has any subfolder will invoke this method to collect elements
 
                 }
             }
@@ -359,7 +358,7 @@ namespace Office365_Backup_and_Restore
 
                 }
                 catch (InvalidCastException) { } //an item of another kind than the one restored
-                catch (Exception ex) { MessageBox.Show(ex.Message); } //if any error ocurrs
+                catch (Exception ex) { MessageBox.Show(ex.Message); } //if any error occurs
                 // This counts every attempted message, failed ones included, so the progress bar
                 // reaches ttlMsgCount even when items were dropped.
                 global_var.msgCount++;
@@ -402,7 +401,7 @@ namespace Office365_Backup_and_Restore
          
                 if (subSubFolder.ChildFolderCount > 0)
                 {
-                   Conversion.SubFolder(subSubFolder, displayName, client);                   //If the foleder has any subfolder will invoke recursively
+                   Conversion.SubFolder(subSubFolder, displayName, client);                   //If the folder has any subfolder will invoke recursively
 
                 }
             }
