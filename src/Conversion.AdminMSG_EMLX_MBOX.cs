@@ -295,14 +295,13 @@ namespace Office365_Backup_and_Restore
                     break;
                 }
                 global_var.userId = User;
-                DirectoryInfo resultsDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-                DirectoryInfo resultsSubDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
                 global_var.savePath = global_var.outputPath + global_var.outputName + "\\EMLX\\";
 
                 string rootFolder = User;
                 Directory.CreateDirectory(global_var.savePath + rootFolder);
                 ExchangeMailboxInfo mailInfo = global_var.client.GetMailboxInfo(User);
-                string mailboxrootinbox = global_var.client.GetMailboxInfo().RootUri;
                 ExchangeFolderInfoCollection subFolder = global_var.client.ListSubFolders(mailInfo.RootUri);
                 global_var.ttlFlder = subFolder.Count;
                 global_var.fldrCount = 0;
@@ -599,11 +598,10 @@ namespace Office365_Backup_and_Restore
                     break;
                 }
                 global_var.userId = User;
-                DirectoryInfo resultsDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-                DirectoryInfo resultsSubDirectory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MBOX");
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MBOX");
                 Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MBOX\\" + User);
                 string savePathBack = global_var.outputPath + global_var.outputName + "\\MBOX\\" + User + "\\";
-                NetworkCredential cre = new NetworkCredential(global_var.userName, global_var.userPass, "");
                 ExchangeMailboxInfo mailInfo = global_var.client.GetMailboxInfo(User);
                 ExchangeFolderInfoCollection subFolder = global_var.client.ListSubFolders(mailInfo.RootUri);
                 global_var.ttlFlder = subFolder.Count;
@@ -724,8 +722,6 @@ namespace Office365_Backup_and_Restore
         }
         static private void MboxAdminBackupSub(IEWSClient client, ExchangeFolderInfo folderInfo)
         {
-
-            int counter = 0;
 
             while (global_var.pause == true)
             {

@@ -48,8 +48,8 @@ namespace Office365_Backup_and_Restore
                 // Both the output folder and its PDF subfolder are created for every user.
                 // CreateDirectory does nothing when the folder already exists, so repeating it is
                 // harmless.
-                System.IO.DirectoryInfo di = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-                 System.IO.DirectoryInfo di1 = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\" + "PDF");
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\" + "PDF");
 
                 // Every user's tree sits under this PDF folder, and the trailing backslash lets
                 // later code append names directly.
@@ -62,14 +62,12 @@ namespace Office365_Backup_and_Restore
                 // mailbox and not from the signed-in account.
                 Aspose.Email.Clients.Exchange.ExchangeMailboxInfo mailboxInfo = global_var.client.GetMailboxInfo(userName);
 
-                string url = global_var.client.GetMailboxInfo().RootUri;
                 Aspose.Email.Clients.Exchange.ExchangeFolderInfoCollection folderInfoCollection = global_var.client.ListSubFolders(mailboxInfo.RootUri);
                 // ttlFlder counts only top-level folders, while fldrCount is also increased for
                 // skipped folders, so both track the same folder list.
                 global_var.ttlFlder = folderInfoCollection.Count;
                 global_var.fldrCount = 0;
 
-                int totFolders = 1;
                 foreach (Aspose.Email.Clients.Exchange.ExchangeFolderInfo folderInfo in folderInfoCollection)
                 {
                     if (global_var.stop == true)
@@ -154,8 +152,7 @@ namespace Office365_Backup_and_Restore
             // checked further down is looked for there, named after the folder.
             string parentPath = global_var.savePath + rootFolder;
 
-            string attachmntPath1 = global_var.outputPath + global_var.outputName + "Attachments" + "\\";
-            System.IO.DirectoryInfo dHTML = Directory.CreateDirectory(Path.GetTempPath() + "Office365HTML" + "\\");
+            Directory.CreateDirectory(Path.GetTempPath() + "Office365HTML" + "\\");
             string tmpFilePath = Path.GetTempPath() + "Office365HTML" + "\\" + folderPath + "\\";
 
             // Attachments from all folders of a user share this one folder, so equal attachment
@@ -165,7 +162,6 @@ namespace Office365_Backup_and_Restore
 
 
             System.IO.Directory.CreateDirectory(Path.GetTempPath() + "PDF_Attachments\\");
-            string attachmntPath2 = Path.GetTempPath() + "PDF_Attachments\\";
 
              // The PDF_Attachments temp folder is emptied before each folder, so files left over
              // from a previous folder are not picked up here.

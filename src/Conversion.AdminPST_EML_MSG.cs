@@ -41,10 +41,10 @@ namespace Office365_Backup_and_Restore
                 global_var.userId = user;
 
                 //Create output folder
-                DirectoryInfo df1 = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
 
                 //Create Root folder for Pst Backup
-                DirectoryInfo df = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\PST\");
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\PST\");
                 global_var.savePath = global_var.outputPath + global_var.outputName + @"\PST\";
 
                 //Create Pst
@@ -301,9 +301,9 @@ namespace Office365_Backup_and_Restore
                 //get username
                 global_var.userId = user;
                 //Create output folder
-                DirectoryInfo df1 = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
                 //create root directory
-                DirectoryInfo df = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\EML");
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\EML");
                 global_var.savePath = global_var.outputPath + global_var.outputName + @"\EML\";
                 //User's Directory
                 string rootFolder = user;
@@ -311,7 +311,6 @@ namespace Office365_Backup_and_Restore
 
                 //get all folders and sub folders
                 ExchangeMailboxInfo info = global_var.client.GetMailboxInfo(user);
-                string folderUri = global_var.client.GetMailboxInfo().RootUri;
                 ExchangeFolderInfoCollection folderInfos = global_var.client.ListSubFolders(info.RootUri);
                 global_var.ttlFlder = folderInfos.Count;
                 global_var.fldrCount = 0;
@@ -659,17 +658,16 @@ namespace Office365_Backup_and_Restore
                 global_var.userId = user;
 
                 //Create output folder
-                DirectoryInfo df1 = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
 
                 //create root directory
-                DirectoryInfo df = System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MSG");
+                System.IO.Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MSG");
                 global_var.savePath = global_var.outputPath + global_var.outputName + @"\MSG\";
                 string rootFolder = user;
                 System.IO.Directory.CreateDirectory(global_var.savePath + rootFolder);
 
                 //get all folders and sub folders
                 ExchangeMailboxInfo info = global_var.client.GetMailboxInfo(user);
-                string folderUri = global_var.client.GetMailboxInfo().RootUri;
                 ExchangeFolderInfoCollection folderInfos = global_var.client.ListSubFolders(info.RootUri);
                 global_var.ttlFlder = folderInfos.Count;
                 global_var.fldrCount = 0;

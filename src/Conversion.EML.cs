@@ -25,8 +25,8 @@ namespace Office365_Backup_and_Restore
             license.SetLicense("Aspose.Email.lic");
 
             //create the ouput folders
-            System.IO.DirectoryInfo di = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-            System.IO.DirectoryInfo di1 = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\EML");
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\EML");
 
             //create eml folders
             global_var.savePath = global_var.outputPath + global_var.outputName + @"\EML\";
@@ -39,7 +39,6 @@ namespace Office365_Backup_and_Restore
             // also match entries in the list.
             global_var.ttlFlder = global_var.folderList.Count();
             global_var.fldrCount = 0;
-            ExchangeMailboxInfo mailboxInfo = client.GetMailboxInfo();
 
             // retrieve the root folders.
             string rootFolderUri = client.GetMailboxInfo().RootUri;

@@ -43,13 +43,12 @@ namespace Office365_Backup_and_Restore
         {
             License license = new License();
             license.SetLicense("Aspose.Email.lic");
-            System.IO.DirectoryInfo di = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-            System.IO.DirectoryInfo di1 = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MBOX");
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MBOX");
             Directory.CreateDirectory(global_var.outputPath + global_var.outputName + @"\MBOX\" + global_var.userName);
             String pstPath = global_var.outputPath + global_var.outputName + @"\MBOX\" + global_var.userName + @"\";
             NetworkCredential credentials = new NetworkCredential(global_var.userName, global_var.userPass);
             IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", credentials);
-            ExchangeMailboxInfo mailboxInfo = client.GetMailboxInfo();
             string rootFolderUri = client.GetMailboxInfo().RootUri;
             ExchangeFolderInfoCollection subFolderInfos = client.ListSubFolders(rootFolderUri);
             global_var.fldrCount = 0;

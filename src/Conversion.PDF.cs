@@ -32,9 +32,9 @@ namespace Office365_Backup_and_Restore
             // works in evaluation mode.
             Aspose.Email.License license = new Aspose.Email.License();
             license.SetLicense("Aspose.Email.lic");
-            DirectoryInfo dir = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
 
-            DirectoryInfo pdfDir = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF");
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF");
 
             // savePath ends in a backslash, and the other paths are built by plain string joining
             // on top of it.
@@ -45,7 +45,6 @@ namespace Office365_Backup_and_Restore
             // The hosted Exchange Online EWS endpoint is used, with the user's own name and
             // password.
             IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", global_var.userName, global_var.userPass, domain);
-            ExchangeMailboxInfo info = client.GetMailboxInfo();
             var rootUri = client.GetMailboxInfo().RootUri;
             var listFolder = client.ListSubFolders(rootUri);
 
@@ -163,7 +162,7 @@ namespace Office365_Backup_and_Restore
             string filePath = global_var.savePath + rootFolder;
             var getPath = folderPath;
 
-            DirectoryInfo tempDir = Directory.CreateDirectory(Path.GetTempPath() + "Office365HTML\\");
+            Directory.CreateDirectory(Path.GetTempPath() + "Office365HTML\\");
             var tmpFilePath = Path.GetTempPath() + "Office365HTML\\" + folderName + "\\";
             // The shared Attachments folder is per user, not per mail folder. Every folder of the
             // mailbox stages its attachments here.
@@ -183,7 +182,6 @@ namespace Office365_Backup_and_Restore
             // The folder is created first, so the existence check always passes. The clear-out
             // then removes temp PDF attachment files left over from a previous folder.
             Directory.CreateDirectory(Path.GetTempPath() + "PDF_Attachments\\");
-            var attchPDF = Path.GetTempPath() + "PDF_Attachments\\";
             if (Directory.Exists(Path.GetTempPath() + "PDF_Attachments"))
             {
                 String[] filePaths = Directory.GetFiles(Path.GetTempPath() + "PDF_Attachments\\");

@@ -437,10 +437,6 @@ namespace Office365_Backup_and_Restore
                 //User mailbox address
                 var userSettings = global_var.client.GetMailboxInfo(global_var.lstbUsers[pstPathCount]);  // User Mailbox Base Info
 
-                // This value is read but never used. Folders are created under the target user's
-                // RootUri.
-                var userDefaultRootFolder = global_var.client.GetMailboxInfo().RootUri;  //Default Mailbox folder root shortcut
-
                 //Create all Root folder only... selected folders createed in the method.... each pst
                 foreach (var folder in folderStructure) 
                 {

@@ -31,7 +31,6 @@ namespace Office365_Backup_and_Restore
             IEWSClient ewsClient = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", credentials);
 
             ExchangeFolderInfoCollection collection;
-            ExchangeMailboxInfo info = ewsClient.GetMailboxInfo();
             string rootFolder = ewsClient.GetMailboxInfo().RootUri;
             collection = ewsClient.ListSubFolders(rootFolder);
 
@@ -305,8 +304,8 @@ namespace Office365_Backup_and_Restore
             License license = new License();
             license.SetLicense("Aspose.Email.lic");
             //Create folders
-            DirectoryInfo directory = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-            DirectoryInfo dir = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MSG");
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\MSG");
 
             string savepath = global_var.outputPath + global_var.outputName + "\\MSG\\";
             global_var.savePath = savepath;
@@ -318,7 +317,6 @@ namespace Office365_Backup_and_Restore
             ExchangeFolderInfoCollection folderCol;
             IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", global_var.userName, global_var.userPass, domain);
             //Read first layer of folders
-            ExchangeMailboxInfo info = client.GetMailboxInfo();
             string rootFolder = client.GetMailboxInfo().RootUri;
             //Save the first layer of folderss
             folderCol = client.ListSubFolders(rootFolder);
@@ -677,8 +675,8 @@ namespace Office365_Backup_and_Restore
             License license = new License();
             license.SetLicense("Aspose.Email.lic");
             //Create folders
-            DirectoryInfo directoryInfo = Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
-            DirectoryInfo directoryInfo10 = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName);
+            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\EMLX");
 
             string savepath = global_var.outputPath + global_var.outputName + "\\EMLX\\";
             global_var.savePath = savepath;
@@ -692,7 +690,6 @@ namespace Office365_Backup_and_Restore
             //Authentication with Microsoft Office 365
             IEWSClient client = EWSClient.GetEWSClient("https://outlook.office365.com/ews/exchange.asmx", global_var.userName, global_var.userPass, domain);
             //Read first layer of folders
-            ExchangeMailboxInfo info = client.GetMailboxInfo();
             string rootFolder = client.GetMailboxInfo().RootUri;
 
             folderCollection = client.ListSubFolders(rootFolder);
