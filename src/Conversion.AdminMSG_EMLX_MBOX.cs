@@ -264,7 +264,7 @@ namespace Office365_Backup_and_Restore
 
             try
             {
-                if (Convert.ToInt32(folderInfo.ChildFolderCount) > 0)
+                if (folderInfo.ChildFolderCount > 0)
                 {
                     ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
                     foreach (ExchangeFolderInfo info in subFolders)
@@ -567,7 +567,7 @@ namespace Office365_Backup_and_Restore
             }
             try
             {
-                if (Convert.ToInt32(folderInfo.ChildFolderCount) > 0)
+                if (folderInfo.ChildFolderCount > 0)
                 {
                     ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo.Uri);
                     foreach (ExchangeFolderInfo info in subFolders)
@@ -744,7 +744,7 @@ namespace Office365_Backup_and_Restore
                     }
 
                     global_var.msgCount = 0;
-                    global_var.ttlMsgCount = Convert.ToInt32(folderInfo.ChildFolderCount);
+                    global_var.ttlMsgCount = folderInfo.ChildFolderCount;
                     global_var.msgCount++;
 
                     MboxAdminBackupSub(client, info);
