@@ -731,12 +731,12 @@ namespace Office365_Backup_and_Restore
                         if (global_var.mltplPdf == true)
                         {
                             //to create directory Attachments
-                            DirectoryInfo di_attch = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF\\Attachments");
+                            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF\\Attachments");
                         }
                         else
                         {
                             //to create directory Attachments
-                            DirectoryInfo di_Mailattch = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\Attachments");
+                            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\Attachments");
                         }
                     }
                     else
@@ -746,12 +746,12 @@ namespace Office365_Backup_and_Restore
                         if (global_var.mltplPdf == true)
                         {
                             //to create directory Attachments
-                            DirectoryInfo di_attch = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF\\Attachments");
+                            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\PDF\\Attachments");
                         }
                         else
                         {
                             //to create directory Attachments
-                            DirectoryInfo di_Mailattch = Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\Attachments");
+                            Directory.CreateDirectory(global_var.outputPath + global_var.outputName + "\\Attachments");
                         }
                     }
 
