@@ -3,7 +3,6 @@ using Aspose.Email.Clients.Exchange.WebService;
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.IO;
