@@ -127,18 +127,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        if (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -149,18 +149,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
+                        if (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".msg"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -171,18 +171,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -193,18 +193,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -215,18 +215,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").msg");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".msg");
                         }
                         stringBuilder.Clear();
                     }
@@ -431,18 +431,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        if (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -453,18 +453,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
+                        if (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + message.From.Address + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
+                            message.Save(saveSubPath + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "-" + subdate + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -475,18 +475,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -497,18 +497,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }
@@ -519,18 +519,18 @@ namespace Office365_Backup_and_Restore
                         string subdate = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         subdate = subdate.Replace("/", "-").Replace("\\", "-");
                         int counter = 0;
-                        if (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx"))
+                        if (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx"))
                         {
                             counter = 1;
-                            while (File.Exists(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
+                            while (File.Exists(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx"))
                             {
                                 counter = counter + 1;
                             }
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + "(" + counter.ToString() + ").emlx");
                         }
                         else
                         {
-                            message.Save(saveSubPath + subdate + "-" + message.From.Address + "-" + stringBuilder.ToString() + ".emlx");
+                            message.Save(saveSubPath + subdate + "-" + (message.From?.Address ?? userName) + "-" + stringBuilder.ToString() + ".emlx");
                         }
                         stringBuilder.Clear();
                     }

@@ -416,18 +416,18 @@ namespace Office365_Backup_and_Restore
                         var flCounter = 0;
                         // The sender's address comes first, giving names like
                         // "sender-Subject-05-03-YYYY.pdf".
-                        if (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf") == true)
+                        if (File.Exists(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -453,7 +453,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
+                                    AddAttachment(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -479,18 +479,18 @@ namespace Office365_Backup_and_Restore
                         byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf") == true)
+                        if (File.Exists(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -517,7 +517,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + message.From.Address + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
+                                    AddAttachment(savePath + (message.From?.Address ?? userName) + "-" + subject.ToString() + "-" + date + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -544,18 +544,18 @@ namespace Office365_Backup_and_Restore
                         var flCounter = 0;
                         // The date comes first, so files in a folder sort by date before sender
                         // and subject.
-                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -584,7 +584,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
+                                    AddAttachment(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -610,18 +610,18 @@ namespace Office365_Backup_and_Restore
 
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -648,7 +648,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
+                                    AddAttachment(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {
@@ -675,18 +675,18 @@ namespace Office365_Backup_and_Restore
                         byte[] pdfBytes = htmlToPdf.GeneratePdf(htmlString);
 
                         var flCounter = 0;
-                        if (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf") == true)
+                        if (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf") == true)
                         {
                             flCounter = 1;
-                            while (File.Exists(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
+                            while (File.Exists(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf") == true)
                             {
                                 flCounter = flCounter + 1;
                             }
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + "(" + flCounter.ToString() + ").pdf", pdfBytes);
                         }
                         else
                         {
-                            File.WriteAllBytes(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + ".pdf", pdfBytes);
+                            File.WriteAllBytes(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + ".pdf", pdfBytes);
                         }
 
                         foreach (Attachment attachment in message.Attachments)
@@ -713,7 +713,7 @@ namespace Office365_Backup_and_Restore
                             {
                                 try
                                 {
-                                    AddAttachment(savePath + date + "-" + message.From.Address + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
+                                    AddAttachment(savePath + date + "-" + (message.From?.Address ?? userName) + "-" + subject.ToString() + (flCounter > 0 ? "(" + flCounter.ToString() + ")" : ""), pdfAttachmnt, "attachment" + attachmentNumber);
                                 }
                                 catch (Exception ex)
                                 {

@@ -462,18 +462,18 @@ namespace Office365_Backup_and_Restore
                         string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int counter = 0;
-                        if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
+                        if (File.Exists(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
                             counter = 1;
-                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
+                            while (File.Exists(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
                             {
                                 counter++;
                             }
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
+                            msg.Save(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml");
+                            msg.Save(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + ".eml");
                         }
                         newSubject.Clear();
                     }
@@ -483,18 +483,18 @@ namespace Office365_Backup_and_Restore
                         string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int counter = 0;
-                        if (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
+                        if (File.Exists(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + ".eml"))
                         {
                             counter = 1;
-                            while (File.Exists(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
+                            while (File.Exists(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml"))
                             {
                                 counter++;
                             }
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
+                            msg.Save(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + msg.From.Address + "-" + newSubject.ToString() + "-" + newdate + ".eml");
+                            msg.Save(savePath + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "-" + newdate + ".eml");
                         }
                         newSubject.Clear();
                     }
@@ -504,18 +504,18 @@ namespace Office365_Backup_and_Restore
                         string newdate = msg.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int counter = 0;
-                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml"))
                         {
                             counter = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
+                            while (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
                                 counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml");
                         }
                         newSubject.Clear();
                     }
@@ -525,18 +525,18 @@ namespace Office365_Backup_and_Restore
                         string newdate = msg.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int counter = 0;
-                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml"))
                         {
                             counter = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
+                            while (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
                                 counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml");
                         }
                         newSubject.Clear();
 
@@ -547,18 +547,18 @@ namespace Office365_Backup_and_Restore
                         string newdate = msg.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                         newdate = newdate.Replace("/", "-").Replace(@"\", "-");
                         int counter = 0;
-                        if (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml"))
+                        if (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml"))
                         {
                             counter = 1;
-                            while (File.Exists(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
+                            while (File.Exists(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml"))
                             {
                                 counter++;
                             }
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + "(" + counter.ToString() + ").eml");
                         }
                         else
                         {
-                            msg.Save(savePath + newdate + "-" + msg.From.Address + "-" + newSubject.ToString() + ".eml");
+                            msg.Save(savePath + newdate + "-" + (msg.From?.Address ?? userName) + "-" + newSubject.ToString() + ".eml");
                         }
                         newSubject.Clear();
                     }

@@ -214,20 +214,20 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml"))
+                                if (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
 
                                 {
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".eml");
 
                                 }
                                 count++;
@@ -239,19 +239,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml"))
+                                if (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".eml");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".eml");
 
                                 }
                                 count++;
@@ -263,19 +263,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;
@@ -287,19 +287,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;
@@ -311,19 +311,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").eml");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".eml");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".eml");
 
                                 }
                                 count++;

@@ -161,20 +161,20 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx"))
+                                if (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
 
                                 {
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".emlx");
 
                                 }
                                 count++;
@@ -188,19 +188,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx"))
+                                if (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + message.From.Address + "-" + name.ToString() + "-" + date + ".emlx");
+                                    message.Save(subSavepath + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "-" + date + ".emlx");
 
                                 }
                                 count++;
@@ -212,19 +212,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;
@@ -236,19 +236,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;
@@ -261,19 +261,19 @@ namespace Office365_Backup_and_Restore
                                 string date = message.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace(@"\", "-");
                                 int counter = 0;
-                                if (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx"))
+                                if (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
+                                    while (File.Exists(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx"))
                                     {
                                         counter++;
                                     }
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + "(" + counter.ToString() + ").emlx");
 
                                 }
                                 else
                                 {
-                                    message.Save(subSavepath + date + "-" + message.From.Address + "-" + name.ToString() + ".emlx");
+                                    message.Save(subSavepath + date + "-" + (message.From?.Address ?? global_var.userName) + "-" + name.ToString() + ".emlx");
 
                                 }
                                 count++;

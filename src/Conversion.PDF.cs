@@ -440,18 +440,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var counter = 0;
-                                if (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
+                                if (File.Exists(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
+                                    while (File.Exists(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
                                     {
                                         counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
@@ -479,7 +479,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + mailMessage.From.Address + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -505,18 +505,18 @@ namespace Office365_Backup_and_Restore
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var counter = 0;
 
-                                if (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf"))
+                                if (File.Exists(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + ".pdf"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
+                                    while (File.Exists(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + "(" + counter + ").pdf"))
                                     {
                                         counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + mailMessage.From.Address + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "-" + dateTime + ".pdf", pdfBytes);
                                 }
 
 
@@ -546,7 +546,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + mailMessage.From.Address + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject.ToString() + "-" + dateTime + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -571,18 +571,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var counter = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf"))
                                     {
                                         counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
@@ -611,7 +611,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -636,18 +636,18 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var counter = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf"))
                                     {
                                         counter++;
                                     }
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
@@ -677,7 +677,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {
@@ -702,19 +702,19 @@ namespace Office365_Backup_and_Restore
                                 var htmlToPdf = new NReco.PdfGenerator.HtmlToPdfConverter();
                                 var pdfBytes = htmlToPdf.GeneratePdf(htmlString);
                                 var counter = 0;
-                                if (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf"))
+                                if (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf"))
                                 {
                                     counter = 1;
-                                    while (File.Exists(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf"))
+                                    while (File.Exists(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf"))
                                     {
                                         counter++;
                                     }
 
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + "(" + counter + ").pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + "(" + counter + ").pdf", pdfBytes);
                                 }
                                 else
                                 {
-                                    File.WriteAllBytes(folderPath + dateTime + "-" + mailMessage.From.Address + "-" + subject + ".pdf", pdfBytes);
+                                    File.WriteAllBytes(folderPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject + ".pdf", pdfBytes);
                                 }
 
                                 foreach (Aspose.Email.Attachment attachment in mailMessage.Attachments)
@@ -743,7 +743,7 @@ namespace Office365_Backup_and_Restore
                                     {
                                         try
                                         {
-                                            AddAttachment(getPath + dateTime + "-" + mailMessage.From.Address + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
+                                            AddAttachment(getPath + dateTime + "-" + (mailMessage.From?.Address ?? global_var.userName) + "-" + subject.ToString() + (counter > 0 ? "(" + counter + ")" : ""), attachString, "attachment" + totalAttch);
                                         }
                                         catch (Exception ex)
                                         {

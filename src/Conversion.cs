@@ -493,18 +493,18 @@ namespace Office365_Backup_and_Restore
                                 string date = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
+                                if (System.IO.File.Exists(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg");
+                                    eml.Save(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -514,18 +514,18 @@ namespace Office365_Backup_and_Restore
                                 string date = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
+                                if (System.IO.File.Exists(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath + eml.From.Address + "-" + stringBuilder.ToString() + "-" + date + ".msg");
+                                    eml.Save(savepath + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "-" + date + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -535,18 +535,18 @@ namespace Office365_Backup_and_Restore
                                 string date = eml.Date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -556,18 +556,18 @@ namespace Office365_Backup_and_Restore
                                 string date = eml.Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }
@@ -578,18 +578,18 @@ namespace Office365_Backup_and_Restore
                                 string date = eml.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                                 date = date.Replace("/", "-").Replace("\\", "-");
                                 int msgCopyNum = 0;
-                                if (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg"))
+                                if (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg"))
                                 {
                                     msgCopyNum = 1;
-                                    while (System.IO.File.Exists(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
+                                    while (System.IO.File.Exists(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg"))
                                     {
                                         msgCopyNum += 1;
                                     }
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + "(" + msgCopyNum.ToString() + ").msg");
                                 }
                                 else
                                 {
-                                    eml.Save(savepath + date + "-" + eml.From.Address + "-" + stringBuilder.ToString() + ".msg");
+                                    eml.Save(savepath + date + "-" + (eml.From?.Address ?? global_var.userName) + "-" + stringBuilder.ToString() + ".msg");
                                 }
                                 stringBuilder.Clear();
                             }

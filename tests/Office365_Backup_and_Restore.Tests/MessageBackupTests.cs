@@ -223,6 +223,9 @@ namespace Office365_Backup_and_Restore.Tests
                     store.Message(Alice, "Inbox", "Re: Plan?", new DateTime(2026, 3, 4, 9, 0, 0));
                     store.Message(Bob, "Inbox", "Re: Plan?", new DateTime(2026, 3, 4, 9, 0, 0));
                 }
+                // An unsent draft names no sender: the From part is the mailbox's address.
+                store.Message(Alice, "Inbox", "Draft", new DateTime(2026, 3, 4, 9, 0, 0), sender: false);
+                store.Message(Bob, "Inbox", "Draft", new DateTime(2026, 3, 4, 9, 0, 0), sender: false);
                 global_var.folderList.Add("Inbox");
                 var expected = new List<string>();
                 var actual = new List<string>();
@@ -231,7 +234,7 @@ namespace Office365_Backup_and_Restore.Tests
                     {
                         string user = job.Admin ? Bob : Alice;
                         string name = convention.Value.Replace("U", "carol@contoso.example").Replace("S", "Re Plan");
-                        var names = new[] { name, name + "(1)", name + "(2)" };
+                        var names = new[] { name, name + "(1)", name + "(2)", convention.Value.Replace("U", user).Replace("S", "Draft") };
                         expected.AddRange(names.Select(n => job + ": " + user + "/Inbox/" + n + job.Extension).OrderBy(n => n, StringComparer.Ordinal));
                         global_var.nameFormat = convention.Key;
                         global_var.outputName = job + "-" + actual.Count;

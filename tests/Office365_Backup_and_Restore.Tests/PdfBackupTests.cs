@@ -119,12 +119,15 @@ namespace Office365_Backup_and_Restore.Tests
             {
                 store.Message(Alice, "Inbox", "Hello there", Day);
                 store.Message(Alice, "Inbox", "Hello there", Day);
+                store.Message(Alice, "Inbox", "Draft", Day, sender: false);
                 global_var.folderList.Add("Inbox");
                 global_var.nameFormat = "Date(MM - DD - YYYY) + From + Subject";
                 Choose(true, false);
                 TestStore.Run(Conversion.PdfBackup);
 
-                Assert.Equal(new[] { Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there(1).pdf", Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there.pdf" },
+                // The draft names no sender, so the signed-in address takes the From part.
+                Assert.Equal(new[] { Alice + "/Inbox/03-01-2026-alice@contoso.example-Draft.pdf", Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there(1).pdf",
+                    Alice + "/Inbox/03-01-2026-carol@contoso.example-Hello there.pdf" },
                     store.Files("Backup/PDF"));
             }
         }

@@ -63,11 +63,12 @@ namespace Office365_Backup_and_Restore.Tests
             return Directory.CreateDirectory(Path.Combine(Store, user, folder)).FullName;
         }
 
-        /// <summary>Writes a message into a mailbox folder; returns its file.</summary>
-        public string Message(string user, string folder, string subject, DateTime date, string attachmentName = null, string messageClass = null)
+        /// <summary>Writes a message into a mailbox folder (with no From header when sender is false); returns its file.</summary>
+        public string Message(string user, string folder, string subject, DateTime date, string attachmentName = null, string messageClass = null, bool sender = true)
         {
             var message = new MimeMessage();
-            message.From.Add(new MailboxAddress("Carol Sender", "carol@contoso.example"));
+            if (sender)
+                message.From.Add(new MailboxAddress("Carol Sender", "carol@contoso.example"));
             message.To.Add(new MailboxAddress("", user));
             message.Subject = subject;
             message.Date = date;
